@@ -1,0 +1,11 @@
+namespace Torbenex
+{
+    public enum ActivateByKeyFailureReasons
+    {
+        RequestNotFound,
+        RequestAlreadyFulfilled,
+        KeyNotFound,
+        KeyExpired,
+        KeyHasNoAvailableSlots
+    }
+}

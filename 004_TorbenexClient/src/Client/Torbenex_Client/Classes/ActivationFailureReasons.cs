@@ -1,0 +1,13 @@
+namespace Torbenex
+{
+    public enum ActivationFailureReasons
+    {
+        KeyNotFound,
+        KeyExpired,
+        KeyNotValidForProduct,
+        KeyNotValidForRequestedFeuatures,
+        KeyHasNoSlotsAvailable,
+        KeyRetired,
+        ActivationHookFailed
+    }
+}

@@ -1,0 +1,10 @@
+namespace Torbenex
+{
+    public enum ActivationRequestFailureReasons
+    {
+        KeyNotFound,
+        KeyExpired,
+        KeyNotValidForProduct,
+        KeyNotValidForRequestedFeaures
+    }
+}

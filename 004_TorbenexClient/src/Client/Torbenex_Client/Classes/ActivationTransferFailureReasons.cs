@@ -1,0 +1,14 @@
+namespace Torbenex
+{
+    public enum ActivationTransferFailureReasons
+    {
+        RequestAlreadyFulfilled,
+        KeyToConfirmNotFound,
+        RequestNotFound,
+        SeatNotActive,
+        ActivationNotFound,
+        ActivationExpired,
+        ActivationNotTransferrable,
+        KeyDoesNotSupportRequiredFeatures
+    }
+}

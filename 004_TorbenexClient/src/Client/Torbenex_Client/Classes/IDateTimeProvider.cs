@@ -1,0 +1,9 @@
+using System;
+
+namespace Torbenex
+{
+    public interface IDateTimeProvider
+    {
+        DateTimeOffset Now();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Torbenex.Client
+{
+    public interface ILicenseValidator
+    {
+        bool IsLicenseValid(License lic, LicenceContext context);
+    }
+}

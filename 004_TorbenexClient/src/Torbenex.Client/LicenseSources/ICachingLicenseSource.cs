@@ -1,0 +1,6 @@
+namespace Torbenex.Client.LicenseSource
+{
+    public interface ICachingLicenseSource
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Torbenex.Client.LicenseValidators
+{
+    internal class FeatureEnabledValidator
+    {
+        public FeatureEnabledValidator()
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace Torbenex.Client.ContextLoading
+{
+    public interface ILicenceContextLoader
+    {
+        LicenceContext GetContext();
+        Task<LicenceContext> GetContextAsync();
+    }
+}

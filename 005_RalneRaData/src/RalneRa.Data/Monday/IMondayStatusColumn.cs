@@ -1,0 +1,6 @@
+namespace RalneRa.Data.Monday;
+
+public interface IMondayStatusColumn
+{
+    ColorsColumnSettings ColorSettings { get; }
+}

@@ -1,0 +1,11 @@
+namespace RalneRa.Data.Monday;
+
+using Newtonsoft.Json;
+
+public class BoardWithWorkspace : BoardBasic {
+	#region Properties
+
+	[JsonProperty("workspace")] public Workspace Workspace { get; set; }
+
+	#endregion
+}

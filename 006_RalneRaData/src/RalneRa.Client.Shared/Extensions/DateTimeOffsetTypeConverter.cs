@@ -1,0 +1,17 @@
+using System;
+
+namespace RalneRa.Data
+{
+	internal class DateTimeOffsetConverter : ITabularColumnTypeConverter
+	{
+		public object From(object value)
+		{
+			return ((DateTimeOffset)value).DateTime;
+		}
+
+		public object Back(object value)
+		{
+			return new DateTimeOffset((DateTime)value);
+		}
+	}
+}

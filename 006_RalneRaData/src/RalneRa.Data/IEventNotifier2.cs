@@ -1,0 +1,9 @@
+using System;
+
+namespace RalneRa.Data
+{
+    public interface IEventNotifier2 : IDisposable
+    {
+        event EventHandler<NotificationEventArgs2> Occurred;
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace RalneRa.Data
+{
+    public interface ITransaction : IDisposable
+    {
+        void Rollback();
+    }
+}

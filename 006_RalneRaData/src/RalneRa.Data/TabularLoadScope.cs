@@ -1,0 +1,8 @@
+namespace RalneRa.Data
+{
+    public enum TabularLoadScope
+    {
+        Schema = 0,
+        Full = 1
+    }
+}

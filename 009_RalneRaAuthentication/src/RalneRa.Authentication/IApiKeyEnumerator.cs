@@ -1,0 +1,7 @@
+namespace RalneRa.Authentication
+{
+    interface IApiKeyEnumerator
+    {
+        bool Next(out string key);
+    }
+}

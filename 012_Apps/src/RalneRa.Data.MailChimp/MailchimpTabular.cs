@@ -1,0 +1,9 @@
+namespace RalneRa.Data.MailChimp
+{
+	public enum InterestMatch
+	{
+		None,
+		All,
+		Any
+	}
+}

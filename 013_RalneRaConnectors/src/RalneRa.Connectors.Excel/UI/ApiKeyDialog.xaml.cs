@@ -1,0 +1,16 @@
+using System.Windows;
+
+namespace RalneRa.Connectors.UI
+{
+    /// <summary>
+    /// Interaction logic for ApiKeyDialog.xaml
+    /// </summary>
+    internal partial class ApiKeyDialog : Window
+    {
+        public ApiKeyDialog(VM.ApiKeyVM apiKeyVM)
+        {
+            InitializeComponent();
+            DataContext = apiKeyVM;
+        }
+    }
+}

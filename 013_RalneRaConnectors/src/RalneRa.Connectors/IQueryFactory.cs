@@ -1,0 +1,8 @@
+namespace RalneRa.Connectors
+{
+    public interface IQueryDefinition
+    {
+        string CatalogId { get; }
+        IQueryDefinition Clone();
+    }
+}

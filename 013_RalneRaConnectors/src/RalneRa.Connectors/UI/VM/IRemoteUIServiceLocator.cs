@@ -1,0 +1,5 @@
+namespace RalneRa.Connectors.UI.VM;
+public interface IRemoteUIServiceLocator
+{
+	IRemoteUIService Get(Remote remote);
+}

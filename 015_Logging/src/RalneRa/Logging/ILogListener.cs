@@ -1,0 +1,7 @@
+namespace RalneRa.Logging
+{
+    public interface ILogListener
+    {
+        void AddEntry(LogItem item);
+    }
+}

@@ -1,0 +1,9 @@
+namespace RalneRa.Debugger
+{
+    public enum MtaRunnerStatus
+    {
+        NotStarted,
+        Working,
+        Stopped
+    }
+}

@@ -1,0 +1,9 @@
+namespace RalneRa.Debugger
+{
+    public enum StopOnExceptions
+    {
+        All,
+        Unhandled,
+        No
+    }
+}

@@ -1,0 +1,10 @@
+namespace RalneRa.Debugger
+{	
+	public enum TargetState
+	{
+		Detached,
+		Running,
+		Paused,
+		Busy
+	}
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace RalneRa.Apps.Http
+{
+    public interface IArgPrompter<K>
+    {
+        Task<K> PromptForArgAsync();
+    }
+}

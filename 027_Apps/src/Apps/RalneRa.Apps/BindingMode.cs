@@ -1,0 +1,8 @@
+namespace RalneRa.Apps
+{
+    public enum BindingMode
+    {
+        OneWay,
+        TwoWay
+    }
+}

@@ -1,0 +1,8 @@
+namespace RalneRa.Apps
+{
+    public enum CacheKind
+    {
+        Off,
+        Memory
+    }
+}

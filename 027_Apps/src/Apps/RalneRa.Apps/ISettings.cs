@@ -1,0 +1,7 @@
+namespace RalneRa.Apps
+{
+    public interface ISettings
+    {
+        void OnUpdated();
+    }
+}

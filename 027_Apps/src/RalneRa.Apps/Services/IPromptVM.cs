@@ -1,0 +1,9 @@
+using System;
+
+namespace RalneRa.Apps.Services
+{
+    public interface IPromptVM
+    {
+        event EventHandler<CloseDialogRequestEventArgs> RequestClose;
+    }
+}

@@ -1,0 +1,3 @@
+namespace RalneRa.Apps.Contract
+{
+}

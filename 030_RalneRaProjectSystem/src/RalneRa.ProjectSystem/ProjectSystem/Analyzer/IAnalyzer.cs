@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace RalneRa.ProjectSystem
+{
+    public interface IAnalysis
+    {
+        string Input { get; }
+
+        int CaretPosition { get; }
+
+        Task<IEnumerable<FixerAction>> GetFixerActionsAsync(int caretPosition, int selectionLength, CancellationToken cancellationToken);
+
+        Task<IReadOnlyCollection<ICompletionOption>> GetCodeCompletionsAsync(CancellationToken cancellationToken);
+
+        Task<IReadOnlyCollection<Symbols.Base.SymbolBase>> GetSymbolsAsync(CancellationToken cancellationToken);
+
+        Task<IReadOnlyCollection<ErrorInfo>> GetErrorsAsync(CancellationToken cancellationToken);
+
+        Task<InsightInfo> GetInsightInfoAsync(CancellationToken cancellationToken);
+
+        Task<IReadOnlyCollection<Segment>> GetFoldingSegmentsAsync(CancellationToken cancellationToken);
+
+        Task<IReadOnlyCollection<SegmentGroup>> GetSegmentGroupsAsync(CancellationToken cancellationToken);
+    }
+
+    public interface IAnalyzer
+    {
+        /// <summary>
+        /// Wraps a single parse result, these object can be used for multiple analysis
+        /// </summary>
+        IAnalysis Analyze(string input, int caretPosition, IEnumerable<ItemsCatalog.CatalogItemBase> itemsCatalog);
+        
+        Task<IAnalysis> AnalyzeAsync(string input, int caretPosition, IEnumerable<ItemsCatalog.CatalogItemBase> itemsCatalog, CancellationToken cancellationToken);
+
+        FormattingResult Format(string text, int caretPosition);
+    }
+}

@@ -1,0 +1,14 @@
+using RalneRa.Data.Tools;
+using RalneRa.ProjectSystem.Symbols;
+using RalneRa.ProjectSystem.Symbols.Base;
+
+namespace RalneRa.ProjectSystem
+{
+    public enum ErrorSeverity
+    {
+        Hidden,
+        Info,
+        Warning,
+        Error
+    }
+}

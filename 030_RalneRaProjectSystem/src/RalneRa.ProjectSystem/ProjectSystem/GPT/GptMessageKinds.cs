@@ -1,0 +1,9 @@
+namespace RalneRa.ProjectSystem
+{
+    public enum GptMessageKinds
+    {
+        System,
+
+        User,
+    }
+}

@@ -1,0 +1,4 @@
+namespace RalneRa.ProjectSystem.Tools
+{
+    public enum Operation {DELETE, INSERT, EQUAL}
+}
