@@ -18,7 +18,7 @@ namespace RalneRa.Runtime.Client
         public string Method { get; }
     }
 
-    public enum FunctionKind { Sync, Async, Observable }
+    public enum FunctionKind { Sync, Async, Observable, Post }
 
     public interface IDebuggerStateChangeListener
     {

@@ -1,5 +1,6 @@
 // Stand-in for the Torbenex licensing web service (not available here): an HTTP listener on loopback
-// that refuses every licence request (find, activate, transfer, heartbeat) with 403 Forbidden.
+// that refuses every licence request (find, activate, transfer, heartbeat) with 403 Forbidden and an empty body
+// (the client reads an empty answer as "no licence").
 using System;
 using System.Net;
 using System.Net.Sockets;
@@ -42,10 +43,7 @@ namespace Torbenex.Server
                     return;
                 }
                 RequestCount++;
-                var body = Encoding.UTF8.GetBytes("{\"message\":\"No licence is granted\"}");
                 ctx.Response.StatusCode = (int)HttpStatusCode.Forbidden;
-                ctx.Response.ContentType = "application/json";
-                ctx.Response.OutputStream.Write(body, 0, body.Length);
                 ctx.Response.Close();
             }
         }

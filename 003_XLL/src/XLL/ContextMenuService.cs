@@ -255,7 +255,25 @@ namespace RalneRa.XLL
 
             protected override CommandBarControl CreateControl(CommandBarControls parent)
             {
-                return parent.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
+                oldBtnRef = (CommandBarButton)parent.Add(MsoControlType.msoControlButton, Type.Missing, Type.Missing, Type.Missing, true);
+                oldBtnRef.Click += Button_Click;
+                return oldBtnRef;
+            }
+
+            protected override void UpdateControl(CommandBarControl control)
+            {
+                base.UpdateControl(control);
+                var button = (CommandBarButton)control;
+                button.FaceId = faceId;
+                if (picture != null)
+                    button.Picture = picture;
+                if (mask != null)
+                    button.Mask = mask;
+            }
+
+            private void Button_Click(CommandBarButton ctrl, ref bool cancelDefault)
+            {
+                appSyncRunner.Enqueue(() => cmd.Execute(), false);
             }
         }
     }

@@ -556,23 +556,23 @@ namespace RalneRa.Data
 					switch (crit.Operation)
 					{
 						case FilterCriterion.Operator.EqualTo:
-							agg = Intersect(agg, index.GetRowsForKey(crit.Value, inclusive: true));
+							agg = Intersect(agg, index.GetRowsForKey(crit.Value, noNullEquality: true));
 							break;
 						case FilterCriterion.Operator.NotEqualTo:
 							agg = agg ?? Enumerable.Range(0, rowsLazy.Value.Count);
-							agg = agg.Except(index.GetRowsForKey(crit.Value, inclusive: true));
+							agg = agg.Except(index.GetRowsForKey(crit.Value, noNullEquality: true));
 							break;
 						case FilterCriterion.Operator.GreaterThan:
-							agg = Intersect(agg, index.GetRowsGT(crit.Value, inclusive: false));
+							agg = Intersect(agg, index.GetRowsGT(crit.Value, orEqual: false));
 							break;
 						case FilterCriterion.Operator.GreaterThanOrEqualTo:
-							agg = Intersect(agg, index.GetRowsGT(crit.Value, inclusive: true));
+							agg = Intersect(agg, index.GetRowsGT(crit.Value, orEqual: true));
 							break;
 						case FilterCriterion.Operator.LessThan:
-							agg = Intersect(agg, index.GetRowsLT(crit.Value, inclusive: false));
+							agg = Intersect(agg, index.GetRowsLT(crit.Value, orEqual: false));
 							break;
 						case FilterCriterion.Operator.LessThanOrEqualTo:
-							agg = Intersect(agg, index.GetRowsLT(crit.Value, inclusive: true));
+							agg = Intersect(agg, index.GetRowsLT(crit.Value, orEqual: true));
 							break;
 						default:
 							throw new ArgumentException("Unsupported querying operation");

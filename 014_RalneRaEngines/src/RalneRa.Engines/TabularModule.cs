@@ -13,12 +13,12 @@ namespace RalneRa.Engines
         static Dictionary<SQLiteIndexConstraintOp, FilterCriterion.Operator> opMap =
             new Dictionary<SQLiteIndexConstraintOp, FilterCriterion.Operator>()
             {
-                {SQLiteIndexConstraintOp.SQLITE_INDEX_CONSTRAINT_EQ, FilterCriterion.Operator.Eq},
-                {SQLiteIndexConstraintOp.SQLITE_INDEX_CONSTRAINT_LE, FilterCriterion.Operator.LE},
-                {SQLiteIndexConstraintOp.SQLITE_INDEX_CONSTRAINT_GT, FilterCriterion.Operator.GT},
-                {SQLiteIndexConstraintOp.SQLITE_INDEX_CONSTRAINT_LT, FilterCriterion.Operator.LT},
-                {SQLiteIndexConstraintOp.SQLITE_INDEX_CONSTRAINT_GE, FilterCriterion.Operator.GE},
-                {SQLiteIndexConstraintOp.SQLITE_INDEX_CONSTRAINT_NE, FilterCriterion.Operator.Neq},
+                {SQLiteIndexConstraintOp.EqualTo, FilterCriterion.Operator.EqualTo},
+                {SQLiteIndexConstraintOp.LessThanOrEqualTo, FilterCriterion.Operator.LessThanOrEqualTo},
+                {SQLiteIndexConstraintOp.GreaterThan, FilterCriterion.Operator.GreaterThan},
+                {SQLiteIndexConstraintOp.LessThan, FilterCriterion.Operator.LessThan},
+                {SQLiteIndexConstraintOp.GreaterThanOrEqualTo, FilterCriterion.Operator.GreaterThanOrEqualTo},
+                {SQLiteIndexConstraintOp.NotEqualTo, FilterCriterion.Operator.NotEqualTo},
             };
 
         public const string ModuleName = "TabularModule";

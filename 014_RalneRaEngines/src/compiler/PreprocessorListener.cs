@@ -67,7 +67,6 @@ namespace Preprocessor.Antlr
             base.ExitFunctionDeclaration(context);
             kind = RoutineKind.Function;
             includeHeaders = context.K_FUNCTIONH() != null;
-            isAsync = context.K_ASYNC() != null;
         }
 
         public override void ExitCommandDeclaration([NotNull] TQPreprocessorParser.CommandDeclarationContext context)
@@ -75,12 +74,11 @@ namespace Preprocessor.Antlr
             base.ExitCommandDeclaration(context);
 
             kind = RoutineKind.Command;
-            isAsync = context.K_ASYNC() != null;
         }
 
         public ParseResult GetResult()
         {
-            return new ParseResult(query, routineName, kind, includeHeaders, isAsync, blocks, symbols,
+            return new ParseResult(query, routineName, kind, includeHeaders, blocks, symbols,
                 parameterDefinitions.Values, triggers, errors);
         }
 

@@ -51,9 +51,9 @@ namespace RalneRa.Tools.Excel
             }
         }
 
-        private static bool IsOnMainThread()
+        private bool IsOnMainThread()
         {
-            return System.Threading.Thread.CurrentThread.ManagedThreadId == 1;
+            return syncRunner.IsOnRunnerThread();
         }
 
         public virtual void Run(Action<Application> action)

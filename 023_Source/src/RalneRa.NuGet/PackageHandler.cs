@@ -147,7 +147,7 @@ namespace RalneRa.NuGet
 
             if (isDefaultPushSource)
             {
-                SettingsUtility.SetConfigValue(settings, ConfigurationConstants.DefaultPushSource, sourceUri, isPath: false);
+                SettingsUtility.SetConfigValue(settings, ConfigurationConstants.DefaultPushSource, sourceUri, encrypt: false);
             }
         }
 

@@ -27,7 +27,6 @@ using System.Runtime.Remoting;
 using System.Windows;
 using RalneRa.Apps.Contract;
 using RalneRa.Licensing;
-using RalneRa.Runtime.Client.Adapters;
 using Unity;
 using Unity.Lifetime;
 using Window = System.Windows.Window;

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using NLog;
 using RalneRa.Data;
 using System.Linq;
+using RalneRa.Tools;
 
 namespace RalneRa.Data
 {

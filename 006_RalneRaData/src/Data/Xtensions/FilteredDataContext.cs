@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
+using RalneRa.Tools;
 using System.Threading;
 using System.Threading.Tasks;
 

@@ -67,7 +67,7 @@ namespace RalneRa.Data
         {
             foreach (var table in dataContext.Tables.Where(t=>t.Diff.HasChanges()))
             {
-                await table.SaveChangesAsync(cancellationToken);
+                await table.SaveChangesAsync(new CancellationProgressObserver(cancellationToken));
             }
 
             dataContext.Variables.ForEach(v => v.Save());

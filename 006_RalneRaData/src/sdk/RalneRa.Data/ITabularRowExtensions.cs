@@ -22,7 +22,8 @@ namespace RalneRa.Data
 
         public static IEnumerable<int> RelatedRowsIndexes(this ITabularRow row, ITabular relatedTable, string thisKey, string relatedTableKey)
         {
-            throw new NotImplementedException("todo");
+            var value = row.Get(thisKey);
+            return relatedTable.Rows.Select((r, i) => new { r, i }).Where(x => Equals(x.r.Get(relatedTableKey), value)).Select(x => x.i);
         }
 
         public static void CopyFrom(this ITabularRow destinationRow, ITabularRow rowToCopy,

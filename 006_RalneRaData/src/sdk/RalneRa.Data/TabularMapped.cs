@@ -359,14 +359,14 @@ namespace RalneRa.Data
             IEnumerable<FilterCriterion> mappedCriteria = MapCriteria(criteria);
             var rows = original.Query(mappedCriteria);
             rows = rows
-                .Where(rowFilterPredicate)
                 .Select(MapRow)
+                .Where(rowFilterPredicate)
                  .ToArray();
             criteria.Select(c => new{
                 criterion = c,
                 column = columns[c.Column]
             }).Where(x => x.column is CalculatedColumn).GroupBy(x => x.column)
-                .ForEach(group => rows = rows.Where(r => @group.Key.CalculatedValueMeetsCriteria(r[group.Key], criteria)));
+                .ForEach(group => rows = rows.Where(r => @group.Key.CalculatedValueMeetsCriteria(r[group.Key], @group.Select(x => x.criterion))));
             return rows;
         }
 

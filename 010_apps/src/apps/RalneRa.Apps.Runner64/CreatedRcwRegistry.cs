@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using RalneRa.Tools;
 
 namespace RalneRa.Runtime.AppRunner;
 

@@ -35,7 +35,7 @@ class ProcessProxy : ApplicationProxy, IProcessProxy
         excelAccessor = new HwndExcelAccessor(excelHwnd, syncRunner).WithRetry();
         workbookAccessor = rootFolderLocation.StoreKind == "Workbook" ? new ByNameWorkbookAccessor(excelAccessor, rootFolderLocation.StoreName) : new ActiveWorkbookAccessor(excelAccessor);
 
-        excelAccessor.Enqueue(a => CreatedRcwRegistry.Add(a), runImmediatelyIfPossible: true);
+        excelAccessor.Enqueue(a => CreatedRcwRegistry.Add(a), sync: true);
         workbookAccessor.Enqueue(a => CreatedRcwRegistry.Add(a), runImmediatelyIfPossible: true);
         var objectLocator = new ExcelObjectLocator(excelAccessor, workbookAccessor);
 

@@ -39,6 +39,11 @@ public partial class EditSourcesUC : UserControlBase
 			);
 	}
 
+	private void addSource_Click(object sender, RoutedEventArgs e)
+	{
+		((EditSourcesVM)viewerLayout.DataContext).New();
+	}
+
 	private void passwordBox_LostFocus(object sender, RoutedEventArgs e)
 	{
 		if (passwordBox.DataContext is NugetPackageSourceVM source) source.Password = passwordBox.Password;

@@ -126,6 +126,7 @@ namespace RalneRa.Engines
         /// A stored procedure in MSSQL and a subprogram in Oracle. In PostgreSQL both stored procedures and functions are called PL/pgSQL. In MySQL both stored procedures and functions are called routines.
         /// </summary>
         Command,
+        Trigger = Command,
         /// <summary>
         /// Declared using view definition objects. They can be called by name in queries using the same syntax used for tables.
         /// </summary>

@@ -39,7 +39,7 @@ namespace RalneRa.Engines
                 for (var i = 0; i < index.Outputs.ConstraintUsages.Count(); i++)
                 {
                     var constraint = index.Inputs.Constraints.ElementAt(i);
-                    if (constraint.op == SQLiteIndexConstraintOp.SQLITE_INDEX_CONSTRAINT_EQ)
+                    if (constraint.op == SQLiteIndexConstraintOp.EqualTo)
                     {
                         index.Outputs.ConstraintUsages.ElementAt(i).argvIndex = i + 1;
                         index.Outputs.ConstraintUsages.ElementAt(i).omit = 1;

@@ -82,7 +82,7 @@ namespace RalneRa.Tools.Sync
             return result;
         }
 
-        public virtual void Enqueue(Action a, bool runImmediatelyIfOnMainThread)
+        public virtual void Enqueue(Action a, bool runImmediatelyIfOnMainThread = false)
         {
             if (runImmediatelyIfOnMainThread && IsOnRunnerThread())
             {

@@ -195,7 +195,7 @@ namespace RalneRa.Tools.Excel
             return range.Columns.Count;
         }
 
-        public static Excel.ListObject ConvertToTable(this Excel.Range range, string name, bool hasHeaders)
+        public static Excel.ListObject ConvertToTable(this Excel.Range range, string name, bool hasHeaders = true)
         {
             return range.ConvertToTable(name, hasHeaders, null);
         }

@@ -168,7 +168,7 @@ namespace RalneRa.UI.Dialogs
         {
             if (DownloadFilePath == null)
             {
-                Tools.TelemetryCollector.Instance.RegisterPluginCommand("Started QS Update.");
+                Tools.TelemetryCollector.ForRalneRa.RegisterPluginCommand("Started QS Update.");
 
                 var url = new Uri(SelectedVersion.DownloadUrl);
 

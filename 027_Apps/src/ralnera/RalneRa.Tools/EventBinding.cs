@@ -88,7 +88,7 @@ namespace RalneRa.Apps
             try
             {
                 AsyncHelper.CaptureContext();
-                var tran = autoTransaction ? await dataContext.BeginTransactionAsync() : NonTransaction.Instance;
+                var tran = autoTransaction ? await dataContext.BeginTransactionAsync(CancellationToken.None) : NonTransaction.Instance;
                 using (tran)
                 {
                     hook.Process(method, target, e.Parameter);

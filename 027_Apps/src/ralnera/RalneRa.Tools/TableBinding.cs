@@ -70,7 +70,7 @@ namespace RalneRa.Apps
             try
             {
                 table = dataContext.GetTable(tableName);
-                await table.EnsureLoadedAsync(TabularLoadScope.Metadata, cancellationToken);
+                await table.EnsureLoadedAsync(TabularLoadScope.Schema, new CancellationProgressObserver(cancellationToken));
                 WriteToComponent(table);
             }
             catch (Exception ex)

@@ -23,6 +23,7 @@ namespace RalneRa.Data
         public WorkbookDataContext(IWorkbookAccessor workbookAccessor, ISyncRunner syncRunner, IWorkbookDataEventsSource eventsSource)
         {
             this.workbookDataEvents = new WorkbookDataEventsDetector(workbookAccessor, eventsSource, false);
+            this.workbookDataEvents.Changed += WorkbookEdited;
             this.workbookAccessor = workbookAccessor;
             this.syncRunner = syncRunner;
         }
@@ -46,8 +47,9 @@ namespace RalneRa.Data
 
                 foreach (var v in Variables.Where(vn => args.DeletedVariables.Contains(vn.Name)).ToArray())
                 {
-                    Variables.Remove(v);
+                    RemoveVariable(v);
                 }
+                SubmitSchemaChanges();
             }, true);
         }
         internal static IReadOnlyCollection<Name> GetWorkbookNamedVariables(Workbook workbook)

@@ -2,6 +2,7 @@ using RalneRa.XLL.ModelBinding;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RalneRa.Tools;
 
 namespace RalneRa.XLL.ApplicationContainers
 {

@@ -1,6 +1,7 @@
 using RalneRa.Apps.Contract;
 using RalneRa.NuGet;
 using RalneRa.Runtime.Client;
+using RalneRa.Tools;
 using RalneRa.Runtime.Library.Excel;
 using RalneRa.XLL.Logging;
 using RalneRa.XLL.ModelBinding;

@@ -53,6 +53,14 @@ namespace RalneRa.XLL.Services
             private readonly Workbook workbook;
             private readonly ISyncRunner syncRunner;
 
+            public ButtonEventNotifier(Type type, CommandButton button, string eventName, ISyncRunner syncRunner) : base(type, button, eventName, syncRunner)
+            {
+                this.syncRunner = syncRunner;
+                workbook = (Workbook)((dynamic)button).Parent.Parent;
+                ((WorkbookEvents_Event)workbook).Deactivate += Workbook_Deactivate;
+                ((AppEvents_Event)workbook.Application).WorkbookActivate += Application_WorkbookActivate;
+            }
+
             private void Workbook_Deactivate()
             {
                 base.Detach();

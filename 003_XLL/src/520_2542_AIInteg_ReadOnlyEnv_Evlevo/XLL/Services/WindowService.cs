@@ -11,7 +11,6 @@ using RalneRa.XLL.UI.Dialogs;
 using System;
 using System.Linq;
 using System.Windows;
-using MainWindow = RalneRa.XLL.UI.MainWindow;
 
 namespace RalneRa.XLL.Services
 {

@@ -2,7 +2,6 @@ using ExcelDna.Integration.CustomUI;
 using RalneRa.Apps.Contract;
 using RalneRa.Runtime.Library;
 using RalneRa.Tools;
-using RalneRa.XLL.Common;
 using RalneRa.XLL.Logging;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,6 @@
 using RalneRa.Apps.Contract;
 using RalneRa.Runtime.Library;
+using RalneRa.Tools;
 using RalneRa.XLL.Logging;
 using System;
 using System.Collections.Generic;
@@ -15,7 +16,7 @@ namespace RalneRa.XLL.Ribbons
         private IRalneRaLogger logger;
 
         private readonly List<RibbonPropertyBindingInfo> propertyBindingInfos;
-        private readonly Dictionary<string, IReadOnlyCollection<RibbonPropertyBindingInfo>> ribbonPropertyToBindingMap;
+        private readonly Dictionary<string, IReadOnlyList<RibbonPropertyBindingInfo>> ribbonPropertyToBindingMap;
         private readonly RibbonProxy ribbonProxy;
         private readonly ISyncRunner proxySyncRunner;
         private readonly MarshaledEventHandlerAdapter eventHandlerAdapter;

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
 using RalneRa.XLL.Configuration;
+using RalneRa.Tools;
 
 namespace RalneRa.XLL.UI.Dialogs
 {

@@ -76,7 +76,7 @@ public class EditSourcesVM : ChangeNotifierBase
 	{
 		var name = NumberedStringHelper.Next(@"Source {0}", Sources.Select(s => s.Name));
 		sources.Add(new NugetPackageSourceVM(this, DialogService, name, @"\\server\path", true, string.Empty,
-			string.Empty, FeedTypes.All));
+			string.Empty, FeedTypes.PackagesAndExtensions));
 		Save();
 	}
 

@@ -110,6 +110,6 @@ internal class OnlinePackagesView : IPackagesView
 	private async Task<IList<string>> GetVersions(PackageHandler packageHandler, Dependency d)
 	{
 		var packageId = d.Metadata.GetPackageId();
-		return (await packageHandler.GetPackageVersions(packageId)).Select(n => n.ToNormalizedString()).ToList();
+		return (await packageHandler.GetPackageVersions(packageId, false, default)).Select(n => n.ToNormalizedString()).ToList();
 	}
 }

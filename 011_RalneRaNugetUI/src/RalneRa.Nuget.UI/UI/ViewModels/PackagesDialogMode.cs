@@ -25,11 +25,11 @@ public class PackagesDialogMode
 		ShowPackages = showPackages;
 
 		if (showExtensions && showPackages)
-			FeedType = FeedTypes.All;
+			FeedType = FeedTypes.PackagesAndExtensions;
 		else if (showExtensions)
-			FeedType = FeedTypes.Extension;
+			FeedType = FeedTypes.RalneRaExtensions;
 		else if (showPackages)
-			FeedType = FeedTypes.Package;
+			FeedType = FeedTypes.NugetPackages;
 		else
 			throw new ArgumentException("Must show either packages or extensions");
 	}

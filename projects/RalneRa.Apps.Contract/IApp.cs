@@ -1,0 +1,8 @@
+namespace RalneRa.Apps.Contract
+{
+    public interface IApp : IModule
+    {
+        IRibbon GetRibbon();
+        ConfigUI GetConfigUI();
+    }
+}

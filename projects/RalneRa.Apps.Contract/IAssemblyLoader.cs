@@ -1,0 +1,9 @@
+using System.Reflection;
+
+namespace RalneRa.Apps.Contract
+{
+    public interface IAssemblyLoader
+    {
+        Assembly GetAssembly(string name);
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalneRa.Apps.Contract
+{
+    public interface IContextMenuService
+    {
+        void AddCommand(IContextMenuCommand cmd);
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalneRa.Apps.Contract
+{
+    public interface ILicensingService
+    {
+        void EnsureAccess(byte featureFlag, string featureName);
+    }
+}

@@ -1,0 +1,9 @@
+namespace RalneRa.Apps.Contract
+{
+    public enum ProgressDialogMode
+    {
+        Minimal,
+        Cancelable,
+        NonblockingModal
+    }
+}

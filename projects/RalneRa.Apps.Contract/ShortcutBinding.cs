@@ -1,0 +1,6 @@
+namespace RalneRa.Apps.Contract
+{
+    public abstract class ShortcutBinding : ShortcutBindingBase
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalneRa.Apps
+{
+    public interface IBindable
+    {
+    }
+}

@@ -1,0 +1,30 @@
+using System;
+using RalneRa.Apps.Contract;
+
+namespace RalneRa.Data
+{
+    /// <summary>
+    /// Groups the changes made to the workbook: Excel does not redraw until the transaction ends.
+    /// Excel keeps no undo for changes made through its object model, so they cannot be rolled back.
+    /// </summary>
+    public sealed class ExcelTransaction : ITransaction
+    {
+        private readonly IWorkbookAccessor workbookAccessor;
+
+        public ExcelTransaction(IWorkbookAccessor workbookAccessor)
+        {
+            this.workbookAccessor = workbookAccessor;
+            workbookAccessor.Run(wb => wb.Application.ScreenUpdating = false);
+        }
+
+        public void Rollback()
+        {
+            throw new NotSupportedException("Changes made to an Excel workbook cannot be rolled back");
+        }
+
+        public void Dispose()
+        {
+            workbookAccessor.Run(wb => wb.Application.ScreenUpdating = true);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System.Threading;
+using System.Threading.Tasks;
+using RalneRa.Data;
+
+namespace RalneRa.Engines
+{
+    /// <summary>
+    /// Makes the tables and variables of a data context available to the queries of the inner engine.
+    /// </summary>
+    public class ContextBoundEngine : EngineWrapperBase
+    {
+        private readonly IDataContext context;
+
+        public ContextBoundEngine(IEngine innerEngine, IDataContext context) : base(innerEngine)
+        {
+            this.context = context;
+        }
+
+        public async Task BindAsync(CancellationToken cancellationToken)
+        {
+            await context.EnsureInitializedAsync(cancellationToken);
+            foreach (var table in context.Tables)
+                await AddTableAsync(table, cancellationToken);
+            foreach (var variable in context.Variables)
+                SetVariable(variable);
+        }
+    }
+}

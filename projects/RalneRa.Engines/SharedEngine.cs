@@ -1,0 +1,27 @@
+using System.Threading;
+
+namespace RalneRa.Engines
+{
+    /// <summary>
+    /// An engine shared by several scripts: the inner engine disconnects when the last of them disconnects.
+    /// </summary>
+    public class SharedEngine : EngineWrapperBase
+    {
+        private int refCount = 1;
+
+        public SharedEngine(IEngine innerEngine) : base(innerEngine)
+        {
+        }
+
+        public void IncrementRefCount()
+        {
+            Interlocked.Increment(ref refCount);
+        }
+
+        public override void Disconnect()
+        {
+            if (Interlocked.Decrement(ref refCount) == 0)
+                base.Disconnect();
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.Linq;
+using RalneRa.Data;
+
+namespace RalneRa.Engines
+{
+    /// <summary>
+    /// Walks the rows that <see cref="TabularModule"/> selected from a <see cref="TabularVirtualTable"/>.
+    /// </summary>
+    public class TabularCursor : SQLiteVirtualTableCursor
+    {
+        private ITabularRow[] rows = new ITabularRow[0];
+        private int index;
+
+        public TabularCursor(TabularVirtualTable table) : base(table)
+        {
+        }
+
+        public void Init(IEnumerable<ITabularRow> rows)
+        {
+            this.rows = rows.ToArray();
+            index = 0;
+        }
+
+        public bool IsEnd => index >= rows.Length;
+
+        public ITabularRow CurrentRow => rows[index];
+
+        public void MoveNext()
+        {
+            index++;
+        }
+    }
+}

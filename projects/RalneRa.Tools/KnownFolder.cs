@@ -1,0 +1,7 @@
+namespace RalneRa.Tools
+{
+    public enum KnownFolder
+    {
+        Downloads
+    }
+}

@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using RalneRa.Data;
+using RalneRa.Engines;
+using Xunit;
+
+namespace RalneRa.Tests.Engines
+{
+    /// <summary>
+    /// Runs against the PostgreSQL and MariaDB servers that .ci/run starts on loopback; RALNERA_TEST_POSTGRES and
+    /// RALNERA_TEST_MARIADB override the connection strings.
+    /// </summary>
+    public class DatabaseServerEngineTests
+    {
+        internal static readonly string PostgresConnectionString = Environment.GetEnvironmentVariable("RALNERA_TEST_POSTGRES")
+            ?? "Host=127.0.0.1;Port=5432;Username=ralnera;Password=ralnera;Database=ralnera";
+
+        private static readonly string MariaDbConnectionString = Environment.GetEnvironmentVariable("RALNERA_TEST_MARIADB")
+            ?? "Server=127.0.0.1;Port=3306;User Id=ralnera;Password=ralnera;Database=ralnera;SslMode=None";
+
+        public class Sale
+        {
+            public string Region { get; set; }
+            public double Amount { get; set; }
+            public DateTime Day { get; set; }
+        }
+
+        private readonly ITabular sales = TabularBuilder.Instance.FromIEnumerable(new List<Sale>
+        {
+            new Sale { Region = "North", Amount = 5, Day = new DateTime(2024, 1, 2) },
+            new Sale { Region = "South", Amount = 7.5, Day = new DateTime(2024, 1, 3) },
+            new Sale { Region = "North", Amount = 1, Day = new DateTime(2024, 1, 4) },
+        }, "Sales");
+
+        private static object[][] Values(ITabular result) => result.Rows.Select(r => result.Columns.Select(c => r[c]).ToArray()).ToArray();
+
+        [Fact]
+        public async Task Postgres_QueriesAnAddedTabular()
+        {
+            using (var engine = await new PostgresEngineBuilder(new ConnectionStringsDictionary(), new CredentialsResolutionStrategy(null, null)).WithConnectionString(PostgresConnectionString).BuildAsync())
+            {
+                await engine.AddTableAsync(sales, default);
+                var result = await engine.ExecuteAsync("select \"Region\", sum(\"Amount\") as total, max(\"Day\") as last from \"Sales\" group by \"Region\" order by 1", default);
+
+                Assert.Equal(new[] { "Region", "total", "last" }, result.Columns.Select(c => c.Name));
+                Assert.Equal(new[] { new object[] { "North", 6d, new DateTime(2024, 1, 4) }, new object[] { "South", 7.5, new DateTime(2024, 1, 3) } }, Values(result));
+            }
+        }
+
+        [Fact]
+        public async Task MariaDb_QueriesAnAddedTabular()
+        {
+            var connectionStrings = new ConnectionStringsDictionary();
+            connectionStrings.SetConnectionString("MySQL", "test", MariaDbConnectionString);
+            using (var engine = await new MySqlEngineBuilder(connectionStrings, new CredentialsResolutionStrategy(null, null)).WithConnectionStringName("test").BuildAsync())
+            {
+                await engine.AddTableAsync(sales, default);
+                var result = await engine.ExecuteAsync("select Region, sum(Amount) as total, max(Day) as last from Sales group by Region order by 1", default);
+
+                Assert.Equal(new[] { new object[] { "North", 6d, new DateTime(2024, 1, 4) }, new object[] { "South", 7.5, new DateTime(2024, 1, 3) } }, Values(result));
+            }
+        }
+    }
+}
