@@ -5,6 +5,7 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.FileSystem
 {
+    [Serializable]
     public class StorePathResolver : IPathResolver
     {
         private static readonly char[] separators = { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar };
