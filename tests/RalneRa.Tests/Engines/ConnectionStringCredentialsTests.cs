@@ -6,6 +6,7 @@ using Npgsql;
 using RalneRa.Apps.Contract;
 using RalneRa.Authentication;
 using RalneRa.Engines;
+using RalneRa.Tests.UI;
 using Xunit;
 
 namespace RalneRa.Tests.Engines
@@ -13,8 +14,6 @@ namespace RalneRa.Tests.Engines
     [Collection("ProtectedData")]
     public class ConnectionStringCredentialsTests
     {
-        // The prompt through IDialogService can't be run here: Mono can't set up any implementation of the interface,
-        // whose ShowWindow names a WPF type.
         [Fact]
         public async Task TemplatedConnectionString_IsFilledFromTheVault()
         {
@@ -32,6 +31,31 @@ namespace RalneRa.Tests.Engines
 
                 Assert.Equal(real.Username, result.Rows.Single()[0]);
             }
+        }
+
+        [Fact]
+        public async Task CredentialsMissingFromTheVault_ArePromptedFor_UntilTheyConnect_AndThenStored()
+        {
+            var real = new NpgsqlConnectionStringBuilder(DatabaseServerEngineTests.PostgresConnectionString);
+            var connectionStrings = new ConnectionStringsDictionary();
+            connectionStrings.SetConnectionString("Postgres", "main",
+                $"Host={real.Host};Port={real.Port};Database={real.Database};Username={{username:pg-prompt}};Password={{password}}");
+            var vault = new CredentialsVault(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")));
+            var dialogs = new RecordingDialogService();
+            dialogs.CredentialsAnswers.Enqueue(new Credentials { Username = real.Username, Password = "wrong" + real.Password });
+            dialogs.CredentialsAnswers.Enqueue(new Credentials { Username = real.Username, Password = real.Password });
+
+            using (var engine = await new PostgresEngineBuilder(connectionStrings, new CredentialsResolutionStrategy(dialogs, vault))
+                       .WithConnectionStringName("main").BuildAsync())
+            {
+                var result = await engine.ExecuteAsync("select current_user", default);
+
+                Assert.Equal(real.Username, result.Rows.Single()[0]);
+            }
+            Assert.Equal(2, dialogs.Prompts.Count);
+            Assert.Contains("pg-prompt", dialogs.Prompts[0]);
+            Assert.True(vault.TryGetCredentials("pg-prompt", out var stored));
+            Assert.Equal(real.Password, stored.Password);
         }
     }
 }

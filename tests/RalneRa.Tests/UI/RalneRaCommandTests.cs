@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using RalneRa.Apps.Contract;
 using RalneRa.Common.UI;
 using Xunit;
 
@@ -25,6 +27,18 @@ namespace RalneRa.Tests.UI
             }
         }
 
+        private class FailingCommand : RalneRaCommand
+        {
+            public FailingCommand(IDialogService dialogService) : base(dialogService) { }
+            public override string Text => "Refresh";
+
+            protected override async Task DoExecuteAsync()
+            {
+                await Task.Yield();
+                throw new InvalidOperationException("Sheet is locked");
+            }
+        }
+
         [Fact]
         public void RibbonBinding_ReportsCommandState_AndRunsItOnlyWhenItCanExecute()
         {
@@ -44,6 +58,17 @@ namespace RalneRa.Tests.UI
             Assert.True(binding.IsVisible);
             binding.Process("btnRun");
             Assert.Equal(1, command.Runs);
+        }
+
+        [Fact]
+        public async Task ErrorInCommand_IsShownThroughTheDialogService()
+        {
+            var dialogs = new RecordingDialogService();
+            IRalneRaCommand command = new FailingCommand(dialogs);
+
+            await command.ExecuteAsync();
+
+            Assert.Equal(new[] { "Refresh: Sheet is locked" }, dialogs.Errors);
         }
     }
 }
