@@ -10,11 +10,6 @@ namespace RalneRa.Common.UI
                 typeof(bool), typeof(ContextMenuBehaviors),
                 new PropertyMetadata(false, OnDispatcherFrameManagedContextMenuFocus));
 
-        public static bool GetDispatcherFrameManagedContextMenuFocus(DependencyObject obj)
-        {
-            return (bool) obj.GetValue(DispatcherFrameManagedContextMenuFocusProperty);
-        }
-
         public static void SetDispatcherFrameManagedContextMenuFocus(DependencyObject obj, bool value)
         {
             obj.SetValue(DispatcherFrameManagedContextMenuFocusProperty, value);

@@ -151,7 +151,7 @@ namespace RalneRa.Common.UI
             });
         }
 
-        private class ProgressDialog : IProgressObserver
+        private class ProgressDialog : MarshalByRefObject, IProgressObserver
         {
             private readonly CancellationTokenSource cancellation = new CancellationTokenSource();
             private readonly TextBlock operation = new TextBlock();

@@ -5,10 +5,6 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// Reports the workbook's own change events: changed cells, and (as any of them may have added, renamed or
-    /// removed tables and names) a possible change of the workbook's objects list.
-    /// </summary>
     public class BasicWorkbookChangedDataEventsSource : IWorkbookDataEventsSource
     {
         private readonly IWorkbookAccessor workbookAccessor;

@@ -3,9 +3,6 @@ using Range = Microsoft.Office.Interop.Excel.Range;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// One cell of a <see cref="CellsAccessor"/>.
-    /// </summary>
     public class CellAccessor
     {
         private readonly CellsAccessor cells;

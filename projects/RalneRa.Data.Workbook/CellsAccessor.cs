@@ -6,9 +6,6 @@ using Range = Microsoft.Office.Interop.Excel.Range;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// The cells of a range, read at once; changed values are written back by <see cref="Commit"/>.
-    /// </summary>
     public class CellsAccessor : IEnumerable<CellAccessor>
     {
         private readonly Range range;

@@ -3,9 +3,6 @@ using Microsoft.Vbe.Interop.Forms;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// Notifies when an ActiveX command button on a sheet is clicked.
-    /// </summary>
     internal sealed class ComButtonNotifier : IEventNotifier2
     {
         private readonly CommandButton button;

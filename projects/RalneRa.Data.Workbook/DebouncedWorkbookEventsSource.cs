@@ -4,10 +4,6 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// Passes on the events of another source; a burst of objects-list changes is reported once, on the workbook's
-    /// thread, when the inner source has been quiet for a while.
-    /// </summary>
     public class DebouncedWorkbookEventsSource : IWorkbookDataEventsSource
     {
         private static readonly TimeSpan QuietTime = TimeSpan.FromMilliseconds(500);

@@ -3,10 +3,6 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// Groups the changes made to the workbook: Excel does not redraw until the transaction ends.
-    /// Excel keeps no undo for changes made through its object model, so they cannot be rolled back.
-    /// </summary>
     public sealed class ExcelTransaction : ITransaction
     {
         private readonly IWorkbookAccessor workbookAccessor;

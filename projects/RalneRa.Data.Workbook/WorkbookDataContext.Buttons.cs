@@ -7,9 +7,6 @@ namespace RalneRa.Data
 {
     public partial class WorkbookDataContext
     {
-        /// <summary>
-        /// The ActiveX command button of the given name on any sheet of the workbook, or null.
-        /// </summary>
         private CommandButton GetButton(Workbook workbook, string name)
         {
             return workbook.Worksheets.OfType<Worksheet>()

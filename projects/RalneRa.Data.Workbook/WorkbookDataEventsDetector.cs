@@ -7,10 +7,6 @@ using RalneRa.Tools.Excel;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// Watches the workbook's tables and single-cell names; when the events source reports a possible change,
-    /// compares them with the last seen ones and reports the tables and variables added and deleted.
-    /// </summary>
     public class WorkbookDataEventsDetector : IDisposable
     {
         private readonly IWorkbookAccessor workbookAccessor;

@@ -1,8 +1,5 @@
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// A row of a 2-D array (of any lower bounds); rowIndex and column indexes are 0-based offsets.
-    /// </summary>
     public class Array2DRowStorage : IArrayRowStorage
     {
         private readonly object[,] data;

@@ -3,9 +3,6 @@ using RalneRa.Tools;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// The data types a tabular column can have, each with the .NET type its values have.
-    /// </summary>
     public sealed class BaseDataType
     {
         public static BaseDataType Text { get; } = new BaseDataType(nameof(Text), typeof(string));

@@ -3,9 +3,6 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// Progress observer that only carries a cancellation token; the progress it is given goes nowhere.
-    /// </summary>
     public class CancellationProgressObserver : IProgressObserver
     {
         public CancellationProgressObserver(CancellationToken cancellationToken)

@@ -4,9 +4,6 @@ using RalneRa.Tools;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// Converts values to one given type.
-    /// </summary>
     public class ConcreteTypeConverter
     {
         private readonly Type type;

@@ -9,9 +9,6 @@ namespace RalneRa.Data
     {
         public static TabularMapped Map(this ITabular tabular, string name = null) => new TabularMapped(tabular, name);
 
-        /// <summary>
-        /// Rows whose value in the column equals the given value (uses the column's index).
-        /// </summary>
         public static IEnumerable<ITabularRow> FindAll(this ITabular tabular, object value, string columnName) =>
             tabular.Query(new[] { new FilterCriterion(tabular.Columns.GetColumnNumber(columnName), value, FilterCriterion.Operator.EqualTo) });
 
@@ -21,9 +18,6 @@ namespace RalneRa.Data
         public static ITabularRow Find(this ITabular tabular, object value, string columnName) =>
             tabular.FindOptional(value, columnName).Reduce(() => throw new ArgumentException($"No row with {columnName} '{value}' found in table {tabular.Name}!"));
 
-        /// <summary>
-        /// Checks a calculated column's value against the criteria given for that column.
-        /// </summary>
         public static bool CalculatedValueMeetsCriteria(this ITabularColumn column, object value, IEnumerable<FilterCriterion> criteria)
         {
             var converter = new ConcreteTypeConverter(column.DataType.BclType);

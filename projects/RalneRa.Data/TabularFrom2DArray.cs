@@ -6,9 +6,6 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// Tabular over a 2-D array. Without column names, the array's first row holds them.
-    /// </summary>
     public class TabularFrom2DArray : TabularFromArrayStorage
     {
         private readonly string name;

@@ -2,9 +2,6 @@ using System;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// Base for tabulars whose rows are kept in arrays.
-    /// </summary>
     public abstract class TabularFromArrayStorage : TabularBase<IArrayRowStorage>
     {
         protected override IArrayRowStorage CreateNewItem(int index)

@@ -8,9 +8,6 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.Data
 {
-    /// <summary>
-    /// Tabular over a sequence of objects; one column per public readable property of the item type.
-    /// </summary>
     public class TabularFromEnumerable : TabularBase<object>
     {
         private readonly string name;

@@ -4,9 +4,6 @@ using RalneRa.Data;
 
 namespace RalneRa.Engines
 {
-    /// <summary>
-    /// Makes the tables and variables of a data context available to the queries of the inner engine.
-    /// </summary>
     public class ContextBoundEngine : EngineWrapperBase
     {
         private readonly IDataContext context;

@@ -7,9 +7,6 @@ using RalneRa.Data;
 
 namespace RalneRa.Engines
 {
-    /// <summary>
-    /// An <see cref="IEngineWrapper"/> that hands every call to its inner engine; derived wrappers change what they extend.
-    /// </summary>
     public abstract class EngineWrapperBase : IEngineWrapper
     {
         protected EngineWrapperBase(IEngine innerEngine)

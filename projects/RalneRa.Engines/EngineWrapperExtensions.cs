@@ -2,9 +2,6 @@ namespace RalneRa.Engines
 {
     public static class EngineWrapperExtensions
     {
-        /// <summary>
-        /// Finds the first engine of the given type among the engines wrapped by this one, or returns default.
-        /// </summary>
         public static T FindEngine<T>(this IEngineWrapper wrapper) where T : IEngine
         {
             for (var engine = wrapper.InnerEngine; engine != null; engine = (engine as IEngineWrapper)?.InnerEngine)

@@ -12,9 +12,6 @@ namespace RalneRa.Engines
 
         public static double ToJulianDateTime(this DateTime dateTime) => dateTime.ToOADate() + JulianDayOfOADateZero;
 
-        /// <summary>
-        /// Gives the columns declared as <see cref="BaseDataType.Any"/> the type of their values, where all have one type.
-        /// </summary>
         public static ITabular WithAutoDetectedTypes(this ITabular tabular)
         {
             if (!tabular.Columns.Any(c => c.DataType == BaseDataType.Any))

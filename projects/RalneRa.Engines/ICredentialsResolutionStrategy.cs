@@ -4,9 +4,6 @@ using System.Threading.Tasks;
 
 namespace RalneRa.Engines
 {
-    /// <summary>
-    /// Fills the credentials placeholders of a connection string and connects with it.
-    /// </summary>
     public interface ICredentialsResolutionStrategy
     {
         TEngine Resolve<TEngine>(Func<string, TEngine> engineFactory, string connectionString);

@@ -4,9 +4,6 @@ using System.Text.RegularExpressions;
 
 namespace RalneRa.Engines
 {
-    /// <summary>
-    /// Quotes identifiers that are reserved words or that aren't valid as they are.
-    /// </summary>
     public class IdentifierService
     {
         private readonly QuoteMethod quoteMethod;

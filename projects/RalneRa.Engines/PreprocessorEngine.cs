@@ -6,11 +6,6 @@ using RalneRa.Data;
 
 namespace RalneRa.Engines
 {
-    /// <summary>
-    /// Runs scripts through the <see cref="SQLPreprocessor"/>: each block is resolved with the engine's variables and the
-    /// parameters' defaults, executed, and its result written to the block's output. The result of the block marked
-    /// as preferred, else of the last block, is returned.
-    /// </summary>
     public class PreprocessorEngine : EngineWrapperBase
     {
         private readonly Func<ITabular, string, bool, Task> writeAsync;

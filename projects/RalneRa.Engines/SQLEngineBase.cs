@@ -10,9 +10,6 @@ using RalneRa.Data;
 
 namespace RalneRa.Engines
 {
-    /// <summary>
-    /// Base of the engines that run their queries on an ADO.NET connection.
-    /// </summary>
     public abstract class SQLEngineBase : IEngine
     {
         private readonly Dictionary<string, IVariable> variables = new Dictionary<string, IVariable>();
@@ -95,7 +92,6 @@ namespace RalneRa.Engines
                 using (var reader = await command.ExecuteReaderAsync(cancellationToken))
                 {
                     var result = new TabularDbReader(reader);
-                    // read it all, columns first, before the reader goes away
                     result.Columns.Count.ToString();
                     result.Rows.Count.ToString();
                     return result;
@@ -112,9 +108,6 @@ namespace RalneRa.Engines
             }
         }
 
-        /// <summary>
-        /// Creates a table and fills it with the rows of the data, in batches of parameterized INSERTs.
-        /// </summary>
         protected async Task CreateTableAsync(string createTableStatement, string quotedTableName, ITabular data, bool includeHiddenColumns,
             IdentifierService identifierService, Func<BaseDataType, string> sqlTypeName, CancellationToken cancellationToken)
         {

@@ -22,9 +22,6 @@ namespace RalneRa.Engines
 
         public override string DisplayName => new SQLiteConnectionStringBuilder(ConnectionString).DataSource ?? "";
 
-        /// <summary>
-        /// The .NET methods bound with <see cref="BindFunctionAsync"/>.
-        /// </summary>
         public IEnumerable<MethodInfo> BoundFunctions => boundFunctions;
 
         private bool IsJulianDay => new SQLiteConnectionStringBuilder(ConnectionString).DateTimeFormat == SQLiteDateFormats.JulianDay;
@@ -63,11 +60,6 @@ namespace RalneRa.Engines
             await ExecuteNonQuery($"DROP TABLE temp.{SQLiteQuoteHelper.SQLiteIdentifierService.QuoteIdentifier(name)}", cancellationToken);
         }
 
-        /// <summary>
-        /// Binds a method marked with <see cref="SQLFuncAttribute"/> as a scalar function, or one marked with
-        /// <see cref="SQLFuncTabularAttribute"/> (returning IEnumerable&lt;T&gt;) as a table-valued function, under the method's name.
-        /// </summary>
-        /// <param name="target">The object the method is called on; null for static methods.</param>
         public async Task BindFunctionAsync(object target, MethodInfo method, CancellationToken cancellationToken)
         {
             var connection = (SQLiteConnection)Connection;

@@ -5,7 +5,7 @@ namespace RalneRa.Engines
 {
     public class SQLiteEngineBuilder : EngineBuilderBase<SQLiteEngine>
     {
-        public const string MemoryConnectionStringName = "Memory";
+        private const string MemoryConnectionStringName = "Memory";
 
         private readonly ConnectionStringsDictionary connectionStrings;
 
@@ -17,9 +17,6 @@ namespace RalneRa.Engines
 
         protected override string ConnectionStringGroup => "SQLite";
 
-        /// <summary>
-        /// The name "Memory", unless the project names a connection string so, stands for a new in-memory database.
-        /// </summary>
         public override EngineBuilderBase<SQLiteEngine> WithConnectionStringName(string connectionStringName)
         {
             if (connectionStringName == MemoryConnectionStringName && connectionStrings.GetConnectionString(ConnectionStringGroup, connectionStringName, true) == null)

@@ -2,9 +2,6 @@ using System.Threading;
 
 namespace RalneRa.Engines
 {
-    /// <summary>
-    /// An engine shared by several scripts: the inner engine disconnects when the last of them disconnects.
-    /// </summary>
     public class SharedEngine : EngineWrapperBase
     {
         private int refCount = 1;

@@ -5,9 +5,6 @@ using RalneRa.Data;
 
 namespace RalneRa.Engines
 {
-    /// <summary>
-    /// Walks the rows that <see cref="TabularModule"/> selected from a <see cref="TabularVirtualTable"/>.
-    /// </summary>
     public class TabularCursor : SQLiteVirtualTableCursor
     {
         private ITabularRow[] rows = new ITabularRow[0];

@@ -7,9 +7,6 @@ using RalneRa.Tools;
 
 namespace RalneRa.Engines
 {
-    /// <summary>
-    /// The SQLite virtual table of <see cref="TabularModule"/>: reads and writes the rows of an <see cref="ITabular"/>.
-    /// </summary>
     public class TabularVirtualTable : SQLiteVirtualTable
     {
         private readonly SQLiteDateFormats dateTimeFormat;

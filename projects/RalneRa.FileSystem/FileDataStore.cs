@@ -6,9 +6,6 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.FileSystem
 {
-    /// <summary>
-    /// A folder on disk. Paths are relative to the root folder; the events follow the store's own changes.
-    /// </summary>
     public class FileDataStore : IDataStore
     {
         private readonly ISyncRunner syncRunner;
@@ -27,7 +24,7 @@ namespace RalneRa.FileSystem
             Directory.CreateDirectory(RootPath);
         }
 
-        public string RootPath { get; }
+        private string RootPath { get; }
 
         public string Kind => "File";
 

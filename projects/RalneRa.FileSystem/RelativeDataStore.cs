@@ -5,9 +5,6 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.FileSystem
 {
-    /// <summary>
-    /// A sub-folder of another store, seen as a store of its own.
-    /// </summary>
     public class RelativeDataStore : IDataStore
     {
         private readonly IDataStore inner;

@@ -9,10 +9,6 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.FileSystem
 {
-    /// <summary>
-    /// Files kept inside a workbook, one custom XML part per file (and per empty folder), so that they travel with the workbook.
-    /// Paths are relative to the workbook; the events follow the store's own changes.
-    /// </summary>
     public class WorkbookDataStore : IDataStore
     {
         private static readonly XNamespace ns = "urn:ralnera:workbook-data-store";

@@ -1,5 +1,5 @@
 // Stand-in for Excel-DNA's ExcelDna.Integration assembly (Excel-DNA loads add-ins into Excel; neither is available here):
-// COM add-ins that Excel connects (ribbons get their customUI and onLoad) and tells about its shutdown.
+// COM add-ins that Excel connects (ribbons get their customUI and onLoad).
 using System;
 using ExcelDna.Integration.CustomUI;
 
@@ -20,7 +20,6 @@ namespace ExcelDna.Integration
         {
             ExcelDnaStandIn.MainThread.Send(() =>
             {
-                ExcelDnaStandIn.comAddIns.Add(addIn);
                 if (addIn is ExcelRibbon ribbon)
                 {
                     var ribbonUI = new RibbonUI(ribbon, ribbon.GetCustomUI("Microsoft.Excel.Workbook"));

@@ -1,6 +1,6 @@
 // Stand-in for Excel-DNA's ExcelDna.Integration assembly (Excel-DNA loads add-ins into Excel; neither is available here):
 // what Excel and Excel-DNA do around an add-in: Load opens it on Excel's main thread (a thread of the stand-in's own that
-// runs queued macros one after another), Quit tells its COM add-ins that Excel shuts down.
+// runs queued macros one after another).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -14,40 +14,17 @@ namespace ExcelDna.Integration
     public static class ExcelDnaStandIn
     {
         private static readonly Lazy<MacroThread> mainThread = new Lazy<MacroThread>(() => new MacroThread());
-        internal static readonly List<ExcelComAddIn> comAddIns = new List<ExcelComAddIn>();
         internal static readonly List<RibbonUI> ribbons = new List<RibbonUI>();
-        internal static readonly List<IExcelAddIn> addIns = new List<IExcelAddIn>();
 
         internal static MacroThread MainThread => mainThread.Value;
 
         public static IReadOnlyList<RibbonUI> Ribbons => ribbons;
 
-        public static int MainThreadId => MainThread.ManagedThreadId;
-
         public static void Load(object application, string xllPath, IExcelAddIn addIn)
         {
             ExcelDnaUtil.Application = application;
             ExcelDnaUtil.XllPath = xllPath;
-            MainThread.Send(() =>
-            {
-                addIns.Add(addIn);
-                addIn.AutoOpen();
-            });
-        }
-
-        public static void Quit()
-        {
-            MainThread.Send(() =>
-            {
-                Array custom = new object[0];
-                foreach (var addIn in comAddIns.ToArray())
-                {
-                    addIn.OnBeginShutdown(ref custom);
-                }
-                comAddIns.Clear();
-                ribbons.Clear();
-                addIns.Clear();
-            });
+            MainThread.Send(addIn.AutoOpen);
         }
 
         internal sealed class MacroThread
@@ -61,8 +38,6 @@ namespace ExcelDna.Integration
                 thread.SetApartmentState(ApartmentState.STA);
                 thread.Start();
             }
-
-            public int ManagedThreadId => thread.ManagedThreadId;
 
             public void Post(Action action)
             {

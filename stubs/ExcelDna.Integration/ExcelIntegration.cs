@@ -16,7 +16,7 @@ namespace ExcelDna.Integration
             for (int i = 0; i < delegates.Count; i++)
             {
                 var target = delegates[i];
-                Register((methodAttributes[i] as ExcelFunctionAttribute)?.Name ?? target.Method.Name, target.Method, args => target.DynamicInvoke(args));
+                Register((methodAttributes[i] as ExcelFunctionAttribute)?.Name ?? target.Method.Name, target.GetType().GetMethod("Invoke"), args => target.DynamicInvoke(args));
             }
         }
 

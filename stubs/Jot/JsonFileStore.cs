@@ -8,7 +8,7 @@ namespace Jot.Storage
 {
     public class JsonFileStore : IStore
     {
-        public string FolderPath { get; }
+        private string FolderPath { get; }
 
         public JsonFileStore(string folderPath)
         {

@@ -18,7 +18,7 @@ namespace Jot
         private readonly ConditionalWeakTable<object, TrackingConfiguration> instanceConfigurations = new ConditionalWeakTable<object, TrackingConfiguration>();
         private readonly List<TrackedObject> tracked = new List<TrackedObject>();
 
-        public IStore Store { get; }
+        private IStore Store { get; }
 
         public Tracker(IStore store)
         {

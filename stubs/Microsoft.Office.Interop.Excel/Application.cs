@@ -33,29 +33,21 @@ namespace Microsoft.Office.Interop.Excel
             object Arg30 = null);
     }
 
-    public delegate void AppEvents_NewWorkbookEventHandler(Workbook Wb);
-    public delegate void AppEvents_WorkbookOpenEventHandler(Workbook Wb);
     public delegate void AppEvents_WorkbookActivateEventHandler(Workbook Wb);
     public delegate void AppEvents_WorkbookDeactivateEventHandler(Workbook Wb);
     public delegate void AppEvents_WorkbookBeforeCloseEventHandler(Workbook Wb, ref bool Cancel);
-    public delegate void AppEvents_WorkbookBeforeSaveEventHandler(Workbook Wb, bool SaveAsUI, ref bool Cancel);
     public delegate void AppEvents_WorkbookAfterSaveEventHandler(Workbook Wb, bool Success);
     public delegate void AppEvents_SheetActivateEventHandler(object Sh);
-    public delegate void AppEvents_SheetDeactivateEventHandler(object Sh);
     public delegate void AppEvents_SheetChangeEventHandler(object Sh, Range Target);
     public delegate void AppEvents_SheetSelectionChangeEventHandler(object Sh, Range Target);
 
     public interface AppEvents_Event
     {
-        event AppEvents_NewWorkbookEventHandler NewWorkbook;
-        event AppEvents_WorkbookOpenEventHandler WorkbookOpen;
         event AppEvents_WorkbookActivateEventHandler WorkbookActivate;
         event AppEvents_WorkbookDeactivateEventHandler WorkbookDeactivate;
         event AppEvents_WorkbookBeforeCloseEventHandler WorkbookBeforeClose;
-        event AppEvents_WorkbookBeforeSaveEventHandler WorkbookBeforeSave;
         event AppEvents_WorkbookAfterSaveEventHandler WorkbookAfterSave;
         event AppEvents_SheetActivateEventHandler SheetActivate;
-        event AppEvents_SheetDeactivateEventHandler SheetDeactivate;
         event AppEvents_SheetChangeEventHandler SheetChange;
         event AppEvents_SheetSelectionChangeEventHandler SheetSelectionChange;
     }

@@ -20,11 +20,7 @@ namespace Microsoft.Office.Interop.Excel
 
     public delegate void WorkbookEvents_ActivateEventHandler();
     public delegate void WorkbookEvents_DeactivateEventHandler();
-    public delegate void WorkbookEvents_BeforeCloseEventHandler(ref bool Cancel);
-    public delegate void WorkbookEvents_BeforeSaveEventHandler(bool SaveAsUI, ref bool Cancel);
-    public delegate void WorkbookEvents_AfterSaveEventHandler(bool Success);
     public delegate void WorkbookEvents_SheetActivateEventHandler(object Sh);
-    public delegate void WorkbookEvents_SheetDeactivateEventHandler(object Sh);
     public delegate void WorkbookEvents_SheetChangeEventHandler(object Sh, Range Target);
     public delegate void WorkbookEvents_SheetSelectionChangeEventHandler(object Sh, Range Target);
 
@@ -32,11 +28,7 @@ namespace Microsoft.Office.Interop.Excel
     {
         event WorkbookEvents_ActivateEventHandler Activate;
         event WorkbookEvents_DeactivateEventHandler Deactivate;
-        event WorkbookEvents_BeforeCloseEventHandler BeforeClose;
-        event WorkbookEvents_BeforeSaveEventHandler BeforeSave;
-        event WorkbookEvents_AfterSaveEventHandler AfterSave;
         event WorkbookEvents_SheetActivateEventHandler SheetActivate;
-        event WorkbookEvents_SheetDeactivateEventHandler SheetDeactivate;
         event WorkbookEvents_SheetChangeEventHandler SheetChange;
         event WorkbookEvents_SheetSelectionChangeEventHandler SheetSelectionChange;
     }

@@ -26,22 +26,18 @@ namespace Microsoft.Office.Interop.Excel
     public delegate void DocEvents_ActivateEventHandler();
     public delegate void DocEvents_DeactivateEventHandler();
     public delegate void DocEvents_ChangeEventHandler(Range Target);
-    public delegate void DocEvents_SelectionChangeEventHandler(Range Target);
 
     public interface DocEvents_Event
     {
         event DocEvents_ActivateEventHandler Activate;
         event DocEvents_DeactivateEventHandler Deactivate;
         event DocEvents_ChangeEventHandler Change;
-        event DocEvents_SelectionChangeEventHandler SelectionChange;
     }
 
     public interface Worksheet : _Worksheet, DocEvents_Event
     {
     }
 
-    // C# cannot declare Excel's indexed property Worksheet.Range[Cell1, Cell2]; this stands for it, so that
-    // sheet.Range["A1"] reads as it does against the real assembly.
     public interface RangeIndexer
     {
         Range this[object Cell1, object Cell2 = null] { get; }

@@ -50,8 +50,6 @@ namespace ExcelDna.Integration.CustomUI
             }
         }
 
-        public string ActiveTab { get; private set; }
-
         internal void Load()
         {
             var onLoad = root?.Attribute("onLoad")?.Value;
@@ -106,7 +104,6 @@ namespace ExcelDna.Integration.CustomUI
 
         public void ActivateTab(string ControlID)
         {
-            ActiveTab = ControlID;
         }
 
         private static bool IsItemCallback(XAttribute attribute)
@@ -114,7 +111,6 @@ namespace ExcelDna.Integration.CustomUI
             return attribute.Name.LocalName.StartsWith("getItem") && attribute.Name.LocalName != "getItemCount";
         }
 
-        // Excel shows nothing for a callback that fails, and goes on.
         private object CallFromExcel(string callback, params object[] arguments)
         {
             try

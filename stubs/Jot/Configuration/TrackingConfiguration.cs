@@ -19,8 +19,8 @@ namespace Jot.Configuration
         internal Func<object, bool> CanPersistFunc;
         internal Action<object, PropertyOperationData> PersistingPropertyAction;
 
-        public Tracker Tracker { get; }
-        public Type TargetType { get; }
+        internal Tracker Tracker { get; }
+        private Type TargetType { get; }
 
         internal TrackingConfiguration(Tracker tracker, Type targetType)
         {

@@ -56,7 +56,7 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             evaluating = evaluating ?? new HashSet<(InMemoryWorksheet, int, int)>();
             if (!evaluating.Add((sheet, row, column)))
             {
-                return 0.0; // a circular reference reads as 0, as in Excel
+                return 0.0;
             }
             try
             {
@@ -257,7 +257,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             return double.IsNaN(result) ? ErrorDiv0 : (object)result;
         }
 
-        // Numbers in ranges count, text and empty cells in ranges don't; single arguments are converted.
         private static IEnumerable<object> Values(List<object> args)
         {
             foreach (var arg in args)

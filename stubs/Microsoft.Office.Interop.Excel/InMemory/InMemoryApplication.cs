@@ -28,7 +28,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             CommandBars = new InMemoryCommandBars("Cell", "Row", "Column", "Ply", "List Range Popup");
         }
 
-        // Functions registered by an add-in (Excel-DNA), by name; Run calls them.
         internal Dictionary<string, Func<object[], object>> Functions { get; } = new Dictionary<string, Func<object[], object>>(StringComparer.OrdinalIgnoreCase);
 
         public Application Application => this;
@@ -40,7 +39,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
         public Names Names => workbooks.Active?.Names;
         public RTD RTD { get; } = new InMemoryRtd();
 
-        // False while Excel shows its own status text, else the text put there.
         public dynamic StatusBar { get; set; } = false;
         public bool Ready => true;
         public bool ScreenUpdating { get; set; } = true;
@@ -70,7 +68,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             return Inches * 72;
         }
 
-        // Formulas are evaluated when they are read (see InMemoryRange), so there is nothing kept to recalculate.
         public void Calculate()
         {
         }
@@ -111,27 +108,19 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             return sheet;
         }
 
-        public event AppEvents_NewWorkbookEventHandler NewWorkbook;
-        public event AppEvents_WorkbookOpenEventHandler WorkbookOpen;
         public event AppEvents_WorkbookActivateEventHandler WorkbookActivate;
         public event AppEvents_WorkbookDeactivateEventHandler WorkbookDeactivate;
         public event AppEvents_WorkbookBeforeCloseEventHandler WorkbookBeforeClose;
-        public event AppEvents_WorkbookBeforeSaveEventHandler WorkbookBeforeSave;
         public event AppEvents_WorkbookAfterSaveEventHandler WorkbookAfterSave;
         public event AppEvents_SheetActivateEventHandler SheetActivate;
-        public event AppEvents_SheetDeactivateEventHandler SheetDeactivate;
         public event AppEvents_SheetChangeEventHandler SheetChange;
         public event AppEvents_SheetSelectionChangeEventHandler SheetSelectionChange;
 
-        internal void OnNewWorkbook(Workbook wb) => NewWorkbook?.Invoke(wb);
-        internal void OnWorkbookOpen(Workbook wb) => WorkbookOpen?.Invoke(wb);
         internal void OnWorkbookActivate(Workbook wb) => WorkbookActivate?.Invoke(wb);
         internal void OnWorkbookDeactivate(Workbook wb) => WorkbookDeactivate?.Invoke(wb);
         internal void OnWorkbookBeforeClose(Workbook wb, ref bool cancel) => WorkbookBeforeClose?.Invoke(wb, ref cancel);
-        internal void OnWorkbookBeforeSave(Workbook wb, bool saveAsUI, ref bool cancel) => WorkbookBeforeSave?.Invoke(wb, saveAsUI, ref cancel);
         internal void OnWorkbookAfterSave(Workbook wb, bool success) => WorkbookAfterSave?.Invoke(wb, success);
         internal void OnSheetActivate(object sheet) => SheetActivate?.Invoke(sheet);
-        internal void OnSheetDeactivate(object sheet) => SheetDeactivate?.Invoke(sheet);
         internal void OnSheetChange(object sheet, Range target) => SheetChange?.Invoke(sheet, target);
         internal void OnSheetSelectionChange(object sheet, Range target) => SheetSelectionChange?.Invoke(sheet, target);
     }
@@ -154,7 +143,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             var workbook = new InMemoryWorkbook(application, "Book" + ++created);
             workbook.AddSheet(null);
             workbooks.Add(workbook);
-            application.OnNewWorkbook(workbook);
             Activate(workbook);
             return workbook;
         }
@@ -167,7 +155,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             {
                 workbook = InMemoryWorkbook.Load(application, fullName);
                 workbooks.Add(workbook);
-                application.OnWorkbookOpen(workbook);
             }
             Activate(workbook);
             return workbook;
@@ -213,7 +200,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
         }
     }
 
-    // Excel's RTD server setting; there are no RTD topics here for it to throttle.
     public class InMemoryRtd : RTD
     {
         public int ThrottleInterval { get; set; } = 2000;

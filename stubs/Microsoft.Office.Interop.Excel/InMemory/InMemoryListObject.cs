@@ -79,7 +79,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
         internal InMemoryWorksheet Sheet { get; }
         internal Area Area { get; private set; }
 
-        // The table has no data rows, only the empty row where new data goes.
         internal bool EmptyBody { get; private set; }
 
         public Application Application => Sheet.Application;
@@ -230,7 +229,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
         public Range DataBodyRange => table.EmptyBody ? null : new InMemoryRange(table.Sheet, new[] { new Area(table.Area.Top + 1, SheetColumn, table.Area.Bottom, SheetColumn) });
     }
 
-    // Tables are never filtered here, so showing all data leaves the table as it is.
     public class InMemoryAutoFilter : AutoFilter
     {
         public void ShowAllData()

@@ -77,7 +77,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             set => Write((object)value, false);
         }
 
-        // Value with dates as numbers, as Excel hands values to functions.
         internal object Value2 => Read((r, c) => CellValue(r, c) is DateTime date ? date.ToOADate() : CellValue(r, c));
 
         public dynamic Formula
@@ -162,7 +161,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             return Select();
         }
 
-        // Column widths are not kept, so there is nothing to fit.
         public dynamic AutoFit()
         {
             return true;
@@ -340,7 +338,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             this.range = range;
         }
 
-        // Excel's "no fill" reads as white.
         public dynamic Color
         {
             get => range.GetFormat("Color") ?? 16777215.0;

@@ -51,14 +51,13 @@ namespace Microsoft.Office.Interop.Excel.InMemory
 
         public void SaveAs(object Filename = null, object FileFormat = null, object Password = null)
         {
-            Write(System.IO.Path.GetFullPath((string)Filename), true);
+            Write(System.IO.Path.GetFullPath((string)Filename));
         }
 
         public void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null)
         {
             bool cancel = false;
             application.OnWorkbookBeforeClose(this, ref cancel);
-            BeforeClose?.Invoke(ref cancel);
             if (cancel)
             {
                 return;
@@ -67,7 +66,7 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             {
                 var fileName = Filename as string ?? (FullName != Name ? FullName
                     : throw new System.Runtime.InteropServices.COMException($"'{Name}' has never been saved.", unchecked((int)0x800A03EC)));
-                Write(System.IO.Path.GetFullPath(fileName), false);
+                Write(System.IO.Path.GetFullPath(fileName));
             }
             ((InMemoryWorkbooks)application.Workbooks).Remove(this);
         }
@@ -99,8 +98,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             if (previous != null)
             {
                 previous.OnDeactivate();
-                SheetDeactivate?.Invoke(previous);
-                application.OnSheetDeactivate(previous);
             }
             sheet.OnActivate();
             SheetActivate?.Invoke(sheet);
@@ -144,23 +141,12 @@ namespace Microsoft.Office.Interop.Excel.InMemory
         }
 
         public event WorkbookEvents_DeactivateEventHandler Deactivate;
-        public event WorkbookEvents_BeforeCloseEventHandler BeforeClose;
-        public event WorkbookEvents_BeforeSaveEventHandler BeforeSave;
-        public event WorkbookEvents_AfterSaveEventHandler AfterSave;
         public event WorkbookEvents_SheetActivateEventHandler SheetActivate;
-        public event WorkbookEvents_SheetDeactivateEventHandler SheetDeactivate;
         public event WorkbookEvents_SheetChangeEventHandler SheetChange;
         public event WorkbookEvents_SheetSelectionChangeEventHandler SheetSelectionChange;
 
-        private void Write(string fullName, bool saveAs)
+        private void Write(string fullName)
         {
-            bool cancel = false;
-            application.OnWorkbookBeforeSave(this, saveAs, ref cancel);
-            BeforeSave?.Invoke(saveAs, ref cancel);
-            if (cancel)
-            {
-                return;
-            }
             new XElement("workbook",
                 SheetList.Select(s => s.ToXml()),
                 names.ToXml(),
@@ -169,7 +155,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             FullName = fullName;
             Name = System.IO.Path.GetFileName(fullName);
             application.OnWorkbookAfterSave(this, true);
-            AfterSave?.Invoke(true);
         }
 
         internal static InMemoryWorkbook Load(InMemoryApplication application, string fullName)

@@ -69,7 +69,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
                 : throw Area.BadReference(Convert.ToString(cell));
         }
 
-        // The sheet has no embedded controls or pivot tables of its own: the collections are empty.
         public dynamic OLEObjects(object Index = null)
         {
             return Index == null || Index is System.Reflection.Missing ? new InMemoryOLEObjects() : throw InMemoryWorkbooks.BadIndex();
@@ -98,7 +97,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
                 throw new System.Runtime.InteropServices.COMException("Select method of Range class failed", unchecked((int)0x800A03EC));
             }
             selection = range;
-            SelectionChange?.Invoke(range);
             Workbook.OnSheetSelectionChange(this, range);
         }
 
@@ -218,7 +216,6 @@ namespace Microsoft.Office.Interop.Excel.InMemory
 
         public event DocEvents_DeactivateEventHandler Deactivate;
         public event DocEvents_ChangeEventHandler Change;
-        public event DocEvents_SelectionChangeEventHandler SelectionChange;
 
         internal XElement ToXml()
         {

@@ -60,7 +60,6 @@ namespace Microsoft.Office.Core.InMemory
     {
         private readonly List<InMemoryCommandBarControl> controls = new List<InMemoryCommandBarControl>();
 
-        // A custom button has Excel's id 1; a control made from a built-in id keeps that id.
         public CommandBarControl Add(object Type = null, object Id = null, object Parameter = null, object Before = null, object Temporary = null)
         {
             var type = InMemoryCommandBars.IsMissing(Type) ? MsoControlType.msoControlButton : (MsoControlType)Type;

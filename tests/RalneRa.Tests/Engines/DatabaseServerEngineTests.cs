@@ -8,10 +8,7 @@ using Xunit;
 
 namespace RalneRa.Tests.Engines
 {
-    /// <summary>
-    /// Runs against the PostgreSQL and MariaDB servers that .ci/run starts on loopback; RALNERA_TEST_POSTGRES and
-    /// RALNERA_TEST_MARIADB override the connection strings.
-    /// </summary>
+    // Runs against the PostgreSQL and MariaDB servers that .ci/run starts on loopback.
     public class DatabaseServerEngineTests
     {
         internal static readonly string PostgresConnectionString = Environment.GetEnvironmentVariable("RALNERA_TEST_POSTGRES")

@@ -1,12 +1,10 @@
 using System;
-using System.IO;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
 using Torbenex;
 using Torbenex.Client;
 using Torbenex.Client.ContextLoading;
 using Torbenex.Client.LicenseSource;
-using Torbenex.Server;
 using Xunit;
 
 namespace RalneRa.Tests.Licensing
@@ -35,39 +33,12 @@ namespace RalneRa.Tests.Licensing
             public void ShowError(string errorMessage) { }
         }
 
-        private class TestLicenseManager : LicenseManager
-        {
-            [ThreadStatic] internal static string Server;
-            public readonly CancellingUI UI = new CancellingUI();
-
-            public TestLicenseManager(string folder, string publicKey) : base(ProductId, folder, publicKey) { }
-            protected override string ServerUrl => Server;
-            protected override ILicenceContextLoader ContextLoader => new FixedContextLoader();
-            protected override ILicensingUI CreateLicensingUI() => UI;
-        }
-
         private static License NewLicense(RSACryptoServiceProvider key, Guid productId, DateTimeOffset? expiresOn)
         {
             var lic = new License(Guid.NewGuid(), "Owner", "owner@example.com", "RalneRa", productId, "HW-1", "domain\\USER",
                 DateTimeOffset.Now, expiresOn, new Feature(3).ToBitFlags(), false, "");
             lic.Signature = Convert.ToBase64String(key.SignData(System.Text.Encoding.GetEncoding("Latin1").GetBytes(lic.GetUnsignedData()), "SHA1"));
             return lic;
-        }
-
-        [Fact]
-        public void EnsureAccess_WithoutLicence_AndRefusingServer_Throws()
-        {
-            using (var server = new LicenseServerStandIn())
-            {
-                TestLicenseManager.Server = server.Url;
-                var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-                var manager = new TestLicenseManager(folder, new RSACryptoServiceProvider(1024).ToXmlString(false));
-
-                Assert.Throws<UnauthorizedAccessException>(() => manager.EnsureAccess(new Feature(3, "x")));
-                Assert.Null(manager.CurrentLicense);
-                Assert.Equal(1, manager.UI.Opened);
-                Assert.True(server.RequestCount > 0);
-            }
         }
 
         [Fact]

@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Remoting;
+using System.Runtime.InteropServices;
 using System.Threading;
 using ExcelDna.Integration;
 using Microsoft.Office.Core.InMemory;
@@ -18,6 +18,7 @@ using RalneRa.NuGet;
 using RalneRa.NuGet.Pack;
 using RalneRa.Runtime.Client;
 using RalneRa.Runtime.Library;
+using RalneRa.Tests.UI;
 using RalneRa.Tools;
 using RalneRa.Tools.Excel;
 using RalneRa.Tools.Sync;
@@ -25,7 +26,6 @@ using RalneRa.XLL;
 using RalneRa.XLL.ApplicationContainers;
 using RalneRa.XLL.COM;
 using RalneRa.XLL.Logging;
-using RalneRa.XLL.ModelBinding;
 using RalneRa.XLL.Ribbons;
 using RalneRa.XLL.Services;
 using Thingie.WPF.KeyboardShortcuts;
@@ -35,10 +35,8 @@ using Xunit;
 
 namespace RalneRa.Tests.Runtime
 {
-    // The add-in's services as RuntimeAddin.AutoOpen wires them, in the Excel and Excel-DNA stand-ins. Mono can't load WPF, so
-    // these are checked by reading: AutoOpen itself, everything that needs an IDialogService implementation (the loaders'
-    // Initialize, the trust prompt) and AppBase.Start (its lambdas share a class with one over a WPF Window), hence an app's
-    // [EventHandler] methods.
+    // The add-in's services as RuntimeAddin.InitializeContainer and AutoOpen register and start them, in the Excel and Excel-DNA
+    // stand-ins, with a dialog double and the stores under a temporary folder. AutoOpen itself names WPF types: checked by reading.
     public class RuntimeTests : IDisposable
     {
         private const string AppId = "SampleApp";
@@ -46,7 +44,9 @@ namespace RalneRa.Tests.Runtime
         private readonly string root = Path.Combine(Path.GetTempPath(), "runtime-" + Guid.NewGuid().ToString("N"));
         private readonly InMemoryApplication excel = new InMemoryApplication();
         private readonly byte[] dll = File.ReadAllBytes(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AppDll));
+        private readonly RecordingDialogService dialogs = new RecordingDialogService();
         private IUnityContainer container;
+        private ApplicationsManager appsManager;
 
         public RuntimeTests()
         {
@@ -58,32 +58,48 @@ namespace RalneRa.Tests.Runtime
 
         public void Dispose()
         {
+            if (appsManager != null)
+                OnExcel(appsManager.Dispose);
             if (Directory.Exists(root))
                 Directory.Delete(root, true);
         }
 
         [Fact]
-        public void ExtensionApp_IsLoadedIntoItsOwnAppDomain_AndItsCachedFunctionAnswers()
+        public void ExtensionApp_IsStartedInItsOwnAppDomain_AndItsRegisteredFunctionAnswersOncePerArguments()
         {
             InstallExtension();
-            var startInfo = container.Resolve<FolderApplicationsContainer>().GetManifests().Single();
-            var loader = new AppDomainAppLoader(null, container.Resolve<EventAggregator>(), container.Resolve<BackgroundLogManager>(),
-                container.Resolve<ShortcutService>(), container.Resolve<DebuggerAccessor>(), container.Resolve<IExcelAccessor>(), null,
-                container.Resolve<ISyncRunner>(), container.Resolve<Jot.Tracker>());
-            ApplicationProxy proxy = null;
-            OnExcel(() =>
-            {
-                proxy = (ApplicationProxy)typeof(AppDomainAppLoader).GetMethod("CreateProxy", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(loader, new object[] { startInfo });
-                proxy.InitializeProxy(RuntimeAddin.CurrentVersion, startInfo.Manifest, new DataStoreMbroWrapper(startInfo.DataStore),
-                    container.Resolve<BackgroundLogManager>().GetLogger(AppId), null, null, null, null);
-            });
+            StartRuntime();
 
-            Assert.True(RemotingServices.IsTransparentProxy(proxy));
-            Assert.Equal("Hello Ann #1", proxy.CallFunction("RalneRa.Tests.SampleApp.Greetings", "Greet", new object[] { "Ann" }));
-            Assert.Equal("Hello Ann #1", proxy.CallFunction("RalneRa.Tests.SampleApp.Greetings", "Greet", new object[] { "Ann" }));
-            Assert.Equal("Hello Bob #2", proxy.CallFunction("RalneRa.Tests.SampleApp.Greetings", "Greet", new object[] { "Bob" }));
-            OnExcel(() => proxy.Unload());
+            // it starts on a worker thread; its menu comes with the first workbook activation after that
+            WaitUntil(() => OnExcel(() => excel.Workbooks.Add().Application.CommandBars["Cell"].Controls.OfType<InMemoryCommandBarButton>().Any()));
+            OnExcel(() => excel.CommandBars["Cell"].Controls.OfType<InMemoryCommandBarButton>().Single(b => b.Caption == "Greet").Execute());
+            Assert.Equal("Greet: Hello", Assert.Single(dialogs.Infos));
+            string greeting = excel.Run("SAMPLE.GREET", "Ann");
+            Assert.StartsWith("Hello Ann #1 from Domain_SampleApp_", greeting);
+            Assert.Equal(greeting, excel.Run("SAMPLE.GREET", "Ann"));
+            Assert.StartsWith("Hello Bob #2 ", excel.Run("SAMPLE.GREET", "Bob"));
+        }
+
+        [Fact]
+        public void WorkbookApp_AsksForTrust_AYesIsRememberedAndLoadsIt_ANoDoesNot()
+        {
+            var path = SaveWorkbookWithApp();
+            StartRuntime();
+            dialogs.YesNoAnswers.Enqueue(false);
+            dialogs.YesNoAnswers.Enqueue(true);
+
+            OnExcel(() => excel.Workbooks.Open(path));
+            OnExcel(() => { }); // the macros it queued: function registrations
+            Assert.Contains("Do you trust this code", Assert.Single(dialogs.Questions));
+            Assert.Throws<COMException>(() => excel.Run("SAMPLE.GREET", "Ann"));
+
+            OnExcel(() => excel.ActiveWorkbook.Close());
+            OnExcel(() => excel.Workbooks.Open(path));
+            OnExcel(() => { });
+
+            Assert.Equal(2, dialogs.Questions.Count);
+            Assert.True(container.Resolve<TrustedAppsCollection>().IsTrusted(Manifest("WorkbookApp")));
+            Assert.StartsWith("Hello Ann #1 ", excel.Run("SAMPLE.GREET", "Ann"));
         }
 
         [Fact]
@@ -170,43 +186,56 @@ namespace RalneRa.Tests.Runtime
         }
 
         [Fact]
-        public void VbaEvent_IsSentToTheActiveWorkbooksEndpoint()
+        public void VbaEvent_ReachesTheEventHandlerOfTheActiveWorkbooksApp()
         {
+            var path = SaveWorkbookWithApp();
+            StartRuntime();
+            dialogs.YesNoAnswers.Enqueue(true);
+            OnExcel(() => excel.Workbooks.Open(path));
             typeof(RuntimeAddin).GetProperty(nameof(RuntimeAddin.Container)).SetValue(null, container);
-            OnExcel(() => excel.Workbooks.Add());
-            var events = new List<AppEventData>();
-            container.Resolve<EventAggregator>().Subscribe(API.AppEvent, events.Add);
 
             new API().SendEventWithData("Greet", "Bob");
 
-            var sent = Assert.Single(events);
-            Assert.Equal(excel.ActiveWorkbook.Name, sent.EndpointId);
-            Assert.Equal("Greet", sent.EventName);
-            Assert.Equal("Bob", sent.Parameter);
+            Assert.Equal("Greet: Hello Bob", Assert.Single(dialogs.Infos));
         }
 
         private IUnityContainer CreateContainer()
         {
-            var syncRunner = new DnaSyncRunner();
-            var c = new UnityContainer();
-            c.RegisterType<RelayLogListener>(new ContainerControlledLifetimeManager());
-            c.RegisterType<BackgroundLogManager>(new ContainerControlledLifetimeManager());
-            c.RegisterInstance(syncRunner);
-            c.RegisterType<ISyncRunner, DnaSyncRunner>(new ContainerControlledLifetimeManager());
-            c.RegisterFactory<LogCollectorService>(x => new LogCollectorService(a => syncRunner.Enqueue(a, true)), new ContainerControlledLifetimeManager());
-            c.RegisterType<FolderApplicationsContainer>(new ContainerControlledLifetimeManager());
-            c.RegisterType<WorkbookApplicationsContainer>(new ContainerControlledLifetimeManager());
-            c.RegisterType<EventAggregator>(new ContainerControlledLifetimeManager());
-            c.RegisterType<DebuggerAccessor>(new ContainerControlledLifetimeManager());
+            var c = (IUnityContainer)typeof(RuntimeAddin).GetMethod("InitializeContainer", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             c.RegisterFactory<Jot.Tracker>(x => new Jot.Tracker(new Jot.Storage.JsonFileStore(Path.Combine(root, "state"))), new ContainerControlledLifetimeManager());
-            c.RegisterFactory<IApplicationsContainer>(x => new CompositeApplicationsContainer(x.Resolve<FolderApplicationsContainer>(), x.Resolve<WorkbookApplicationsContainer>()),
-                new ContainerControlledLifetimeManager());
-            c.RegisterInstance<IDialogService>(null);
+            c.RegisterInstance<IDialogService>(dialogs);
             c.RegisterFactory<TrustedAppsCollection>(x => new TrustedAppsCollection(Path.Combine(root, "trusted")), new ContainerControlledLifetimeManager());
             c.RegisterInstance(c.Resolve<RuntimeClientAPI>());
             c.RegisterInstance(new ShortcutService());
             c.RegisterFactory<IExcelAccessor>(x => x.Resolve<DnaExcelAccessor>().WithRetry());
             return c;
+        }
+
+        // What AutoOpen starts, on Excel's thread.
+        private void StartRuntime()
+        {
+            OnExcel(() =>
+            {
+                appsManager = container.Resolve<ApplicationsManager>();
+                appsManager.Initialize();
+                appsManager.StartApps();
+                container.Resolve<WorkbookApplicationsContainer>().Start();
+            });
+        }
+
+        private string SaveWorkbookWithApp()
+        {
+            var path = Path.Combine(Directory.CreateDirectory(root).FullName, "Greetings.xlsx");
+            OnExcel(() =>
+            {
+                var workbook = excel.Workbooks.Add();
+                var store = new WorkbookDataStore(new SimpleWorkbookAccessor(workbook, new PassthroughSyncRunner()));
+                store.Save("app/" + AppDll, dll);
+                store.Save("app/" + ApplicationManifest.ManifestFileName, Manifest("WorkbookApp").Serialize());
+                workbook.SaveAs(path);
+                workbook.Close();
+            });
+            return path;
         }
 
         private void InstallExtension()
@@ -230,6 +259,13 @@ namespace RalneRa.Tests.Runtime
         private void OnExcel(Action action)
         {
             ExcelDnaStandIn.Load(excel, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RalneRa.XLL.xll"), new ActionAddIn(action));
+        }
+
+        private T OnExcel<T>(Func<T> function)
+        {
+            T result = default;
+            OnExcel(() => { result = function(); });
+            return result;
         }
 
         private static void WaitUntil(Func<bool> condition)

@@ -1,5 +1,7 @@
 using RalneRa.Apps.Contract;
 using RalneRa.Tools;
+using System;
+using System.Threading;
 using System.Windows;
 
 namespace RalneRa.XLL.Services
@@ -35,7 +37,12 @@ namespace RalneRa.XLL.Services
 
         public IProgressObserver OpenProgressDialog(ProgressDialogMode mode)
         {
-            return dialogService.OpenProgressDialog(mode);
+            return new ProgressObserverByValue(dialogService.OpenProgressDialog(mode), this);
+        }
+
+        public void RelayCancellation(IProgressObserver progress, CancellationRelay relay)
+        {
+            progress.CancellationToken.Register(relay.Cancel);
         }
 
         public Credentials PromptForCredentials(string message, string initialUsername)
@@ -76,6 +83,50 @@ namespace RalneRa.XLL.Services
         public bool? ShowWindowDialog(Window window)
         {
             return dialogService.ShowWindowDialog(window);
+        }
+
+        // Goes to the app by value: a CancellationToken can't cross AppDomains, so the app gets its own, cancelled with the host's.
+        [Serializable]
+        private class ProgressObserverByValue : IProgressObserver
+        {
+            private readonly IProgressObserver inner;
+            private readonly DialogServiceMbroWrapper owner;
+            [NonSerialized]
+            private CancellationRelay cancellation;
+
+            public ProgressObserverByValue(IProgressObserver inner, DialogServiceMbroWrapper owner)
+            {
+                this.inner = inner;
+                this.owner = owner;
+            }
+
+            public string Title { get => inner.Title; set => inner.Title = value; }
+            public string CurrentOperation { get => inner.CurrentOperation; set => inner.CurrentOperation = value; }
+            public double Maximum { get => inner.Maximum; set => inner.Maximum = value; }
+            public double CurrentProgress { get => inner.CurrentProgress; set => inner.CurrentProgress = value; }
+
+            public CancellationToken CancellationToken
+            {
+                get
+                {
+                    if (cancellation == null)
+                        owner.RelayCancellation(inner, cancellation = new CancellationRelay());
+                    return cancellation.Token;
+                }
+            }
+
+            public void ReportComplete() => inner.ReportComplete();
+
+            public void Dispose() => inner.Dispose();
+        }
+
+        public class CancellationRelay : MBRO
+        {
+            private readonly CancellationTokenSource source = new CancellationTokenSource();
+
+            public CancellationToken Token => source.Token;
+
+            public void Cancel() => source.Cancel();
         }
     }
 }
