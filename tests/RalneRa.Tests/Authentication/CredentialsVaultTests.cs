@@ -7,8 +7,8 @@ using Xunit;
 
 namespace RalneRa.Tests.Authentication
 {
-    // Mono makes the user key of ProtectedData on first use; tests that use it at once would each make one.
-    [Collection("ProtectedData")]
+    // Mono makes the user key of ProtectedData on first use, under the app-data folder that other tests of this collection redirect.
+    [Collection("AppData")]
     public class CredentialsVaultTests
     {
         [Fact]

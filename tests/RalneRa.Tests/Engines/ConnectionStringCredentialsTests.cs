@@ -11,7 +11,7 @@ using Xunit;
 
 namespace RalneRa.Tests.Engines
 {
-    [Collection("ProtectedData")]
+    [Collection("AppData")]
     public class ConnectionStringCredentialsTests
     {
         [Fact]

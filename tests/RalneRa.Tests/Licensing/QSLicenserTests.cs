@@ -9,6 +9,7 @@ using Xunit;
 
 namespace RalneRa.Tests.Licensing
 {
+    [Collection("AppData")]
     public class QSLicenserTests
     {
         private class TestQSLicenser : QSLicenser

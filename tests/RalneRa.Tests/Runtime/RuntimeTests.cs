@@ -37,6 +37,7 @@ namespace RalneRa.Tests.Runtime
 {
     // The add-in's services as RuntimeAddin.InitializeContainer and AutoOpen register and start them, in the Excel and Excel-DNA
     // stand-ins, with a dialog double and the stores under a temporary folder. AutoOpen itself names WPF types: checked by reading.
+    [Collection("AppData")]
     public class RuntimeTests : IDisposable
     {
         private const string AppId = "SampleApp";

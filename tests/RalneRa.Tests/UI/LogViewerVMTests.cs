@@ -26,10 +26,13 @@ namespace RalneRa.Tests.UI
 
         private static void AddAndWait(LogCollectorService collector, params LogItem[] items)
         {
-            var expected = collector.Entries.Count() + items.Length;
+            var added = 0;
+            EventHandler<LogEventsAddedEventArgs> handler = (s, e) => Interlocked.Add(ref added, e.Entries.Count());
+            collector.LogEventsAdded += handler;
             items.ToList().ForEach(collector.AddEntry);
-            for (var i = 0; i < 100 && collector.Entries.Count() < expected; i++)
+            for (var i = 0; i < 100 && Volatile.Read(ref added) < items.Length; i++)
                 Thread.Sleep(50);
+            collector.LogEventsAdded -= handler;
         }
 
         [Fact]
