@@ -36,11 +36,12 @@ namespace RalneRa.Tests.UI
         }
 
         [Fact]
-        public void Entries_AreFilteredByLevel()
+        public void Entries_AreFilteredByLevel_AndTheLevelIsRestoredByJot()
         {
             var collector = new LogCollectorService(a => a());
             AddAndWait(collector, new LogItem { Level = 1, Message = "debug" }, new LogItem { Level = 2, Message = "info" }, new LogItem { Level = 4, Message = "error" });
-            var tracker = new Tracker(new JsonFileStore(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())));
+            var store = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            var tracker = new Tracker(new JsonFileStore(store));
 
             var vm = new LogViewerVM("test", LogLevels.Info, collector, new ImmediateSyncRunner(), tracker);
             Assert.Equal(new[] { "info", "error" }, vm.Entries.Select(e => e.Message));
@@ -48,6 +49,10 @@ namespace RalneRa.Tests.UI
             vm.Level = LogLevels.Error;
             AddAndWait(collector, new LogItem { Level = 3, Message = "warn" }, new LogItem { Level = 4, Message = "error 2" });
             Assert.Equal(new[] { "error", "error 2" }, vm.Entries.Select(e => e.Message));
+
+            var restored = new LogViewerVM("test", LogLevels.Info, collector, new ImmediateSyncRunner(), new Tracker(new JsonFileStore(store)));
+            Assert.Equal(LogLevels.Error, restored.Level);
+            Assert.Equal(new[] { "error", "error 2" }, restored.Entries.Select(e => e.Message));
         }
     }
 }
