@@ -116,13 +116,19 @@ namespace Microsoft.Office.Interop.Excel.InMemory
         public event AppEvents_SheetChangeEventHandler SheetChange;
         public event AppEvents_SheetSelectionChangeEventHandler SheetSelectionChange;
 
-        internal void OnWorkbookActivate(Workbook wb) => WorkbookActivate?.Invoke(wb);
-        internal void OnWorkbookDeactivate(Workbook wb) => WorkbookDeactivate?.Invoke(wb);
-        internal void OnWorkbookBeforeClose(Workbook wb, ref bool cancel) => WorkbookBeforeClose?.Invoke(wb, ref cancel);
-        internal void OnWorkbookAfterSave(Workbook wb, bool success) => WorkbookAfterSave?.Invoke(wb, success);
-        internal void OnSheetActivate(object sheet) => SheetActivate?.Invoke(sheet);
-        internal void OnSheetChange(object sheet, Range target) => SheetChange?.Invoke(sheet, target);
-        internal void OnSheetSelectionChange(object sheet, Range target) => SheetSelectionChange?.Invoke(sheet, target);
+        internal void OnWorkbookActivate(Workbook wb) => Events.Raise(WorkbookActivate, h => h(wb));
+        internal void OnWorkbookDeactivate(Workbook wb) => Events.Raise(WorkbookDeactivate, h => h(wb));
+        internal void OnWorkbookAfterSave(Workbook wb, bool success) => Events.Raise(WorkbookAfterSave, h => h(wb, success));
+        internal void OnSheetActivate(object sheet) => Events.Raise(SheetActivate, h => h(sheet));
+        internal void OnSheetChange(object sheet, Range target) => Events.Raise(SheetChange, h => h(sheet, target));
+        internal void OnSheetSelectionChange(object sheet, Range target) => Events.Raise(SheetSelectionChange, h => h(sheet, target));
+
+        internal bool OnWorkbookBeforeClose(Workbook wb)
+        {
+            bool cancel = false;
+            Events.Raise(WorkbookBeforeClose, h => h(wb, ref cancel));
+            return cancel;
+        }
     }
 
     public class InMemoryWorkbooks : Workbooks

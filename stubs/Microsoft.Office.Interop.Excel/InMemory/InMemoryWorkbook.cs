@@ -56,9 +56,7 @@ namespace Microsoft.Office.Interop.Excel.InMemory
 
         public void Close(object SaveChanges = null, object Filename = null, object RouteWorkbook = null)
         {
-            bool cancel = false;
-            application.OnWorkbookBeforeClose(this, ref cancel);
-            if (cancel)
+            if (application.OnWorkbookBeforeClose(this))
             {
                 return;
             }
@@ -100,7 +98,7 @@ namespace Microsoft.Office.Interop.Excel.InMemory
                 previous.OnDeactivate();
             }
             sheet.OnActivate();
-            SheetActivate?.Invoke(sheet);
+            Events.Raise(SheetActivate, h => h(sheet));
             application.OnSheetActivate(sheet);
         }
 
@@ -119,18 +117,18 @@ namespace Microsoft.Office.Interop.Excel.InMemory
 
         internal void OnSheetChange(InMemoryWorksheet sheet, Range target)
         {
-            SheetChange?.Invoke(sheet, target);
+            Events.Raise(SheetChange, h => h(sheet, target));
             application.OnSheetChange(sheet, target);
         }
 
         internal void OnSheetSelectionChange(InMemoryWorksheet sheet, Range target)
         {
-            SheetSelectionChange?.Invoke(sheet, target);
+            Events.Raise(SheetSelectionChange, h => h(sheet, target));
             application.OnSheetSelectionChange(sheet, target);
         }
 
-        internal void OnActivate() => Activate_?.Invoke();
-        internal void OnDeactivate() => Deactivate?.Invoke();
+        internal void OnActivate() => Events.Raise(Activate_, h => h());
+        internal void OnDeactivate() => Events.Raise(Deactivate, h => h());
 
         private event WorkbookEvents_ActivateEventHandler Activate_;
 

@@ -160,7 +160,7 @@ namespace Microsoft.Office.Interop.Excel.InMemory
 
         internal void Changed(InMemoryRange target)
         {
-            Change?.Invoke(target);
+            Events.Raise(Change, h => h(target));
             Workbook.OnSheetChange(this, target);
         }
 
@@ -203,8 +203,8 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             }
         }
 
-        internal void OnActivate() => Activate_?.Invoke();
-        internal void OnDeactivate() => Deactivate?.Invoke();
+        internal void OnActivate() => Events.Raise(Activate_, h => h());
+        internal void OnDeactivate() => Events.Raise(Deactivate, h => h());
 
         private event DocEvents_ActivateEventHandler Activate_;
 

@@ -104,6 +104,21 @@ namespace RalneRa.Tests.Runtime
         }
 
         [Fact]
+        public void WorkbookAppWithAContextMenuCommand_LetsANewWorkbookBeAdded_AndItsButtonComesWithTheNextActivation()
+        {
+            var path = OpenTrustedWorkbookApp();
+
+            OnExcel(() =>
+            {
+                excel.Workbooks.Add();
+                excel.Workbooks.Open(path);
+                excel.CommandBars["Cell"].Controls.OfType<InMemoryCommandBarButton>().Single(b => b.Caption == "Greet").Execute();
+            });
+
+            Assert.Equal("Greet: Hello", Assert.Single(dialogs.Infos));
+        }
+
+        [Fact]
         public void ContextMenuCommand_AppearsOnTheNextWorkbookActivation_AndItsButtonRunsIt()
         {
             var command = new Command();
@@ -189,10 +204,7 @@ namespace RalneRa.Tests.Runtime
         [Fact]
         public void VbaEvent_ReachesTheEventHandlerOfTheActiveWorkbooksApp()
         {
-            var path = SaveWorkbookWithApp();
-            StartRuntime();
-            dialogs.YesNoAnswers.Enqueue(true);
-            OnExcel(() => excel.Workbooks.Open(path));
+            OpenTrustedWorkbookApp();
             typeof(RuntimeAddin).GetProperty(nameof(RuntimeAddin.Container)).SetValue(null, container);
 
             new API().SendEventWithData("Greet", "Bob");
@@ -236,6 +248,15 @@ namespace RalneRa.Tests.Runtime
                 workbook.SaveAs(path);
                 workbook.Close();
             });
+            return path;
+        }
+
+        private string OpenTrustedWorkbookApp()
+        {
+            var path = SaveWorkbookWithApp();
+            StartRuntime();
+            dialogs.YesNoAnswers.Enqueue(true);
+            OnExcel(() => excel.Workbooks.Open(path));
             return path;
         }
 
