@@ -728,7 +728,7 @@ namespace RalneRa.Debugger
 
 		private int ToCharIndex(string text, int line, int column)
 		{
-			var lines = Regex.Matches(text, ".+", RegexOptions.Multiline);
+			var lines = Regex.Matches(text, "^.*", RegexOptions.Multiline);
 			var lineInfo = lines[line - 1];
 			return lineInfo.Index + column - 1;
 		}
