@@ -53,6 +53,8 @@ namespace RalneRa.Data.Monday
 
         }
 
+        public Uri BaseAddress { get => client.BaseAddress; set => client.BaseAddress = value; }
+
         [Obsolete("todo: remove all sync methods, this is inherently async, just like HttpClient")]
         public string Query(string query)
         {

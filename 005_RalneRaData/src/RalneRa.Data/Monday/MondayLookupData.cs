@@ -121,6 +121,7 @@ public class MondayLookupData
         if (name.StartsWith("["))
         {
             dictionary = teamNameToIdMap;
+            name = name.Trim('[', ']');
         }
         else
         {

@@ -15,6 +15,7 @@ public static class FilterFormulaHelper
         var lexer = new monday_filter_expressionsLexer(inputStream);
         var commonTokenStream = new CommonTokenStream(lexer);
         var parser = new monday_filter_expressionsParser(commonTokenStream);
+        parser.AddErrorListener(FilterSyntaxErrorListener.Instance);
 
         var visitor = new RenameColumnsVisitor(namesMap, true);
         var result = visitor.Visit(parser.filter());
@@ -27,6 +28,7 @@ public static class FilterFormulaHelper
         var lexer = new monday_filter_expressionsLexer(inputStream);
         var commonTokenStream = new CommonTokenStream(lexer);
         var parser = new monday_filter_expressionsParser(commonTokenStream);
+        parser.AddErrorListener(FilterSyntaxErrorListener.Instance);
 
         var visitor = new FormulaToRulesVisitor();
         return visitor.Visit(parser.filter()).ToString();
