@@ -151,7 +151,7 @@ namespace RalneRa.Data.AirTable
                 typeGetter: GetNumberDotNetTypeName);
 
             AutoNumber = new AirTablePrimitiveTypes(
-                airTableTypeName: "autonumber",
+                airTableTypeName: "autoNumber",
                 isReadonly: true,
                 typeGetter: _ => typeof(long));
 
