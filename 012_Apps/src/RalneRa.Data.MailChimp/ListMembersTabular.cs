@@ -124,7 +124,7 @@ namespace RalneRa.Data.MailChimp
 			{
 				payload.Tags.ForEach(t => t.Status = "inactive");
 
-				var tagsToApply = (value?.ToString() ?? "").ToString().Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries).ToHashSet();
+				var tagsToApply = (value?.ToString() ?? "").ToString().Split(new[] { "," }, StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim()).ToHashSet();
 
 				foreach (var tag in payload.Tags.Where(t => tagsToApply.Contains(t.Name)).ToList())
 				{
