@@ -70,5 +70,19 @@ namespace RalneRa.Tests.DataConnectors
             Assert.Equal(new[] { ("Anna", "new"), ("Dan", "vip, new") },
                 reloaded.Rows.OrderBy(r => r.Get("EmailAddress")).Select(r => ((string)r.Get("First name"), (string)r.Get("Tags"))));
         }
+
+        [Fact]
+        public async Task SaveChanges_WithoutTheIdColumn_IsRefused()
+        {
+            var table = Members(await Audience(("ann@example.com", "subscribed")));
+            table.FieldsToInclude = "members.email_address, members.vip";
+            var progress = new CancellationProgressObserver(CancellationToken.None);
+            await table.EnsureLoadedAsync(TabularLoadScope.Full, progress);
+            table.Rows[0].Set("Vip", true);
+
+            Assert.Equal(new[] { "EmailAddress", "Vip" }, table.Columns.Select(c => c.Name));
+            var error = await Assert.ThrowsAsync<System.InvalidOperationException>(() => table.SaveChangesAsync(progress));
+            Assert.Contains("ContactId", error.Message);
+        }
     }
 }
