@@ -28,11 +28,12 @@ namespace Microsoft.Office.Interop.Excel
     {
         int Count { get; }
         ListColumn this[object Index] { get; }
+        ListColumn Add(object Position = null);
     }
 
     public interface ListColumn
     {
-        string Name { get; }
+        string Name { get; set; }
         Range Range { get; }
         Range DataBodyRange { get; }
     }

@@ -125,7 +125,8 @@ namespace RalneRa.XLL
                 {
                     var control = (CommandBarControl) a.CommandBars.FindControl(controlType, controlId,
                         GetHashCode().ToString(), Type.Missing);
-                    action(control);
+                    if (control != null) // not created before the next workbook activation
+                        action(control);
                 });
             }
 

@@ -1,8 +1,10 @@
+using RalneRa.Apps;
 using RalneRa.Apps.Contract;
 using RalneRa.Connectors.UI.VM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RalneRa.Tools;
 
 namespace RalneRa.Connectors
 {

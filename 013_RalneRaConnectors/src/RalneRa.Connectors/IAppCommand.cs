@@ -1,4 +1,5 @@
 using Microsoft.Office.Interop.Excel;
+using RalneRa.Apps;
 using RalneRa.Data;
 using RalneRa.Tools;
 using System.Threading.Tasks;

@@ -1,6 +1,6 @@
 // Part of the in-memory Excel stand-in (Excel is not available here): tables (ListObjects). A table is an area of its
-// sheet whose first row holds the column names; it grows when values are written right below it or rows are inserted
-// in it, and moves with the cells when cells are inserted or deleted above or beside it.
+// sheet whose first row holds the column names; it grows when values are written right below it, rows are inserted in it
+// or columns added to it, and moves with the cells when cells are inserted or deleted above or beside it.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -160,6 +160,11 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             }
         }
 
+        internal void Resize(Area area)
+        {
+            Area = area;
+        }
+
         private void Move(int by, bool down)
         {
             Area = down ? Area.Offset(by, 0) : Area.Offset(0, by);
@@ -202,6 +207,19 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             ? All.FirstOrDefault(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)) ?? throw InMemoryWorkbooks.BadIndex()
             : Index is int i && i >= 1 && i <= Count ? new InMemoryListColumn(table, i) : throw InMemoryWorkbooks.BadIndex();
 
+        // inserts a column in the table at Position (at its end by default), shifting the table's cells to its right
+        public ListColumn Add(object Position = null)
+        {
+            var index = Position is int i ? i : Count + 1;
+            var area = table.Area;
+            var column = area.Left + index - 1;
+            table.Sheet.Shift(new Area(area.Top, column, area.Bottom, column), true, false);
+            table.Resize(new Area(area.Top, area.Left, area.Bottom, area.Right + 1));
+            var names = new HashSet<string>(All.Select(c => c.Name), StringComparer.OrdinalIgnoreCase);
+            var name = Enumerable.Range(1, Count).Select(n => "Column" + n).First(n => !names.Contains(n));
+            return new InMemoryListColumn(table, index) { Name = name };
+        }
+
         public IEnumerator GetEnumerator()
         {
             return All.ToList().GetEnumerator();
@@ -222,7 +240,11 @@ namespace Microsoft.Office.Interop.Excel.InMemory
 
         internal int Index { get; }
 
-        public string Name => Convert.ToString(table.Sheet.GetCell(table.Area.Top, SheetColumn)?.Value);
+        public string Name
+        {
+            get => Convert.ToString(table.Sheet.GetCell(table.Area.Top, SheetColumn)?.Value);
+            set => table.Sheet.SetCell(table.Area.Top, SheetColumn, new InMemoryWorksheet.Cell(value));
+        }
 
         public Range Range => new InMemoryRange(table.Sheet, new[] { new Area(table.Area.Top, SheetColumn, table.Area.Bottom, SheetColumn) });
 

@@ -7,7 +7,7 @@ namespace RalneRa.Connectors.UI
     /// </summary>
     internal partial class ApiKeyDialog : Window
     {
-        public ApiKeyDialog(VM.ApiKeyVM apiKeyVM)
+        public ApiKeyDialog(RalneRa.Apps.Http.XamlApiKeyPrompter.ApiKeyVM apiKeyVM)
         {
             InitializeComponent();
             DataContext = apiKeyVM;

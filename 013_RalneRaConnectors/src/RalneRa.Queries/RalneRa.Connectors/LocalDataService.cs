@@ -95,7 +95,7 @@ namespace RalneRa.Connectors
         {
             progressObserver.CurrentOperation = "Reading data from remote...";
             ITabular remoteData = await query.GetDataAsync(connectionCredentials, progressObserver);
-            await remoteData.EnsureLoadedAsync(TabularLoadScope.Data, progressObserver);
+            await remoteData.EnsureLoadedAsync(TabularLoadScope.Full, progressObserver);
 
             LocalTabular localTabular = null;
             this.excelAccessor.Run(app =>

@@ -26,7 +26,7 @@ namespace RalneRa.Apps.Http
             return result == true ? Task.FromResult(vm.ApiKey) : throw new OperationCanceledException();
         }
 
-        private class ApiKeyVM : IPromptVM
+        public class ApiKeyVM : IPromptVM
         {
             public string ApiKey { get; set; }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using RalneRa.Data;
+using RalneRa.Tools;
 using Thingie.WPF;
 using Syncfusion.Licensing;
 using Syncfusion.UI.Xaml.Grid;

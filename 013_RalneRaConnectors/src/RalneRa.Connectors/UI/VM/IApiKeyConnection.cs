@@ -15,6 +15,6 @@ public interface IApiKeyConnection : IConnection
 	void Initialize(string accountId, string accountName);
 
 	IConnectionCredentials ApiKeyToCredentials(string apiKey);
-	Task<CredentialsEvalResult> EvalCredentialsAsync(IConnectionCredentials credentials, CancellationToken cancellationToken);
+	Task<ApiKeyResult> EvalCredentialsAsync(IConnectionCredentials credentials, CancellationToken cancellationToken);
 	Task<IConnectionCredentials> OAuthLoginAsync(CancellationToken token);
 }

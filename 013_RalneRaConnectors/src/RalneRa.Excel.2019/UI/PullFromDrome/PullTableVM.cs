@@ -1,5 +1,6 @@
 using RalneRa.Apps.Contract;
 using RalneRa.Connectors;
+using RalneRa.Connectors.UI.VM;
 using RalneRa.Tools;
 using System;
 using System.Collections.Generic;

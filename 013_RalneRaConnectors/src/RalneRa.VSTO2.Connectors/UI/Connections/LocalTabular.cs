@@ -78,7 +78,7 @@ namespace RalneRa.Connectors
             progressObserver.CurrentOperation = $"Loading data from remote {Query.Connection.Remote.Name} into table {this.Name}";
 
             var remoteTabular = await Query.GetDataAsync(connectionCredentials, progressObserver);
-            await remoteTabular.EnsureLoadedAsync(TabularLoadScope.Rows, progressObserver);
+            await remoteTabular.EnsureLoadedAsync(TabularLoadScope.Full, progressObserver);
             await UpdateDataFormatAndCacheAsync(progressObserver, remoteTabular, false);
         }
 
@@ -90,7 +90,7 @@ namespace RalneRa.Connectors
             this.Query = await connection.CreateTableAsync(this, connectionCredentials, progressObserver);
 
             var remoteTabular = await Query.GetDataAsync(connectionCredentials, progressObserver);
-            await remoteTabular.EnsureLoadedAsync(TabularLoadScope.Rows, progressObserver);
+            await remoteTabular.EnsureLoadedAsync(TabularLoadScope.Full, progressObserver);
             remoteTabular.UpdateFrom(Query.IdColumnName, this);
             await remoteTabular.SaveChangesAsync(progressObserver);
 
@@ -99,7 +99,7 @@ namespace RalneRa.Connectors
 
         public async Task UpdateDataFormatAndCacheAsync(IProgressObserver progressObserver, ITabular remoteTabular, bool isNew)
         {
-            await EnsureLoadedAsync(TabularLoadScope.Rows, progressObserver);
+            await EnsureLoadedAsync(TabularLoadScope.Full, progressObserver);
 
             this.EnsureColumnsExist(remoteTabular.Columns.Select(c => c.Name), this.Columns.Count(c => !c.IsHidden));
 
@@ -137,12 +137,12 @@ namespace RalneRa.Connectors
             if (Query == null)
                 throw new InvalidOperationException($"Can't compare changes, table {Name} doesn't have a query assigned!");
 
-            await EnsureLoadedAsync(TabularLoadScope.Rows, progressObserver);
+            await EnsureLoadedAsync(TabularLoadScope.Full, progressObserver);
 
             progressObserver.CurrentOperation = $"Detecting local and remote changes...";
 
             var remoteTabular = await Query.GetDataAsync(connectionCredentials, progressObserver);
-            await remoteTabular.EnsureLoadedAsync(TabularLoadScope.Rows, progressObserver);
+            await remoteTabular.EnsureLoadedAsync(TabularLoadScope.Full, progressObserver);
 
             if (!tableDataCache.TryGetTabularSnapshot(Name, out var originTabular))
                 originTabular = remoteTabular.Snapshot();

@@ -1,3 +1,4 @@
+using RalneRa.Apps;
 using RalneRa.Data;
 using Thingie.WPF;
 

@@ -5,16 +5,14 @@ namespace RalneRa.Connectors.UI.VM
 	using RalneRa.Apps.Contract;
 	using RalneRa.Connectors.UI.Diff;
 	using RalneRa.Data;
-	using RalneRa.Data.Workbook;
+	using RalneRa.Apps;
 	using RalneRa.FileSystem;
 	using RalneRa.Tools;
-	using Syncfusion.Windows.Shared;
 	using System;
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Threading.Tasks;
 	using Thingie.WPF;
-	using Thingie.WPF.Presenters;
 
 	class ConnectorRootVM
 	{
@@ -573,7 +571,7 @@ namespace RalneRa.Connectors.UI.VM
 			{
 				StartAsyncTask(async o =>
 				{
-					await EditLinkAsync(t.Name, t.Query, useCurrentConnection: true);
+					(await EditLinkAsync(t.Name, t.Query, useCurrentConnection: true)).Do(q => t.Query = q);
 				}, "Loading query information for table " + t.Name);
 			}
 		}
