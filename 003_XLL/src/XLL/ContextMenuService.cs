@@ -125,8 +125,7 @@ namespace RalneRa.XLL
                 {
                     var control = (CommandBarControl) a.CommandBars.FindControl(controlType, controlId,
                         GetHashCode().ToString(), Type.Missing);
-                    if (control != null) // not created before the next workbook activation
-                        action(control);
+                    action(control);
                 });
             }
 
