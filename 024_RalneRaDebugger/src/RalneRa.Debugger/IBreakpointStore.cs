@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using RalneRa.Tools;
 
 namespace RalneRa.Debugger
 {

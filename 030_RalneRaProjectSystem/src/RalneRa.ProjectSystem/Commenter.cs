@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RalneRa.Tools;
 using System.Text.RegularExpressions;
 
 namespace RalneRa.ProjectSystem;

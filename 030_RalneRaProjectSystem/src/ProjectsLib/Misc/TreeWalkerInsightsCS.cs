@@ -5,6 +5,7 @@ using RalneRa.ProjectSystem.CodeAnalysis;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using RalneRa.Tools;
 using System.Text;
 using System.Xml.Linq;
 

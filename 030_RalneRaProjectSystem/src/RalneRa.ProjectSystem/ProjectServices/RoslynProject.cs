@@ -194,14 +194,14 @@ namespace RalneRa.ProjectSystem.ProjectServices
 
         protected override CodeFile CreateCodeFile(string path)
         {
-            if (Configuration.Language == Language.vb)
+            if (Configuration.Language == Apps.Language.VisualBasic)
                 return new VbFileItem(this, RoslynWorkspace, path, licenseManager, BreakpointsStore);
             return new CsFileItem(this, RoslynWorkspace, path, licenseManager, BreakpointsStore);
         }
 
         protected override CodeFile CreateCodeFile(string folderPath, string name)
         {
-            if (Configuration.Language == Language.vb)
+            if (Configuration.Language == Apps.Language.VisualBasic)
                 return new VbFileItem(this, RoslynWorkspace, PathResolver.ConstructPath(folderPath, name, "vb"), licenseManager, BreakpointsStore);
             else
                 return new CsFileItem(this, RoslynWorkspace, PathResolver.ConstructPath(folderPath, name, "cs"), licenseManager, BreakpointsStore);
@@ -209,7 +209,7 @@ namespace RalneRa.ProjectSystem.ProjectServices
 
         protected override bool IsCompiledCodeFile(CodeFile file)
         {
-            if (Configuration.Language == Language.vb)
+            if (Configuration.Language == Apps.Language.VisualBasic)
                 return file is VbFileItem;
             else
                 return file is CsFileItem;

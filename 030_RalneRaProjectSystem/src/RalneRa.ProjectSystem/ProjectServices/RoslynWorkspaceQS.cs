@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using DiffMatchPatch;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.Text;
 using Microsoft.VisualBasic;
@@ -10,6 +11,7 @@ using RalneRa.Apps;
 using RalneRa.Apps.Contract;
 using RalneRa.ProjectSystem.Compilation;
 using RalneRa.ProjectSystem.Tools;
+using RalneRa.Tools;
 
 namespace RalneRa.ProjectSystem.ProjectServices
 {
@@ -155,7 +157,7 @@ namespace RalneRa.ProjectSystem.ProjectServices
 
         private ICompilationProvider GetCompilationProvider(Language language)
         {
-            if (language == Language.VB)
+            if (language == Language.VisualBasic)
             {
                 return new CompilationProviderVB();
             }
@@ -167,7 +169,7 @@ namespace RalneRa.ProjectSystem.ProjectServices
 
         private IEnumerable<MetadataReference> GetReferences(ProjectConfiguration configuration)
         {
-            var initial = configuration.Language == Language.VB ?
+            var initial = configuration.Language == Language.VisualBasic ?
                 new MetadataReference[] { AssemblyHelper.GetReference(typeof(VBMath).Assembly.Location) } :
                 Array.Empty<PortableExecutableReference>();
 

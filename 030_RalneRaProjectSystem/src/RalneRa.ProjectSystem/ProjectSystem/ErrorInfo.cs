@@ -1,4 +1,3 @@
-using RalneRa.Data.Tools;
 using RalneRa.ProjectSystem.Symbols;
 using RalneRa.ProjectSystem.Symbols.Base;
 

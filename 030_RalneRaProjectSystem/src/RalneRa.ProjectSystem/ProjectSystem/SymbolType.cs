@@ -113,6 +113,12 @@ namespace RalneRa.ProjectSystem
         Discard,
 
         Unknown,
-        SQLWindow       
+        SQLWindow,
+        FileCs,
+        FileVb,
+        ProjectCs,
+        ProjectVb,
+        EditorAndVsImageModule,
+        EditorAndVsImageNamespace
     }
 }

@@ -454,9 +454,9 @@ namespace RalneRa.ProjectSystem.CodeAnalysis
                         return property.Type.ToDisplayString(TreeWalkerVB.DisplayFormat) + " " + base.DisplayName;
                     }
 
-                    if (this._symbol is IFieldSymbol field)
+                    if (this._symbol is IFieldSymbol @field)
                     {
-                        return field.Type.ToDisplayString(TreeWalkerVB.DisplayFormat) +
+                        return @field.Type.ToDisplayString(TreeWalkerVB.DisplayFormat) +
                                " " + base.DisplayName;
                     }
 

@@ -2,6 +2,7 @@ using RalneRa.Engines;
 using RalneRa.ProjectSystem.Symbols.Base;
 using System.Collections.Generic;
 using System.Linq;
+using RalneRa.Tools;
 
 namespace RalneRa.ProjectSystem.Symbols
 {

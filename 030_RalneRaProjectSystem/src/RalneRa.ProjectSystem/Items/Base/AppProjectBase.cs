@@ -14,7 +14,6 @@ using Torbenex.Client;
 using RalneRa.Apps.Contract;
 using RalneRa.Data;
 using RalneRa.Data.Context;
-using RalneRa.Data.Workbook;
 using RalneRa.ProjectSystem.Compilation;
 using RalneRa.ProjectSystem.ProjectServices;
 using RalneRa.ProjectSystem.ProjectServices.Implementation;
@@ -84,7 +83,7 @@ namespace RalneRa.ProjectSystem
 
 		protected ITemplateProvider GetTemplateProvider(Language language)
 		{			
-			if (language == Language.VB)
+			if (language == Language.VisualBasic)
 				return new TemplateProviderVB();
 
 			return new TemplateProviderCS();
@@ -146,7 +145,7 @@ namespace RalneRa.ProjectSystem
 			return CreateDataContextFile(name,
 				(clsName, nsName) => {
 					using var workbookContext = new WorkbookDataContext(Container.Resolve<IWorkbookAccessor>(), syncRunner, new NopWorkbookEventsSource());
-					workbookContext.EnsureInitializedAsync().Wait();
+					workbookContext.EnsureInitializedAsync(CancellationToken.None).Wait();
 					return TemplateProvider.TemplateWorkbookDataContextClass(nsName, name, workbookContext);
 				},
 				new[] { "RalneRa.Data.Workbook.dll" },
@@ -284,15 +283,15 @@ namespace RalneRa.ProjectSystem
 						
 						excelFunctionAttribute.Name = excelFunctionAttribute.Name ?? method.Name;
 						
-						FunctionKind functionKind = FunctionKind.Return;
+						FunctionKind functionKind = FunctionKind.Sync;
 						if (typeof(IValueStream).IsAssignableFrom(method.ReturnType))
 						{
-							functionKind = FunctionKind.Observer;
+							functionKind = FunctionKind.Observable;
 						}
 						else if (method.ReturnType.IsGenericType &&
 						         method.ReturnType.GetGenericTypeDefinition() == typeof(Task<>))
 						{
-							functionKind = FunctionKind.ReturnAsync;
+							functionKind = FunctionKind.Async;
 						}
 						
 						bool cancellableExcelFunction = parameters.LastOrDefault()?.ParameterType == typeof(CancellationToken);							

@@ -28,10 +28,10 @@ namespace RalneRa.ProjectSystem.ProjectServices.Implementation
         }
         public Assembly GetAssembly(string name)
         {
-            Assembly a = LoadAssemblyFrom(name + ".dll", referencesCollection.GetReferences(hostRuntime: true, implicitOnly: true, excludeBcl: false, excludeItemDlls: true, excludeProjectReferences: true, excludeFsi: false));
+            Assembly a = LoadAssemblyFrom(name + ".dll", referencesCollection.GetReferences(includeRalneRaReferences: true, includeLocalReferences: false, includeFrameworkReferences: true, includeNugetReferences: false, includeProjectLibReferences: false));
             if (a == null)
             {
-                a = LoadAssemblyFrom(name + ".dll", referencesCollection.GetReferences(hostRuntime: false, implicitOnly: false, excludeBcl: false, excludeItemDlls: false, excludeProjectReferences: false, excludeFsi: true));
+                a = LoadAssemblyFrom(name + ".dll", referencesCollection.GetReferences(true, true, true, true, true, includeProjectBinDlls: true));
             }
             return a;
         }
@@ -48,7 +48,7 @@ namespace RalneRa.ProjectSystem.ProjectServices.Implementation
         {
             if (!itemAssemblies.TryGetValue(dll, out Assembly a))
             {
-                a = LoadAssemblyFrom(dll.NameWithExtension, referencesCollection.GetReferences(hostRuntime: false, implicitOnly: false, excludeBcl: false, excludeItemDlls: false, excludeProjectReferences: true, excludeFsi: true));
+                a = LoadAssemblyFrom(dll.NameWithExtension, referencesCollection.GetReferences(true, true, true, true, true, includeProjectBinDlls: true));
                 if (a == null)
                 {
                     throw new ArgumentException("No assembly was found for item " + dll.Path + "! This item does not appear to be registered in this project.");

@@ -1,5 +1,3 @@
-using RalneRa.Data.Workbook;
-using RalneRa.DataStore;
 using RalneRa.Tools;
 
 namespace RalneRa.ProjectSystem

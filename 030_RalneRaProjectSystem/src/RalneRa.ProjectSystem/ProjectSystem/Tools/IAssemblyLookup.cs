@@ -1,5 +1,4 @@
 using Microsoft.CodeAnalysis;
-using File = RalneRa.FileSystem.File;
 using RalneRa.Tools;
 
 namespace RalneRa.ProjectSystem.Tools

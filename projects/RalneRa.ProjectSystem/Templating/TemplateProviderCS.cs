@@ -1,0 +1,161 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RalneRa.Data;
+using RalneRa.Engines;
+using RalneRa.ProjectSystem.Tools;
+
+namespace RalneRa.ProjectSystem.Items.Templating
+{
+    public class TemplateProviderCS : ITemplateProvider
+    {
+        public string ClassFileExtension => "cs";
+
+        private static string InNamespace(string classNamespace, string usings, string body) => $@"{usings}
+namespace {classNamespace}
+{{
+{body}
+}}
+";
+
+        public string TemplateNewClass(string classNamespace, string className) => InNamespace(classNamespace, "using System;", $@"    public class {className}
+    {{
+    }}");
+
+        public string TemplateApplicationClass(string classNamespace, string className) => InNamespace(classNamespace, "using RalneRa.Apps;\r\nusing RalneRa.Apps.Contract;", $@"    public class {className} : AppBase
+    {{
+        public {className}(IAppHost host) : base(host)
+        {{
+        }}
+    }}");
+
+        public string TemplateComponentClass(string classNamespace, string className) => InNamespace(classNamespace, "using RalneRa.Apps;", $@"    public class {className} : ComponentBase
+    {{
+    }}");
+
+        public string TemplateSettingsClass(string classNamespace, string className) => InNamespace(classNamespace, "using RalneRa.Apps;", $@"    public class {className} : ISettings
+    {{
+        public string Greeting {{ get; set; }} = ""Hello"";
+
+        public void OnUpdated()
+        {{
+        }}
+    }}");
+
+        public string TemplateFunctionsClass(string classNamespace, string className) => InNamespace(classNamespace, "using RalneRa.Apps;", $@"    public class {className}
+    {{
+        [ExcelFunction(Description = ""Greets the given name."")]
+        public string {className}Hello([ExcelArgument(Description = ""Name to greet"")] string name) => ""Hello "" + name;
+    }}");
+
+        public string TemplateNewRibbonClass(string classNamespace, string className) => InNamespace(classNamespace, "using RalneRa.Apps;", $@"    public class {className} : RibbonBase
+    {{
+        public override string GetRibbonUI() => @""<customUI xmlns='http://schemas.microsoft.com/office/2006/01/customui'><ribbon><tabs>
+<tab id='{className}Tab' label='{className}'><group id='{className}Group' label='{className}'>
+<button id='{className}Button' label='Click me' onAction='{className}Button_Click' /></group></tab></tabs></ribbon></customUI>"";
+
+        public void {className}Button_Click()
+        {{
+        }}
+    }}");
+
+        public string TemplateContextCommandClass(string classNamespace, string className) => InNamespace(classNamespace, "using RalneRa.Apps;", $@"    public class {className} : ContextMenuCommand
+    {{
+        public {className}() : base(""{className}"")
+        {{
+        }}
+
+        public override void Execute()
+        {{
+        }}
+    }}");
+
+        public string TemplateShortcutBindingClass(string classNamespace, string className) => InNamespace(classNamespace, "using System.Windows.Input;\r\nusing RalneRa.Apps.Contract;", $@"    public class {className} : ShortcutBinding
+    {{
+        public override string Name => ""{className}"";
+
+        public override Key Key => Key.F12;
+
+        public override ModifierKeys ModifierKeys => ModifierKeys.Control | ModifierKeys.Shift;
+
+        public override void Execute()
+        {{
+        }}
+    }}");
+
+        public string TemplateWorkbookDataContextClass(string fileNamespace, string fileName, IDataContext context)
+        {
+            var tables = context.Tables.Select(t => (table: t, name: t.Name.EscapeName())).ToList();
+            var properties = tables.Select(t => $@"
+        public {t.name}Table {t.name} => new {t.name}Table(GetTable(""{t.table.Name}""), new RelationshipNavigator(this));");
+            return InNamespace(fileNamespace, "using RalneRa.Apps.Contract;\r\nusing RalneRa.Data;", $@"    public class {fileName} : WorkbookDataContext
+    {{
+        public {fileName}(IWorkbookAccessor workbookAccessor, ISyncRunner syncRunner, IWorkbookDataEventsSource eventsSource)
+            : base(workbookAccessor, syncRunner, eventsSource)
+        {{
+        }}
+{string.Concat(properties)}
+    }}
+{string.Concat(tables.Select(t => TableAccessorClasses(t.table)))}");
+        }
+
+        public string TemplateTableAccessorClass(ITabular table, string classNamespace) => InNamespace(classNamespace, "using RalneRa.Data;", TableAccessorClasses(table));
+
+        private static string TableAccessorClasses(ITabular table)
+        {
+            var name = table.Name.EscapeName();
+            var properties = table.Columns.Where(c => !c.IsHidden).Select(c =>
+            {
+                var type = CodeGenHelper.GetTypeName(c.DataType.BclType);
+                return $@"
+        public {type} {c.Name.EscapeName()} {{ get => ({type})this[""{c.Name}""]; set => this[""{c.Name}""] = value; }}";
+            });
+            return $@"
+    public class {name}Table : TableAccessor<ITabular, {name}Row>
+    {{
+        public {name}Table(ITabular tabular, RelationshipNavigator navigator) : base(tabular, navigator)
+        {{
+        }}
+
+        protected override {name}Row CreateRow(ITabularRow tabularRow, RelationshipNavigator navigator) => new {name}Row(tabularRow, navigator);
+    }}
+
+    public class {name}Row : RowAccessor
+    {{
+        public {name}Row(ITabularRow row, RelationshipNavigator navigator) : base(row, navigator)
+        {{
+        }}
+{string.Concat(properties)}
+    }}
+";
+        }
+
+        public string TemplateCSVDataContextClass(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "CSV files");
+
+        public string TemplateMondayDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "monday.com boards");
+
+        public string TemplateAirTableDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "AirTable tables");
+
+        public string TemplateGoogleSheetsDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "Google sheets");
+
+        private static string DataContextClass(string fileNamespace, string fileName, string source) => InNamespace(fileNamespace,
+            "using System.Collections.Generic;\r\nusing System.Threading;\r\nusing System.Threading.Tasks;\r\nusing RalneRa.Data;", $@"    public class {fileName} : DynamicDataContext
+    {{
+        // Return the {source} this context exposes as tables.
+        protected override Task<IReadOnlyCollection<ITabular>> CreateTablesAsync(CancellationToken cancellationToken)
+            => Task.FromResult<IReadOnlyCollection<ITabular>>(new ITabular[0]);
+    }}");
+
+        public string TemplateScriptComponentClass(string namespaceName, string className, string engineBuilderTypeName, string scriptConnectionName, string query,
+            IEnumerable<string> triggers, IEnumerable<PPParameterInfo> parameterInfos, string tablesFilter, bool includeHiddenColumns)
+            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+
+        public string TemplateScriptFunctionClass(bool includeHeaders, string tableFilterString, bool includeHiddenColumns, string functionName, string namespaceName,
+            string className, string engineBuilderTypeName, string scriptConnectionName, string query, IEnumerable<PPParameterInfo> parameterInfos)
+            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+
+        public string TemplateScriptQueryClass(string namespaceName, string className, string engineBuilderName, string connectionStringName, string tablesFilter,
+            bool includeHiddenColumns, string contents, IEnumerable<PPParameterInfo> parameters, string resultTypeName)
+            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+    }
+}
