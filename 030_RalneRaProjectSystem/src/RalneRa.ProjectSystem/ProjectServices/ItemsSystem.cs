@@ -68,7 +68,7 @@ namespace RalneRa.ProjectSystem.ProjectServices
             {
                 Store_FileDeleted(store, new PathEventArgs(item.Path));
             }
-            foreach (var path in store.GetFiles(e.NewPath))
+            foreach (var path in store.GetFilesRecursive(e.NewPath))
             {
                 Store_FileWritten(store, new PathEventArgs(path));
             }

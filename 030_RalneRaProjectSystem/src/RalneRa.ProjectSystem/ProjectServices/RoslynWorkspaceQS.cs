@@ -170,7 +170,7 @@ namespace RalneRa.ProjectSystem.ProjectServices
         private IEnumerable<MetadataReference> GetReferences(ProjectConfiguration configuration)
         {
             var initial = configuration.Language == Language.VisualBasic ?
-                new MetadataReference[] { AssemblyHelper.GetReference(typeof(VBMath).Assembly.Location) } :
+                AssemblyHelper.TryGetReference("Microsoft.VisualBasic.dll").Map(r => new MetadataReference[] { r }).Reduce(Array.Empty<MetadataReference>()) :
                 Array.Empty<PortableExecutableReference>();
 
             return initial.Union(references.GetReferences(true, true, true, true, true, false).Select(r => r.ToMetadataReference()));

@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using RalneRa.Apps;
+using RalneRa.FileSystem;
+using RalneRa.ProjectSystem;
+using RalneRa.ProjectSystem.ProjectServices;
+using RalneRa.Runtime.Client;
+using RalneRa.Tools.Sync;
+using Unity;
+using Xunit;
+
+namespace RalneRa.Tests.ProjectSystem
+{
+    // Extension projects kept in a temporary folder, as the IDE keeps them under app data\Modules.
+    public class ProjectSystemTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "projects-" + Guid.NewGuid().ToString("N"));
+        private readonly string modules;
+
+        public ProjectSystemTests()
+        {
+            modules = Path.Combine(root, "Modules");
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(root))
+                Directory.Delete(root, true);
+        }
+
+        internal static ExtensionProjectsContainer NewContainer(string modulesFolder, IUnityContainer unityContainer = null, IRuntimeClientAPI runtimeApi = null)
+        {
+            return new ExtensionProjectsContainer(new FileDataStore(modulesFolder), new ExtensionsContainer(Path.Combine(modulesFolder, "..", "Extensions")), runtimeApi,
+                null, new PassthroughSyncRunner(), unityContainer ?? new UnityContainer(), null, null, null);
+        }
+
+        private ExtensionProjectsContainer NewContainer() => NewContainer(modules);
+
+        [Fact]
+        public void Projects_AreCreatedInCSharpAndVB_Listed_Renamed_Reopened_AndDeleted()
+        {
+            var container = NewContainer();
+            var changes = 0;
+            container.ProjectsListChanged += (s, e) => changes++;
+
+            var alpha = container.NewProject("Alpha");
+            var beta = container.NewProject("Beta", Language.VisualBasic);
+
+            Assert.Equal(new[] { "Alpha", "Beta" }, container.Projects.Select(p => p.Name).OrderBy(n => n));
+            Assert.Equal("Alpha", ProjectConfiguration.FromJsonString(File.ReadAllText(Path.Combine(modules, "Alpha", "project.config"))).Name);
+            Assert.True(File.Exists(Path.Combine(modules, "Alpha", "App.cs")));
+            Assert.True(File.Exists(Path.Combine(modules, "Beta", "Class1.vb")));
+            Assert.Equal(Language.VisualBasic, beta.Configuration.Language);
+
+            container.Rename(alpha, "Gamma");
+            Assert.Equal("Gamma", alpha.Name);
+            Assert.False(Directory.Exists(Path.Combine(modules, "Alpha")));
+
+            var reopened = NewContainer();
+            var gamma = reopened.Projects.Single(p => p.Name == "Gamma");
+            Assert.Equal(new[] { "App.cs", "Class1.cs", "project.config" }, gamma.GetItems("").Select(i => i.NameWithExtension).OrderBy(n => n));
+            Assert.IsType<ProjectConfigFile>(gamma.ConfigFile);
+
+            container.Delete(beta);
+            Assert.False(Directory.Exists(Path.Combine(modules, "Beta")));
+            Assert.Equal(3, changes);
+        }
+
+        [Fact]
+        public void ItemsFromTemplates_Build_AndTheirMovesRenamesAndDeletesRaiseEvents()
+        {
+            var project = NewContainer().NewProject("Items");
+            var events = new List<string>();
+            project.ItemAdded += (s, e) => events.Add("added " + e.Item.Path);
+            project.ItemMoved += (s, e) => events.Add($"moved {e.OriginalPath} {e.Item.Path}");
+            project.ItemDeleted += (s, e) => events.Add("deleted " + e.Item.Path);
+
+            project.AddComponentFile("Greeter");
+            project.CreateExcelFunctionsFile("Functions");
+            project.AddSettingsFile("Settings");
+            project.AddRibbonClassFile("", "Ribbon");
+            project.AddContextCommandFile("Hello");
+            project.AddShortcutBindingFile("Keys");
+            Assert.Contains("added " + Path.Combine("Components", "Greeter.cs"), events);
+            project.BuildAsync(CancellationToken.None).Wait();
+            Assert.True(project.State.IsBuilt);
+
+            var helper = (CsFileItem)project.AddClassFile(Path.Combine("Tools", "Sub"), "Helper");
+            Assert.Contains("namespace Items.Tools.Sub", helper.Contents);
+            helper.Rename("Helper2");
+            project.MoveFolder("Tools", "Util");
+            project.RemoveCodeItem(project.GetItem<CodeFile>(Path.Combine("Commands", "Hello.cs")));
+
+            var moved = project.GetItem<CsFileItem>(Path.Combine("Util", "Sub", "Helper2.cs"));
+            Assert.Contains("class Helper", moved.Contents);
+            Assert.Contains($"moved {Path.Combine("Tools", "Sub", "Helper.cs")} {Path.Combine("Tools", "Sub", "Helper2.cs")}", events);
+            Assert.Contains("deleted " + Path.Combine("Tools", "Sub", "Helper2.cs"), events);
+            Assert.Contains("added " + Path.Combine("Util", "Sub", "Helper2.cs"), events);
+            Assert.Contains("deleted " + Path.Combine("Commands", "Hello.cs"), events);
+            Assert.False(project.FolderExists("Tools"));
+        }
+    }
+}
