@@ -102,5 +102,52 @@ namespace RalneRa.Tests.ProjectSystem
             Assert.Contains("deleted " + Path.Combine("Commands", "Hello.cs"), events);
             Assert.False(project.FolderExists("Tools"));
         }
+
+        internal const string FunctionsCode = @"using RalneRa.Apps;
+namespace Calc
+{
+    public class Functions
+    {
+        /// <summary>Doubles a number.</summary>
+        [ExcelFunction(Name = ""CALC.TWICE"", Description = ""Doubles"")]
+        public double Twice([ExcelArgument(Description = ""A number"")] double x) => 2 * x;
+    }
+
+    public class Clear : ContextMenuCommand
+    {
+        public Clear() : base(""Clear"") { }
+        public override void Execute() { }
+    }
+}";
+
+        [Fact]
+        public void Build_WritesTheDllPdbDocsAndManifest_ReportsCompileErrorsByFileAndLine_AndBuildsVB()
+        {
+            var container = NewContainer();
+            var project = container.NewProject("Calc");
+            project.AddCodeFile("Functions.cs", FunctionsCode);
+
+            project.BuildAsync(CancellationToken.None).Wait();
+
+            var output = project.TryGetOutput().Reduce(() => null);
+            Assert.StartsWith("Calc.", output.Dll.Name);
+            Assert.Equal(output.Dll.Name, output.Pdb.Name);
+            Assert.Contains("Doubles a number.", System.Text.Encoding.UTF8.GetString(project.GetItem<XmlFile>(output.Xml.Path).Bytes));
+            var manifest = project.GetItem<ManifestFile>(Path.Combine("bin", ApplicationManifest.ManifestFileName)).Manifest;
+            var twice = Assert.Single(manifest.Functions);
+            Assert.Equal(("CALC.TWICE", "Calc.Functions", "Twice", FunctionKind.Sync), (twice.Name, twice.ContainingTypeName, twice.MethodName, twice.Kind));
+            Assert.Equal(new[] { "Clear" }, manifest.ContextMenuCommands);
+            Assert.Equal(output.Dll.NameWithExtension, manifest.MainAssembly);
+
+            project.AddCodeFile("Broken.cs", "namespace Calc\n{\n    class Broken { int x = \"text\"; }\n}");
+            var error = Assert.Single(Assert.Throws<DocumentProcessingException>(() => project.BuildAsync(CancellationToken.None).GetAwaiter().GetResult()).Errors);
+            Assert.Equal(("Broken.cs", 2), (error.CodeFile.Path, error.Line));
+            Assert.Contains("string", error.Message);
+            Assert.Same(error, Assert.Single(error.CodeFile.Errors));
+
+            var vb = container.NewProject("VbCalc", Language.VisualBasic);
+            vb.BuildAsync(CancellationToken.None).Wait();
+            Assert.StartsWith("VbCalc.", vb.TryGetOutput().Reduce(() => null).Dll.Name);
+        }
     }
 }

@@ -18,6 +18,7 @@ using RalneRa.NuGet;
 using RalneRa.NuGet.Pack;
 using RalneRa.Runtime.Client;
 using RalneRa.Runtime.Library;
+using RalneRa.Tests.ProjectSystem;
 using RalneRa.Tests.UI;
 using RalneRa.Tools;
 using RalneRa.Tools.Excel;
@@ -198,6 +199,25 @@ namespace RalneRa.Tests.Runtime
             new API().SendEventWithData("Greet", "Bob");
 
             Assert.Equal("Greet: Hello Bob", Assert.Single(dialogs.Infos));
+        }
+
+        [Fact]
+        public void ProjectBuiltByTheProjectSystem_IsRunByTheRuntime_AndItsFunctionAnswers()
+        {
+            StartRuntime();
+            var projects = ProjectSystemTests.NewContainer(Path.Combine(root, "appdata", "Modules"), runtimeApi: container.Resolve<RuntimeClientAPI>());
+            var project = projects.NewProject("Calc");
+            project.AddCodeFile("Functions.cs", ProjectSystemTests.FunctionsCode);
+            project.BuildAsync(CancellationToken.None).Wait();
+
+            project.Run();
+
+            WaitUntil(() =>
+            {
+                try { return excel.Run("CALC.TWICE", 21.0) is double; }
+                catch (COMException) { return false; }
+            });
+            Assert.Equal(42.0, excel.Run("CALC.TWICE", 21.0));
         }
 
         private IUnityContainer CreateContainer()
