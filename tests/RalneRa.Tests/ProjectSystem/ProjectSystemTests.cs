@@ -5,6 +5,8 @@ using System.Linq;
 using System.Threading;
 using RalneRa.Apps;
 using RalneRa.FileSystem;
+using RalneRa.NuGet;
+using RalneRa.NuGet.Pack;
 using RalneRa.ProjectSystem;
 using RalneRa.ProjectSystem.ProjectServices;
 using RalneRa.Runtime.Client;
@@ -148,6 +150,27 @@ namespace Calc
             var vb = container.NewProject("VbCalc", Language.VisualBasic);
             vb.BuildAsync(CancellationToken.None).Wait();
             Assert.StartsWith("VbCalc.", vb.TryGetOutput().Reduce(() => null).Dll.Name);
+        }
+
+        [Fact]
+        public void References_FromTheLibFolderProjectConfigAndNuGetPackages_AreCompiledAgainstAndCopiedToBin()
+        {
+            var bin = AppDomain.CurrentDomain.BaseDirectory;
+            var project = NewContainer().NewProject("Refs");
+            project.AddLibDll(Path.Combine(bin, "RalneRa.Tests.SampleApp.dll"));
+            project.ConfigFile.UpdateConfiguration(c => c.References.Add(Path.Combine(bin, "Humanizer.dll")));
+            var json = Path.Combine(bin, "Newtonsoft.Json.dll");
+            project.AddPackageAsync(new Dependency(new PackageMetadata("Json", "13.0.3"),
+                new[] { new PackageContentsInfo(new PackageId("Json", "13.0.3"), "feed", new[] { new PackageFileInfo(json, "Newtonsoft.Json.dll") }) })).Wait();
+            project.AddCodeFile("Uses.cs", "class Uses { object[] types = { typeof(RalneRa.Tests.SampleApp.Greetings), typeof(Humanizer.StringHumanizeExtensions), typeof(Newtonsoft.Json.JsonConvert) }; }");
+
+            project.BuildAsync(CancellationToken.None).Wait();
+
+            var binFiles = project.GetItems("bin").Select(i => i.NameWithExtension).ToList();
+            Assert.Contains("RalneRa.Tests.SampleApp.dll", binFiles);
+            Assert.Contains("Humanizer.dll", binFiles);
+            Assert.Contains("Newtonsoft.Json.dll", binFiles);
+            Assert.DoesNotContain("RalneRa.Apps.Contract.dll", binFiles);
         }
     }
 }

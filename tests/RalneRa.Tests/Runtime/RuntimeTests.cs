@@ -220,6 +220,36 @@ namespace RalneRa.Tests.Runtime
             Assert.Equal(42.0, excel.Run("CALC.TWICE", 21.0));
         }
 
+        [Fact]
+        public void PublishedProject_IsInstalledByPackageHandler_AndTheRuntimeFindsItsManifest()
+        {
+            var appData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            var packages = Environment.GetEnvironmentVariable("NUGET_PACKAGES");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(root, "config")).FullName);
+            Environment.SetEnvironmentVariable("NUGET_PACKAGES", Path.Combine(root, "packages"));
+            try
+            {
+                var feed = Directory.CreateDirectory(Path.Combine(root, "feed")).FullName;
+                new PackageHandler().UpdatePackageSources(new[] { new NugetFeed("Local", feed, true, null, null, FeedTypes.PackagesAndExtensions) });
+                var project = ProjectSystemTests.NewContainer(Path.Combine(root, "appdata", "Modules")).NewProject("Calc");
+                project.AddCodeFile("Functions.cs", ProjectSystemTests.FunctionsCode);
+                project.ConfigFile.UpdateConfiguration(c => c.Authors = "Acme");
+
+                project.PublishAsync("Local").Wait();
+                var extensions = container.Resolve<FolderApplicationsContainer>();
+                new PackageHandler().InstallPackageAsync(new PackageId("Calc", "1.0.0"), extensions, CancellationToken.None).Wait();
+
+                var manifest = extensions.GetManifests().Single().Manifest;
+                Assert.Equal("CALC.TWICE", manifest.Functions.Single().Name);
+                Assert.True(manifest.DllFilesCollection.VerifyFileHash(manifest.MainAssembly, File.ReadAllBytes(Path.Combine(root, "appdata", "Extensions", "Calc", manifest.MainAssembly))));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
+                Environment.SetEnvironmentVariable("NUGET_PACKAGES", packages);
+            }
+        }
+
         private IUnityContainer CreateContainer()
         {
             var c = (IUnityContainer)typeof(RuntimeAddin).GetMethod("InitializeContainer", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
