@@ -57,7 +57,7 @@ namespace RalneRa.ProjectSystem.ProjectServices
         public Globals(RalneRa.Data.IDataContext context, Unity.IUnityContainer container) : base(context, container)
         {{
             var navigator = new RalneRa.Data.RelationshipNavigator(context);{string.Concat(tables.Select(t => $@"
-            {t.name} = new {t.name}Table(context.GetTable(""{t.table.Name}""), navigator);"))}
+            {t.name} = new {t.name}Table(RalneRa.Data.IDataContextExtensions.GetTable(context, ""{t.table.Name}""), navigator);"))}
         }}
 {string.Concat(tables.Select(t => $@"
         public {t.name}Table {t.name} {{ get; }}"))}

@@ -87,7 +87,7 @@ namespace {classNamespace}
         {
             var tables = context.Tables.Select(t => (table: t, name: t.Name.EscapeName())).ToList();
             var properties = tables.Select(t => $@"
-        public {t.name}Table {t.name} => new {t.name}Table(GetTable(""{t.table.Name}""), new RelationshipNavigator(this));");
+        public {t.name}Table {t.name} => new {t.name}Table(this.GetTable(""{t.table.Name}""), new RelationshipNavigator(this));");
             return InNamespace(fileNamespace, "using RalneRa.Apps.Contract;\r\nusing RalneRa.Data;", $@"    public class {fileName} : WorkbookDataContext
     {{
         public {fileName}(IWorkbookAccessor workbookAccessor, ISyncRunner syncRunner, IWorkbookDataEventsSource eventsSource)

@@ -105,7 +105,7 @@ End Namespace
 
         Public ReadOnly Property {t.name} As {t.name}Table
             Get
-                Return New {t.name}Table(GetTable(""{t.table.Name}""), New RelationshipNavigator(Me))
+                Return New {t.name}Table(Me.GetTable(""{t.table.Name}""), New RelationshipNavigator(Me))
             End Get
         End Property");
             return InNamespace(fileNamespace, "Imports RalneRa.Apps.Contract\r\nImports RalneRa.Data", $@"    Public Class {fileName}

@@ -3,13 +3,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Microsoft.Office.Interop.Excel;
+using Microsoft.Office.Interop.Excel.InMemory;
 using RalneRa.Apps;
+using RalneRa.Apps.Contract;
+using RalneRa.Data;
 using RalneRa.FileSystem;
 using RalneRa.NuGet;
 using RalneRa.NuGet.Pack;
 using RalneRa.ProjectSystem;
 using RalneRa.ProjectSystem.ProjectServices;
 using RalneRa.Runtime.Client;
+using RalneRa.Tools.Excel;
 using RalneRa.Tools.Sync;
 using Unity;
 using Xunit;
@@ -105,7 +110,11 @@ namespace RalneRa.Tests.ProjectSystem
             Assert.False(project.FolderExists("Tools"));
         }
 
-        internal const string FunctionsCode = @"using RalneRa.Apps;
+        internal const string FunctionsCode = @"using Microsoft.Office.Interop.Excel;
+using Microsoft.Office.Interop.Excel.InMemory;
+using RalneRa.Apps;
+using RalneRa.Apps.Contract;
+using RalneRa.Data;
 namespace Calc
 {
     public class Functions
@@ -171,6 +180,31 @@ namespace Calc
             Assert.Contains("Humanizer.dll", binFiles);
             Assert.Contains("Newtonsoft.Json.dll", binFiles);
             Assert.DoesNotContain("RalneRa.Apps.Contract.dll", binFiles);
+        }
+
+        [Fact]
+        public void DataContextFile_OverAWorkbookTable_GeneratesATypedContextThatTheBuildCompiles()
+        {
+            var workbook = new InMemoryApplication().Workbooks.Add();
+            Worksheet sheet = workbook.Worksheets[1];
+            sheet.get_Range("A1", "B3").Value = new object[,] { { "Name", "Age" }, { "Ann", 30.0 }, { "Bob", 20.0 } };
+            sheet.ListObjects.AddEx(XlListObjectSourceType.xlSrcRange, sheet.get_Range("A1", "B3"), null, XlYesNoGuess.xlYes).Name = "People";
+            var runner = new PassthroughSyncRunner();
+            var unity = new UnityContainer()
+                .RegisterInstance<IWorkbookAccessor>(new SimpleWorkbookAccessor(workbook, runner))
+                .RegisterInstance<ISyncRunner>(runner)
+                .RegisterInstance<IWorkbookDataEventsSource>(new NopWorkbookEventsSource());
+            var project = NewContainer(modules, unity).NewProject("Shop");
+
+            project.CreateWorkbookDataContextFile("Book");
+            project.AddCodeFile("Ages.cs", "namespace Shop { public static class Ages { public static object First(Shop.Data.Book book) => System.Linq.Enumerable.First(book.People).Age; } }");
+            project.BuildAsync(CancellationToken.None).Wait();
+
+            var contextType = Assert.Single(project.Configuration.DataContextTypes);
+            Assert.StartsWith("Shop.Data.Book, Shop.Book.", contextType);
+            Assert.Contains(project.GetLibDlls(), d => contextType.EndsWith(d.Name));
+            Assert.Contains("RalneRa.Data.Workbook.dll", project.Configuration.References);
+            Assert.Contains(project.GetItems("bin"), i => contextType.EndsWith(i.Name));
         }
     }
 }

@@ -143,7 +143,7 @@ namespace RalneRa.ProjectSystem
 		public virtual CodeFile CreateWorkbookDataContextFile(string name, string relativeFolderPath = "Data")
 		{
 			return CreateDataContextFile(name,
-				(clsName, nsName) => {
+				(nsName, clsName) => {
 					using var workbookContext = new WorkbookDataContext(Container.Resolve<IWorkbookAccessor>(), syncRunner, new NopWorkbookEventsSource());
 					workbookContext.EnsureInitializedAsync(CancellationToken.None).Wait();
 					return TemplateProvider.TemplateWorkbookDataContextClass(nsName, name, workbookContext);
