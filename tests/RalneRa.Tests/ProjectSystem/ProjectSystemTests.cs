@@ -22,6 +22,7 @@ using Xunit;
 namespace RalneRa.Tests.ProjectSystem
 {
     // Extension projects kept in a temporary folder, as the IDE keeps them under app data\Modules.
+    [Collection("AppData")]
     public class ProjectSystemTests : IDisposable
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "projects-" + Guid.NewGuid().ToString("N"));
@@ -110,11 +111,7 @@ namespace RalneRa.Tests.ProjectSystem
             Assert.False(project.FolderExists("Tools"));
         }
 
-        internal const string FunctionsCode = @"using Microsoft.Office.Interop.Excel;
-using Microsoft.Office.Interop.Excel.InMemory;
-using RalneRa.Apps;
-using RalneRa.Apps.Contract;
-using RalneRa.Data;
+        internal const string FunctionsCode = @"using RalneRa.Apps;
 namespace Calc
 {
     public class Functions
