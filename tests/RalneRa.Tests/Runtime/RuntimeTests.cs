@@ -18,6 +18,7 @@ using RalneRa.NuGet;
 using RalneRa.NuGet.Pack;
 using RalneRa.Runtime.Client;
 using RalneRa.Runtime.Library;
+using RalneRa.Tests.ProjectSystem;
 using RalneRa.Tests.UI;
 using RalneRa.Tools;
 using RalneRa.Tools.Excel;
@@ -210,6 +211,55 @@ namespace RalneRa.Tests.Runtime
             new API().SendEventWithData("Greet", "Bob");
 
             Assert.Equal("Greet: Hello Bob", Assert.Single(dialogs.Infos));
+        }
+
+        [Fact]
+        public void ProjectBuiltByTheProjectSystem_IsRunByTheRuntime_AndItsFunctionAnswers()
+        {
+            StartRuntime();
+            var projects = ProjectSystemTests.NewContainer(Path.Combine(root, "appdata", "Modules"), runtimeApi: container.Resolve<RuntimeClientAPI>());
+            var project = projects.NewProject("Calc");
+            project.AddCodeFile("Functions.cs", ProjectSystemTests.FunctionsCode);
+            project.BuildAsync(CancellationToken.None).Wait();
+
+            project.Run();
+
+            WaitUntil(() =>
+            {
+                try { return excel.Run("CALC.TWICE", 21.0) is double; }
+                catch (COMException) { return false; }
+            });
+            Assert.Equal(42.0, excel.Run("CALC.TWICE", 21.0));
+        }
+
+        [Fact]
+        public void PublishedProject_IsInstalledByPackageHandler_AndTheRuntimeFindsItsManifest()
+        {
+            var appData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            var packages = Environment.GetEnvironmentVariable("NUGET_PACKAGES");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(root, "config")).FullName);
+            Environment.SetEnvironmentVariable("NUGET_PACKAGES", Path.Combine(root, "packages"));
+            try
+            {
+                var feed = Directory.CreateDirectory(Path.Combine(root, "feed")).FullName;
+                new PackageHandler().UpdatePackageSources(new[] { new NugetFeed("Local", feed, true, null, null, FeedTypes.PackagesAndExtensions) });
+                var project = ProjectSystemTests.NewContainer(Path.Combine(root, "appdata", "Modules")).NewProject("Calc");
+                project.AddCodeFile("Functions.cs", ProjectSystemTests.FunctionsCode);
+                project.ConfigFile.UpdateConfiguration(c => c.Authors = "Acme");
+
+                project.PublishAsync("Local").Wait();
+                var extensions = container.Resolve<FolderApplicationsContainer>();
+                new PackageHandler().InstallPackageAsync(new PackageId("Calc", "1.0.0"), extensions, CancellationToken.None).Wait();
+
+                var manifest = extensions.GetManifests().Single().Manifest;
+                Assert.Equal("CALC.TWICE", manifest.Functions.Single().Name);
+                Assert.True(manifest.DllFilesCollection.VerifyFileHash(manifest.MainAssembly, File.ReadAllBytes(Path.Combine(root, "appdata", "Extensions", "Calc", manifest.MainAssembly))));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
+                Environment.SetEnvironmentVariable("NUGET_PACKAGES", packages);
+            }
         }
 
         private IUnityContainer CreateContainer()
