@@ -30,9 +30,9 @@ namespace RalneRa.ProjectSystem
         /// <summary>
         /// Wraps a single parse result, these object can be used for multiple analysis
         /// </summary>
-        IAnalysis Analyze(string input, int caretPosition, IEnumerable<ItemsCatalog.CatalogItemBase> itemsCatalog);
+        IAnalysis Analyze(string input, int caretPosition, IEnumerable<CatalogItemBase> itemsCatalog);
         
-        Task<IAnalysis> AnalyzeAsync(string input, int caretPosition, IEnumerable<ItemsCatalog.CatalogItemBase> itemsCatalog, CancellationToken cancellationToken);
+        Task<IAnalysis> AnalyzeAsync(string input, int caretPosition, IEnumerable<CatalogItemBase> itemsCatalog, CancellationToken cancellationToken);
 
         FormattingResult Format(string text, int caretPosition);
     }
