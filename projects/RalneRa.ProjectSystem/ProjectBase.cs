@@ -42,6 +42,8 @@ namespace RalneRa.ProjectSystem.ProjectServices.Implementation
 
         protected IDataStore DataStore { get; }
 
+        public Rid SourceRid => DataStore.GetRid("");
+
         protected IItemsSystem ItemsSystem { get; private set; }
 
         protected IPackageContainer NugetService => nugetService;

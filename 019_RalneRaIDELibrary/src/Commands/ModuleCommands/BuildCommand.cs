@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using RalneRa.Model;
 using ProjectSystem = RalneRa.ProjectSystem;
 using RalneRa.IDE.Library.Resources;
-using RalneRa.UI.Main.Dialogs;
-using RalneRa.UI.Main.ViewModels;
 using RalneRa.Debugger;
 using RalneRa.Common.UI;
 using RalneRa.Apps.Contract;

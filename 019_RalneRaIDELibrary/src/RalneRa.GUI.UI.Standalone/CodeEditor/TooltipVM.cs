@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Media.Imaging;
 using RalneRa.IDE.Library.Resources;
 using RalneRa.ProjectSystem;
-using RalneRa.ProjectSystem.Sql.Compiler;
 using RalneRa.ProjectSystem.Symbols.Base;
 using ResourcesHelperIDE = RalneRa.IDE.Library.Resources.ResourcesHelperIDE;
 

@@ -15,6 +15,7 @@ namespace Thingie.WPF.Controls.ObjectExplorer
         private bool isSelected;
         private bool isVisible = true;
         private bool? isChecked;
+        private bool isInEditMode;
         private ObservableCollection<NodeVM> nodes;
 
         public NodeVM(string name)
@@ -86,6 +87,16 @@ namespace Thingie.WPF.Controls.ObjectExplorer
             {
                 isChecked = value;
                 OnPropertyChanged(nameof(IsChecked));
+            }
+        }
+
+        public bool IsInEditMode
+        {
+            get => isInEditMode;
+            set
+            {
+                isInEditMode = value;
+                OnPropertyChanged(nameof(IsInEditMode));
             }
         }
 

@@ -20,6 +20,20 @@ namespace Thingie.WPF.Controls.ObjectExplorer
                 node.ApplyFilter(segments, new List<string>());
         }
 
+        private void edit_KeyDown(object sender, KeyEventArgs e)
+        {
+            var edit = (TextBox)sender;
+            if (e.Key == Key.Enter)
+                ((NodeVM)edit.DataContext).Rename(edit.Text);
+            if (e.Key == Key.Enter || e.Key == Key.Escape)
+                ((NodeVM)edit.DataContext).IsInEditMode = false;
+        }
+
+        private void edit_LostFocus(object sender, System.Windows.RoutedEventArgs e)
+        {
+            ((NodeVM)((TextBox)sender).DataContext).IsInEditMode = false;
+        }
+
         private void tree_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             if (tree.SelectedItem is NodeVM node && node.CanActivate())

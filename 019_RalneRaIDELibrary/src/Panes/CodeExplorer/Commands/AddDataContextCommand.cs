@@ -1,6 +1,5 @@
 using RalneRa.Apps.Contract;
 using RalneRa.Common;
-using RalneRa.Data.WorkbookData;
 using RalneRa.ProjectSystem;
 using RalneRa.UI.Panes.CodeExplorer.Nodes;
 using RalneRa.IDE.Library.Resources;

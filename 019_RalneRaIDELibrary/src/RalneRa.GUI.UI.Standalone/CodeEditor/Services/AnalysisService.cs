@@ -4,7 +4,6 @@ using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Threading;
 using System.Threading.Tasks;
-using RalneRa.IDE.Library.UI.Panes.CodeEditor;
 using RalneRa.ProjectSystem;
 using RalneRa.Licensing;
 using RalneRa.Tools;

@@ -10,7 +10,7 @@ using Thingie.WPF.Controls.PropertiesEditor.DefaultFactory.Attributes;
 using EditableAttribute = Thingie.WPF.Controls.PropertiesEditor.DefaultFactory.Attributes.EditableAttribute;
 using CategoryAttribute = Thingie.WPF.Attributes.CategoryAttribute;
 
-namespace RalneRa.UI.Base
+namespace RalneRa.UI.Panes.CodeEditor
 {
 	public sealed class GeneralSettings : ChangeNotifierBase, IAboutSheetConfig
 	{

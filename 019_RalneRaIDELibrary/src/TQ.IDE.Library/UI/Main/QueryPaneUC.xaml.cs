@@ -16,7 +16,6 @@ using AvalonDock.Layout.Serialization;
 using NLog;
 using RalneRa.Common.UI;
 using RalneRa.Logging;
-using RalneRa.Logging.Entities;
 using System.Text.RegularExpressions;
 using RalneRa.Services;
 

@@ -6,7 +6,6 @@ using System.Windows.Data;
 using AvalonDock.Controls;
 using AvalonDock.Layout;
 using RalneRa.Apps.Contract;
-using RalneRa.Common.Tools;
 using RalneRa.Common.UI;
 using RalneRa.IDE.Library.Tools;
 using RalneRa.ProjectSystem;

@@ -6,7 +6,6 @@ using RalneRa.Common.UI;
 using RalneRa.Data;
 using RalneRa.Data.CSV;
 using RalneRa.IDE.Library.Resources;
-using RalneRa.Runtime.Client.Logic;
 using RalneRa.Tools;
 
 namespace RalneRa.UI.Panes.CodeExplorer.Nodes;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
-using RalneRa.IDE.Library.Properties;
 using RalneRa.IDE.Library.Resources;
 using RalneRa.ProjectSystem;
 using RalneRa.Services;

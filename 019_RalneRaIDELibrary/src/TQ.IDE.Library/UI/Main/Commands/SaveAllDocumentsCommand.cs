@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
 using RalneRa.Apps.Contract;
-using RalneRa.Common.Tools;
 using RalneRa.Common.UI;
 using RalneRa.Logging;
 using RalneRa.Model;

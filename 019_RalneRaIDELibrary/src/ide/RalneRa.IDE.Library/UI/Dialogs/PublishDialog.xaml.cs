@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using RalneRa.Apps;
 using RalneRa.Apps.Contract;
-using RalneRa.IDE.Library.Properties;
-using RalneRa.IDE.Library.Services.ModuleFolderServices;
 using RalneRa.NuGet;
 using RalneRa.ProjectSystem;
 using Thingie.WPF;

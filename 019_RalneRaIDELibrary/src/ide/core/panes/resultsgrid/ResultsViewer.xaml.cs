@@ -10,12 +10,10 @@ using System.Windows.Input;
 using Microsoft.Office.Interop.Excel;
 using RalneRa.Apps.Contract;
 using RalneRa.Data;
-using RalneRa.DataImport;
 using RalneRa.ProjectSystem.Scripting.Common;
 using RalneRa.Tools;
 using RalneRa.Tools.Excel;
 using RalneRa.UI.Panes.CodeEditor;
-using RalneRa.UI.Parameters;
 using Syncfusion.Licensing;
 using Syncfusion.UI.Xaml.Grid;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ICSharpCode.TreeView;
 using NLog;
-using RalneRa.Resources;
 using RalneRa.Debugger;
 using RalneRa.ProjectSystem;
 using RalneRa.Tools;

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using RalneRa.IDE.Library.UI.ControlEngine;
 using RalneRa.Tools;
 using RalneRa.UI.Dialogs.Connect.Nodes;
 using RalneRa.UI.Dialogs.Connect.ScriptBuilders;

@@ -1,0 +1,116 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Threading.Tasks;
+using RalneRa.Apps.Contract;
+using RalneRa.Debugger;
+using RalneRa.IDE.Library;
+using RalneRa.ProjectSystem;
+using RalneRa.Runtime.Client;
+using RalneRa.Tools;
+using RalneRa.UI.Panes.Watch;
+using Thingie.WPF;
+
+namespace RalneRa.UI.Main
+{
+    /// <summary>The debugger session of the IDE: attaches the engine to the app's process with the project's source files and
+    /// breakpoints, and shows each pause (state, exception, autos, watches) on the UI thread.</summary>
+    public class DebuggerVM : ChangeNotifierBase
+    {
+        private readonly ProjectsSource projectsSource;
+        private readonly ISyncRunner syncRunner;
+        private DebuggerEngine engine;
+        private StopOnExceptions stopOnExceptions = StopOnExceptions.Unhandled;
+
+        public DebuggerVM(ProjectsSource projectsSource, ISyncRunner syncRunner)
+        {
+            this.projectsSource = projectsSource;
+            this.syncRunner = syncRunner;
+        }
+
+        public event EventHandler<DebuggerPausedLocation> DebuggerPausedFirstChance;
+
+        public TargetState State => engine?.State ?? TargetState.Detached;
+
+        public StopOnExceptions StopOnExceptions
+        {
+            get => stopOnExceptions;
+            set
+            {
+                stopOnExceptions = value;
+                if (engine != null)
+                    engine.StopOnExceptions = value;
+                OnPropertyChanged(nameof(StopOnExceptions));
+            }
+        }
+
+        public VarValue ExceptionVar { get; private set; }
+
+        public ObservableCollection<WatchValue> Autos { get; private set; } = new ObservableCollection<WatchValue>();
+
+        public async Task Attach(int processId, Rid sourceLocation)
+        {
+            var project = projectsSource.GetAllProjects().First(p => p.SourceRid.StoreName == sourceLocation.StoreName && p.SourceRid.Path == sourceLocation.Path);
+            engine = new DebuggerEngine { StopOnExceptions = stopOnExceptions };
+            engine.StateChanged += (s, e) => syncRunner.Enqueue(OnEngineStateChanged, false);
+            await engine.Attach(processId, new ProjectSourceFiles(project), project.BreakpointsStore);
+            syncRunner.Enqueue(OnEngineStateChanged, false);
+        }
+
+        private async void OnEngineStateChanged()
+        {
+            OnPropertyChanged(nameof(State));
+            if (State != TargetState.Paused)
+                return;
+            ExceptionVar = engine.Exception;
+            OnPropertyChanged(nameof(ExceptionVar));
+            var thread = engine.Threads.FirstOrDefault(t => t.IsActive);
+            if (thread == null)
+                return;
+            var frame = (await engine.GetFramesAsync(thread.Id)).First();
+            Autos = new ObservableCollection<WatchValue>((await frame.GetLocalsAsync()).Select(v => new WatchValue(v, false)));
+            OnPropertyChanged(nameof(Autos));
+            var text = frame.Position.File.Text;
+            var line = text.Substring(0, frame.Position.StartPosition).Count(c => c == '\n');
+            DebuggerPausedFirstChance?.Invoke(this, new DebuggerPausedLocation(frame.Position.File.Path, line, frame.MethodName));
+        }
+
+        public async Task<WatchValue> WatchExpressionAsync(string expression)
+        {
+            var thread = engine.Threads.First(t => t.IsActive);
+            return new WatchValue(await engine.ResolveAsync(expression, thread.Id, 0), true, expression);
+        }
+
+        public Task BreakAsync() => engine.BreakAsync();
+
+        public Task Resume() => engine.Resume();
+
+        public Task StepIntoAsync() => engine.StepIntoAsync();
+
+        public Task StepOverAsync() => engine.StepOverAsync();
+
+        public Task StepOutAsync() => engine.StepOutAsync();
+
+        public async Task DetachAsync()
+        {
+            await engine.DetachAsync();
+            engine = null;
+            ExceptionVar = null;
+            Autos = new ObservableCollection<WatchValue>();
+            OnPropertyChanged(nameof(State));
+            OnPropertyChanged(nameof(ExceptionVar));
+            OnPropertyChanged(nameof(Autos));
+        }
+
+        private class ProjectSourceFiles(ProjectWithScripting project) : ISourceFileStore
+        {
+            public Option<SourceFile> TryGetSourceFile(string path) => project.TryGetItem<CodeFile>(path).Map(f => new SourceFile(f.Path, () => f.Contents));
+        }
+    }
+
+    /// <summary>The debugger's states as the IDE's panes name them.</summary>
+    public static class DebuggerState
+    {
+        public const TargetState Disconnected = TargetState.Detached;
+    }
+}
