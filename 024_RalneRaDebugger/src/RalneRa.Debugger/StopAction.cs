@@ -4,6 +4,8 @@ namespace RalneRa.Debugger
     {
         All,
         Unhandled,
-        No
+        No,
+        AllExceptions = All,
+        UnhandledExceptions = Unhandled
     }
 }

@@ -5,6 +5,7 @@ namespace RalneRa.Debugger
 		Detached,
 		Running,
 		Paused,
+		Stopped = Paused,
 		Busy
 	}
 }

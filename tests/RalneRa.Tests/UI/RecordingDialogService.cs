@@ -37,7 +37,9 @@ namespace RalneRa.Tests.UI
 
         public string DisplayOpenFileDialog(string filter) => throw new NotSupportedException();
         public string[] DisplayOpenFilesDialog(string initialPath, string filter) => throw new NotSupportedException();
-        public string DisplayOpenFolderDialog(string initialPath = null) => throw new NotSupportedException();
+        public string FolderAnswer { get; set; }
+
+        public string DisplayOpenFolderDialog(string initialPath = null) => FolderAnswer ?? throw new NotSupportedException();
         public string DisplaySaveFileDialog(string initialPath, string filter) => throw new NotSupportedException();
         public string PromptUserForInput(string titleText, string initialText = "") => throw new NotSupportedException();
         public bool? ShowDialogYNC(string message, string caption, string messageTitle = null) => throw new NotSupportedException();

@@ -117,7 +117,7 @@ namespace RalneRa.UI.Panes.CodeExplorer.Nodes
 
 		private void Project_ItemMoved(object sender, ItemMovedEventArgs e)
 		{
-			if (Project.PathResolver.IsChildOf(e.Item.Path, Path) || Project.PathResolver.IsChildOf(e.OriginaPath, Path))
+			if (Project.PathResolver.IsChildOf(e.Item.Path, Path) || Project.PathResolver.IsChildOf(e.OriginalPath, Path))
 				updateSubject.OnNext(null);
 		}
 

@@ -83,7 +83,7 @@ namespace RalneRa.ProjectSystem
 
         void Debug(string channel, bool runAppInOwnProcess);
 
-        Task BuildAsync(System.Threading.CancellationToken cancellationToken);
+        Task BuildAsync(System.Threading.CancellationToken cancellationToken = default);
 
         event EventHandler BuildCompleted;
 

@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using DataWebServices;
+using Microsoft.Office.Interop.Excel.InMemory;
+using RalneRa.Apps;
+using RalneRa.Apps.Contract;
+using RalneRa.Licensing;
+using RalneRa.ProjectSystem;
+using RalneRa.ProjectSystem.Excel;
+using RalneRa.Runtime.Client;
+using RalneRa.Services;
+using RalneRa.Tests.Excel;
+using RalneRa.Tests.UI;
+using RalneRa.Tools.Sync;
+using RalneRa.UI.Panes.CodeEditor;
+using RalneRa.UI.Panes.CodeExplorer.Nodes;
+using RalneRa.XLL;
+using Unity;
+using Xunit;
+
+namespace RalneRa.Tests.IDE
+{
+    [Collection("AppData")]
+    public class IDETests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+
+        public void Dispose()
+        {
+            if (Directory.Exists(root))
+                Directory.Delete(root, true);
+        }
+
+        private class ExternalWorkbookProjects(IExcelAccessor excel, IRuntimeClientAPI runtime, TrustedAppsCollection trustedApps)
+            : WorkbookProjectsContainer(excel, runtime, null, new UnityContainer(), null, trustedApps, null, null, new PassthroughSyncRunner());
+
+        [Fact]
+        public void WorkbookProjects_LiveInTheActiveWorkbook_AreFoundAgain_ExportedAndImported_AndRunByTheRuntime()
+        {
+            var excel = new InMemoryApplication();
+            var book = excel.Workbooks.Add();
+            var runtime = new RuntimeClientAPI(new PassthroughSyncRunner(), new RelayLogListener());
+            WorkbookAppStartRequest started = null;
+            runtime.WorkbookAppStartRequested += (s, e) => started = e;
+            var trustedApps = new TrustedAppsCollection(Path.Combine(root, "Trusted"));
+            var projects = new ExternalWorkbookProjects(new StandInExcelAccessor(excel), runtime, trustedApps);
+            projects.Initialize();
+            Assert.Empty(projects.Projects);
+
+            var project = (WorkbookApplicationProject)projects.CreateProject("BookApp", Language.CSharp);
+            Assert.Same(project, Assert.Single(projects.Projects));
+            Assert.Equal(book.Name, project.WorkbookAccessor.Eval(w => w.Name));
+
+            var reopened = new ExternalWorkbookProjects(new StandInExcelAccessor(excel), runtime, trustedApps);
+            reopened.Initialize();
+            var found = (WorkbookApplicationProject)Assert.Single(reopened.Projects);
+            Assert.Equal("BookApp", found.Name);
+            Assert.Contains(found.GetItems("").OfType<CodeFile>(), f => f.NameWithExtension == "App.cs");
+
+            var folder = Path.Combine(root, "export");
+            new ExportToFolderCommand(found, new RecordingDialogService { FolderAnswer = folder }).Execute(null);
+            Assert.True(File.Exists(Path.Combine(folder, "App.cs")));
+            File.WriteAllText(Path.Combine(folder, "Extra.cs"), "class Extra { }");
+            new ImportToFolderCommand(found, new RecordingDialogService { FolderAnswer = folder }).Execute(null);
+            Assert.Contains(found.GetItems("").OfType<CodeFile>(), f => f.NameWithExtension == "Extra.cs");
+
+            found.Run();
+            Assert.Equal(book.FullName, started.Location.StoreName);
+            Assert.False(started.AttachDebugger);
+        }
+
+        [Fact]
+        public async Task GptService_SendsThePromptMessages_AndReturnsTheAnswer_OrThrowsWhenRefused()
+        {
+            using (var service = new ChatCompletionStandIn(messages => $"SELECT 1 -- {messages.Count} messages, asked: {messages.Last()["content"]}"))
+            {
+                var settings = new GeneralSettings(new QSLicenser(null)) { GPT_API_Key = "key" };
+                var gpt = new GptTurboService(settings) { BaseAddress = new Uri(service.Url + "v1/") };
+
+                var answer = await gpt.GetCompletionAsync(new[] { new GPTMessage("Generate SQL.", GptMessageKinds.System), new GPTMessage("count the rows", GptMessageKinds.User) });
+                Assert.Equal("SELECT 1 -- 2 messages, asked: count the rows", answer);
+
+                gpt.BaseAddress = new Uri(service.Url + "v2/");
+                await Assert.ThrowsAsync<InvalidOperationException>(() => gpt.GetCompletionAsync(new[] { new GPTMessage("x", GptMessageKinds.User) }));
+            }
+        }
+    }
+}
