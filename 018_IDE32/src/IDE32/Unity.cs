@@ -26,9 +26,7 @@ namespace RalneRa
     using RalneRa.UI.Panes.CodeEditor;
     using RalneRa.ProjectSystem;
     using RalneRa.ProjectSystem.Excel;
-    using RalneRa.UI.Panes.CodeEditorInternal;
     using RalneRa.Data;
-    using RalneRa.Dialogs;
     using RalneRa.Model;
     using RalneRa.Services;
     using RalneRa.UI.Undocked;
@@ -59,7 +57,7 @@ namespace RalneRa
 
             var logCollectorService = new RalneRa.Logging.LogCollectorService(a =>
             {
-                syncRunner.Enqueue(a);
+                syncRunner.Enqueue(a, true);
             });
 
             NLog.Config.ConfigurationItemFactory.Default.Targets

@@ -305,6 +305,7 @@ namespace RalneRa.Model
 
 
                 ActivateLicenseCommand     = new ActivateLicenseCommand    (licenser, dialogService),
+                UpdateCommand              = new UpdateCommand(new IDE.Library.Services.QSDeploymentServiceClient(new Torbenex.Client.Http.DeploymentClient(), pluginSettings), windowService),
                 DetachCommand               = new DetachCommand(debuggerVM, dialogService),
                 BreakCommand               = new BreakCommand(debuggerVM, dialogService),
                 ContinueCommand               = new ContinueCommand(debuggerVM, dialogService),
