@@ -15,7 +15,7 @@ namespace RalneRa.Lang.SQLite
         private readonly string defaultDatabaseSchema;
         private readonly IdentifierService identifierService;
 
-        public SQLiteAnalyzer(ISQLCodeSettings settings, string defaultDatabaseSchema, IdentifierService identifierService = null)
+        public SQLiteAnalyzer(ISQLCodeSettings settings, string defaultDatabaseSchema = null, IdentifierService identifierService = null, string connectionString = null)
         {
             identifierService = identifierService ?? SQLiteQuoteHelper.SQLiteIdentifierService;
             this.settings = settings;

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using RalneRa.Engines;
+using RalneRa.Tools;
 using RalneRa.ProjectSystem.Symbols.Base;
 
 namespace RalneRa.ProjectSystem;

@@ -220,7 +220,7 @@ namespace RalneRa.Lang.MsSql.Listeners
         public override void ExitSql_clause([NotNull] tsqlParser.Sql_clauseContext context)
         {
             if (GetPrecedingToken(context.Start) != null)
-                if ((((tsqlParser.Tsql_fileContext) context.Parent).sql_clause().First() == context))
+                if (!(context.Parent is tsqlParser.Tsql_fileContext file) || file.sql_clause().First() == context)
                     NewlineBefore(context.Start);
                 else
                     _rewriter.Replace(context.Start, "\r\n\r\n" + GetText(context.Start));
@@ -229,7 +229,7 @@ namespace RalneRa.Lang.MsSql.Listeners
         public override void VisitTerminal([NotNull] ITerminalNode node)
         {
             var prev = GetPrecedingToken(node.Symbol);
-            if (prev != null && prev.Text != "." &&  prev.Text != "(" && node.Symbol.Type != TokenConstants.EOF && node.Symbol.Text != "." && node.Symbol.Text != ";" && node.Symbol.Text != "," && node.Symbol.Text != ")")  
+            if (prev != null && prev.Text != "." &&  prev.Text != "(" && !(node.Parent is tsqlParser.Comparison_operatorContext && node.Parent.GetChild(0) != node) && node.Symbol.Type != TokenConstants.EOF && node.Symbol.Text != "." && node.Symbol.Text != ";" && node.Symbol.Text != "," && node.Symbol.Text != ")")  
                 _rewriter.Replace(node.Symbol, " " + GetText(node.Symbol));
             else
                 _rewriter.Replace(node.Symbol, GetText(node.Symbol));

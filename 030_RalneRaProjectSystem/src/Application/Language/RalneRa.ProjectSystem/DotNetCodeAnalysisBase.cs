@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using SymbolType = RalneRa.ProjectSystem.Symbols.Base.SymbolType;
+using SymbolType = RalneRa.ProjectSystem.SymbolType;
 
 namespace RalneRa.ProjectSystem
 {
@@ -83,11 +83,11 @@ namespace RalneRa.ProjectSystem
                 if (diagnostic.IsSuppressed) continue;
 
                 this.errors.Add(new ErrorInfo(
-                    start: diagnostic.Location.SourceSpan.Start,
+                    position: diagnostic.Location.SourceSpan.Start,
                     length: diagnostic.Location.SourceSpan.Length,
-                    description: diagnostic.GetMessage())
+                    message: diagnostic.GetMessage())
                 {
-                    Severity = diagnostic.Severity
+                    Severity = (ErrorSeverity)diagnostic.Severity
                 });
             }
 

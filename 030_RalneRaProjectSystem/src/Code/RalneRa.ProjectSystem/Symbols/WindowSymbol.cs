@@ -1,4 +1,5 @@
 using RalneRa.Engines;
+using RalneRa.Tools;
 using RalneRa.ProjectSystem.Symbols.Base;
 using System.Collections.Generic;
 using System.Linq;

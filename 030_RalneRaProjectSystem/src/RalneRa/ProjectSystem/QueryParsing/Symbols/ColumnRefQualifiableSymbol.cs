@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RalneRa.Data;
 using RalneRa.Engines;
+using RalneRa.Tools;
 using RalneRa.ProjectSystem.Scopes;
 using RalneRa.ProjectSystem.Symbols.Base;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalneRa.Engines;
+using RalneRa.Tools;
 using RalneRa.ProjectSystem.Scopes;
 using RalneRa.ProjectSystem.Symbols.Base;
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RalneRa.Data;
 using RalneRa.Engines;
+using RalneRa.Tools;
 using RalneRa.ProjectSystem.Symbols.Base;
 
 namespace RalneRa.ProjectSystem.Symbols

@@ -6,7 +6,7 @@ namespace RalneRa.ProjectSystem.Symbols
 {
     public class RoutineSymbol : AdHocSymbol
     {
-        public RoutineSymbol(int startIndex, string name) : base(startIndex, $"{typeof(RoutineSymbol)}:{name}", name, name, Array.Empty<string>(), Engines.SymbolType.Function)
+        public RoutineSymbol(int startIndex, string name) : base(startIndex, $"{typeof(RoutineSymbol)}:{name}", name, name, Array.Empty<string>(), SymbolType.Function)
         {
         }
     }

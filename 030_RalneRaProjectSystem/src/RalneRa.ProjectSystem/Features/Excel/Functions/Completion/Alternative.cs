@@ -41,7 +41,7 @@ namespace RalneRa.ProjectSystem
 			_getDescription = getDescription;
 		}
 
-		public Alternative(SymbolType type, int startPosition, string displayText, string textToReplace, Func<string> getReplacementText, int caretOffset, string description)
+		public Alternative(SymbolType type, int startPosition, string displayText, string textToReplace, Func<string> getReplacementText, int caretOffset = 0, string description = null)
 			: this(type, startPosition, displayText, textToReplace, getReplacementText, caretOffset, () => description)
 		{
 		}
