@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using RalneRa.ProjectSystem.ProjectServices;
 
 namespace RalneRa.ProjectSystem
@@ -25,6 +27,21 @@ namespace RalneRa.ProjectSystem
                 OnPropertyChanged(nameof(Errors));
             }
         }
+
+        /// <summary>
+        /// The code analysis the editor shows (symbols, completions, errors, insight, folding); none for files without one.
+        /// </summary>
+        public virtual IAnalysis Analyze() => null;
+
+        public virtual Task<IAnalysis> AnalyzeAsync(CancellationToken cancellationToken) => Task.FromResult(Analyze());
+
+        public virtual void Format()
+        {
+        }
+
+        public virtual Task RenameSymbolAsync(string newName, CancellationToken cancellationToken = default) => Task.CompletedTask;
+
+        public virtual Task<ItemLineData> FindCurrentSymbolDefinitionAsync() => Task.FromResult<ItemLineData>(null);
 
         public void ToggleLineComment()
         {

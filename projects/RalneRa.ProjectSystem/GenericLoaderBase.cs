@@ -24,11 +24,16 @@ namespace RalneRa.ProjectSystem
         public ProjectItem Load(string path, IDataStore store)
         {
             var item = CreateItem(path);
+            Tracker.Track(item);
             ((TxtFileItem)item).ResetContent(store.ReadAsString(path));
             return item;
         }
 
-        public virtual void Save(ProjectItem item, IDataStore store) => store.Save(item.Path, ((TxtFileItem)item).Contents);
+        public virtual void Save(ProjectItem item, IDataStore store)
+        {
+            Tracker.Persist(item);
+            store.Save(item.Path, ((TxtFileItem)item).Contents);
+        }
 
         public void Refresh(ProjectItem item, IDataStore store) => ((TxtFileItem)item).ResetContent(store.ReadAsString(item.Path));
     }

@@ -34,7 +34,7 @@ namespace RalneRa.ProjectSystem
 
         public string Extension => System.IO.Path.GetExtension(Path).TrimStart('.');
 
-        public virtual Task PrepareForProjectBuildAsync() => Task.CompletedTask;
+        internal virtual Task PrepareForProjectBuildAsync() => Task.CompletedTask;
 
         protected virtual void OnPropertyChanged(string propertyName)
         {

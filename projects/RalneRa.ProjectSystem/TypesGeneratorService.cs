@@ -18,13 +18,14 @@ namespace RalneRa.ProjectSystem.ProjectServices
 {
     /// <summary>
     /// Compiles typed accessors for the tables of the project's data context, and a globals class (see <see cref="GlobalsBase"/>)
-    /// that exposes them, for the C# scripts.
+    /// that exposes them, for the C# scripts. The assembly goes into the project's lib folder, where the scripts and the build reference it.
     /// </summary>
     public class TypesGeneratorService : ITypesGeneratorService
     {
         private const string TypesNamespace = "RalneRa.Generated";
         private readonly IProject project;
         private readonly IDataContextService dataContextService;
+        private readonly IProjectAssemblyLoader assemblyLoader;
         private IDataContext typesContext;
         private ContextStrongTypes types;
 
@@ -32,6 +33,7 @@ namespace RalneRa.ProjectSystem.ProjectServices
         {
             this.project = project;
             this.dataContextService = dataContextService;
+            this.assemblyLoader = assemblyLoader;
             dataContextService.SchemaChanged += (s, e) => typesContext = null;
         }
 
@@ -67,13 +69,15 @@ namespace RalneRa.ProjectSystem.ProjectServices
             var references = new[] { typeof(object), typeof(Enumerable), typeof(IDataContext), typeof(GlobalsBase), typeof(IUnityContainer) }
                 .Select(t => AssemblyHelper.GetReference(t.Assembly.Location))
                 .Concat(AssemblyHelper.TryGetReference("netstandard.dll").Map(r => new[] { r }).Reduce(Array.Empty<PortableExecutableReference>()));
-            var compilation = CSharpCompilation.Create($"{project.Configuration.Name.EscapeName()}.Types.{Guid.NewGuid():n}",
+            var prefix = $"{project.Configuration.Name.EscapeName()}.Types.";
+            var compilation = CSharpCompilation.Create(prefix + Guid.NewGuid().ToString("n"),
                 sources.Select(s => CSharpSyntaxTree.ParseText(s)), references, new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
             using var stream = new MemoryStream();
             var result = compilation.Emit(stream);
             if (!result.Success)
                 throw new InvalidOperationException("Failed to generate the data context types: " + string.Join(Environment.NewLine, result.Diagnostics.Where(d => d.Severity == DiagnosticSeverity.Error)));
-            var assembly = Assembly.Load(stream.ToArray());
+            project.GetLibDlls().Where(d => d.Name.StartsWith(prefix)).ToList().ForEach(project.RemoveLibDll);
+            var assembly = assemblyLoader.GetAssembly(project.AddLibDll(compilation.AssemblyName + ".dll", stream.ToArray()));
             return new ContextStrongTypes(assembly.GetType(TypesNamespace + ".Globals"),
                 tables.ToDictionary(t => t.table.Name, t => assembly.GetType($"{TypesNamespace}.{t.name}Table")));
         }

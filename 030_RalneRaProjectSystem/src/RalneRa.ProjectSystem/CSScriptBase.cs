@@ -9,6 +9,7 @@ using Microsoft.CodeAnalysis.Formatting;
 using Microsoft.CodeAnalysis.Rename;
 using Microsoft.CodeAnalysis.Text;
 using Microsoft.Win32;
+using DiffMatchPatch;
 using Newtonsoft.Json;
 using NLog;
 using RalneRa.Apps.Contract;
@@ -20,7 +21,7 @@ using RalneRa.ProjectSystem.ProjectServices;
 using RalneRa.ProjectSystem.ProjectServices.Implementation;
 using RalneRa.ProjectSystem.Tools;
 using RalneRa.Tools;
-using RalneRa.Tools.DebugHelpers;
+using static RalneRa.Tools.DebugHelpers;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -267,6 +268,7 @@ namespace RalneRa.ProjectSystem
 					}),
 				parseOptions: new CSharpParseOptions(LanguageVersion.Latest, DocumentationMode.Parse, SourceCodeKind.Script),
 				metadataReferences: GetReferences(),
+				isSubmission: true,
 				hostObjectType: GetGlobals().GetType()
 			);
 

@@ -68,42 +68,42 @@ namespace RalneRa.ProjectSystem
                 if (parseResult.RoutineKind == RoutineKind.Trigger)
                 {
                     contents = templateProvider.TemplateScriptComponentClass(
-                        outerType: ns,
-                        scriptClassName: name,
-                        engineBuilderType: engineBuilderType,
-                        connectionStringName: script.ConnectionStringName,
-                        sql: script.Contents,
-                        triggerNames: parseResult.Triggers,
-                        defaultParameters: parseResult.Parameters,
-                        tableFilter: tableFilter,
+                        namespaceName: ns,
+                        className: name,
+                        engineBuilderTypeName: engineBuilderType,
+                        scriptConnectionName: script.ConnectionStringName,
+                        query: script.Contents,
+                        triggers: parseResult.Triggers,
+                        parameterInfos: parseResult.Parameters,
+                        tablesFilter: tableFilter,
                         includeHiddenColumns: script.IncludeHiddenColumns);
                 }
                 else if (parseResult.RoutineKind == RoutineKind.Function)
                 {
                     contents = templateProvider.TemplateScriptFunctionClass(
-                        isRalneRa: parseResult.IncludeHaders,
-                        tableFilter: tableFilter,
+                        includeHeaders: parseResult.IncludeHaders,
+                        tableFilterString: tableFilter,
                         includeHiddenColumns: script.IncludeHiddenColumns,
-                        routineName: parseResult.RoutineName,
-                        outerType: ns,
-                        scriptClassName: name,
-                        engineBuilderType: engineBuilderType,
-                        connectionStringName: script.ConnectionStringName,
-                        sql: script.Contents,
-                        defaultParameters: parseResult.Parameters);
+                        functionName: parseResult.RoutineName,
+                        namespaceName: ns,
+                        className: name,
+                        engineBuilderTypeName: engineBuilderType,
+                        scriptConnectionName: script.ConnectionStringName,
+                        query: script.Contents,
+                        parameterInfos: parseResult.Parameters);
                 }
                 else if (parseResult.RoutineKind == RoutineKind.Query)
                 {
                     contents = templateProvider.TemplateScriptQueryClass(
-                        outerType: ns,
-                        scriptClassName: name,
-                        engineBuilderType: engineBuilderType,
+                        namespaceName: ns,
+                        className: name,
+                        engineBuilderName: engineBuilderType,
                         connectionStringName: script.ConnectionStringName,
-                        tableFilter: tableFilter,
+                        tablesFilter: tableFilter,
                         includeHiddenColumns: script.IncludeHiddenColumns,
-                        sql: script.Contents,
-                        defaultParameters: parseResult.Parameters,
-                        dataTableType: script.Result == null ? null : name + "DataTable");
+                        contents: script.Contents,
+                        parameters: parseResult.Parameters,
+                        resultTypeName: script.Result == null ? null : name + "DataTable");
                 }
                 else
                 {
@@ -127,7 +127,7 @@ namespace RalneRa.ProjectSystem
                     var accessorFileName = store.PathResolver.ConstructPath(script.NestingPath, name + ".g.Types", templateProvider.ClassFileExtension);
                     generatedFiles.Add(accessorFileName);
 
-                    var accessorContents = templateProvider.TemplateTableAccessorClass(dataTable, outerType: ns);
+                    var accessorContents = templateProvider.TemplateTableAccessorClass(dataTable, classNamespace: ns);
                     script.Project.AddCodeFile(accessorFileName, accessorContents);
                 }
 

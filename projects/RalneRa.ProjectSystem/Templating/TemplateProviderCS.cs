@@ -148,14 +148,58 @@ namespace {classNamespace}
 
         public string TemplateScriptComponentClass(string namespaceName, string className, string engineBuilderTypeName, string scriptConnectionName, string query,
             IEnumerable<string> triggers, IEnumerable<PPParameterInfo> parameterInfos, string tablesFilter, bool includeHiddenColumns)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderTypeName, scriptConnectionName, query, tablesFilter, includeHiddenColumns, string.Concat(triggers.Select(t => $@"
+
+        [EventHandler(""{t}"")]
+        public Task On{t.EscapeName()}() => ExecuteQueryAsync();")));
 
         public string TemplateScriptFunctionClass(bool includeHeaders, string tableFilterString, bool includeHiddenColumns, string functionName, string namespaceName,
             string className, string engineBuilderTypeName, string scriptConnectionName, string query, IEnumerable<PPParameterInfo> parameterInfos)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderTypeName, scriptConnectionName, query, tableFilterString, includeHiddenColumns, $@"
+
+        [ExcelFunction(Name = ""{functionName}"")]
+        public async Task<object> {functionName.EscapeName()}({Parameters(parameterInfos)})
+        {{
+            var result = await ExecuteQueryAsync({Variables(parameterInfos)});{(includeHeaders ? @"
+            return result;" : @"
+            var values = new object[result.Rows.Count, result.Columns.Count];
+            for (var i = 0; i < result.Rows.Count; i++)
+                for (var j = 0; j < result.Columns.Count; j++)
+                    values[i, j] = result.Rows[i][j];
+            return values;")}
+        }}");
 
         public string TemplateScriptQueryClass(string namespaceName, string className, string engineBuilderName, string connectionStringName, string tablesFilter,
             bool includeHiddenColumns, string contents, IEnumerable<PPParameterInfo> parameters, string resultTypeName)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderName, connectionStringName, contents, tablesFilter, includeHiddenColumns, $@"
+
+        public async Task<{resultTypeName ?? "ITabular"}> ExecuteAsync({Parameters(parameters)})
+        {{
+            var result = await ExecuteQueryAsync({Variables(parameters)});
+            return {(resultTypeName == null ? "result" : $"new {resultTypeName}(result, new RelationshipNavigator(dataContext))")};
+        }}");
+
+        private static string ScriptClass(string namespaceName, string className, string engineBuilderTypeName, string connectionName, string query, string tablesFilter,
+            bool includeHiddenColumns, string members) => InNamespace(namespaceName, "using System.Threading.Tasks;\r\nusing RalneRa.Apps;\r\nusing RalneRa.Data;\r\nusing RalneRa.Engines;", $@"    public class {className} : ScriptComponentBase
+    {{
+        private readonly IDataContext dataContext;
+
+        public {className}({engineBuilderTypeName} engineBuilder, IDataContext dataContext) : base(engineBuilder, dataContext)
+        {{
+            this.dataContext = dataContext;
+        }}
+
+        public override string ConnectionName => ""{connectionName}"";
+
+        public override bool IncludeHiddenColmns => {(includeHiddenColumns ? "true" : "false")};
+
+        public override string Query => @""{query.Replace("\"", "\"\"")}"";
+
+        public override string TablesFilterString => ""{tablesFilter}"";{members}
+    }}");
+
+        private static string Parameters(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $"{CodeGenHelper.GetTypeName(p.Type)} {p.Name.EscapeName()}"));
+
+        private static string Variables(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $@"new Variable(""{p.Name}"", {p.Name.EscapeName()})"));
     }
 }

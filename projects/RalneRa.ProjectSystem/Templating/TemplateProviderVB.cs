@@ -180,14 +180,61 @@ End Namespace
 
         public string TemplateScriptComponentClass(string namespaceName, string className, string engineBuilderTypeName, string scriptConnectionName, string query,
             IEnumerable<string> triggers, IEnumerable<PPParameterInfo> parameterInfos, string tablesFilter, bool includeHiddenColumns)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderTypeName, scriptConnectionName, query, tablesFilter, includeHiddenColumns, string.Concat(triggers.Select(t => $@"
+
+        <EventHandler(""{t}"")>
+        Public Function On{t.EscapeName()}() As Task
+            Return ExecuteQueryAsync()
+        End Function")));
 
         public string TemplateScriptFunctionClass(bool includeHeaders, string tableFilterString, bool includeHiddenColumns, string functionName, string namespaceName,
             string className, string engineBuilderTypeName, string scriptConnectionName, string query, IEnumerable<PPParameterInfo> parameterInfos)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderTypeName, scriptConnectionName, query, tableFilterString, includeHiddenColumns, $@"
+
+        <ExcelFunction(Name:=""{functionName}"")>
+        Public Async Function {functionName.EscapeName()}({Parameters(parameterInfos)}) As Task(Of Object)
+            Dim result = Await ExecuteQueryAsync({Variables(parameterInfos)}){(includeHeaders ? @"
+            Return result" : @"
+            Dim values(result.Rows.Count - 1, result.Columns.Count - 1) As Object
+            For i = 0 To result.Rows.Count - 1
+                For j = 0 To result.Columns.Count - 1
+                    values(i, j) = result.Rows(i)(j)
+                Next
+            Next
+            Return values")}
+        End Function");
 
         public string TemplateScriptQueryClass(string namespaceName, string className, string engineBuilderName, string connectionStringName, string tablesFilter,
             bool includeHiddenColumns, string contents, IEnumerable<PPParameterInfo> parameters, string resultTypeName)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderName, connectionStringName, contents, tablesFilter, includeHiddenColumns, $@"
+
+        Public Async Function ExecuteAsync({Parameters(parameters)}) As Task(Of {resultTypeName ?? "ITabular"})
+            Dim result = Await ExecuteQueryAsync({Variables(parameters)})
+            Return {(resultTypeName == null ? "result" : $"New {resultTypeName}(result, New RelationshipNavigator(dataContext))")}
+        End Function");
+
+        private static string ScriptClass(string namespaceName, string className, string engineBuilderTypeName, string connectionName, string query, string tablesFilter,
+            bool includeHiddenColumns, string members) => InNamespace(namespaceName, "Imports System.Threading.Tasks\r\nImports RalneRa.Apps\r\nImports RalneRa.Data\r\nImports RalneRa.Engines", $@"    Public Class {className}
+        Inherits ScriptComponentBase
+
+        Private ReadOnly dataContext As IDataContext
+
+        Public Sub New(engineBuilder As {engineBuilderTypeName}, dataContext As IDataContext)
+            MyBase.New(engineBuilder, dataContext)
+            Me.dataContext = dataContext
+        End Sub{Property("ConnectionName", "String", $"\"{connectionName}\"")}{Property("IncludeHiddenColmns", "Boolean", includeHiddenColumns ? "True" : "False")}{Property("Query", "String", $"\"{query.Replace("\"", "\"\"")}\"")}{Property("TablesFilterString", "String", $"\"{tablesFilter}\"")}{members}
+    End Class");
+
+        private static string Property(string name, string type, string value) => $@"
+
+        Public Overrides ReadOnly Property {name} As {type}
+            Get
+                Return {value}
+            End Get
+        End Property";
+
+        private static string Parameters(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $"{p.Name.EscapeName()} As {CodeGenHelper.GetTypeName(p.Type, "VB")}"));
+
+        private static string Variables(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $@"New Variable(""{p.Name}"", {p.Name.EscapeName()})"));
     }
 }

@@ -12,7 +12,7 @@ namespace RalneRa.Tests.Licensing
     [Collection("AppData")]
     public class QSLicenserTests
     {
-        private class TestQSLicenser : QSLicenser
+        internal class TestQSLicenser : QSLicenser
         {
             [ThreadStatic] internal static string Server;
             public readonly LicenseManagerTests.CancellingUI UI = new LicenseManagerTests.CancellingUI();

@@ -7,7 +7,10 @@ using Microsoft.Office.Interop.Excel;
 using Microsoft.Office.Interop.Excel.InMemory;
 using RalneRa.Apps;
 using RalneRa.Apps.Contract;
+using Jot;
+using Jot.Storage;
 using RalneRa.Data;
+using RalneRa.Engines;
 using RalneRa.FileSystem;
 using RalneRa.NuGet;
 using RalneRa.NuGet.Pack;
@@ -16,6 +19,7 @@ using RalneRa.ProjectSystem.ProjectServices;
 using RalneRa.Runtime.Client;
 using RalneRa.Tools.Excel;
 using RalneRa.Tools.Sync;
+using Torbenex.Client;
 using Unity;
 using Xunit;
 
@@ -39,10 +43,14 @@ namespace RalneRa.Tests.ProjectSystem
                 Directory.Delete(root, true);
         }
 
-        internal static ExtensionProjectsContainer NewContainer(string modulesFolder, IUnityContainer unityContainer = null, IRuntimeClientAPI runtimeApi = null)
+        internal static ExtensionProjectsContainer NewContainer(string modulesFolder, IUnityContainer unityContainer = null, IRuntimeClientAPI runtimeApi = null,
+            ICredentialsResolutionStrategy credentials = null, ILicenseManager licenseManager = null)
         {
+            // the IDE's container holds its settings tracker
+            unityContainer ??= new UnityContainer();
+            unityContainer.RegisterInstance(new Tracker(new JsonFileStore(Path.Combine(modulesFolder, "..", "State"))));
             return new ExtensionProjectsContainer(new FileDataStore(modulesFolder), new ExtensionsContainer(Path.Combine(modulesFolder, "..", "Extensions")), runtimeApi,
-                null, new PassthroughSyncRunner(), unityContainer ?? new UnityContainer(), null, null, null);
+                credentials, new PassthroughSyncRunner(), unityContainer, null, licenseManager, null);
         }
 
         private ExtensionProjectsContainer NewContainer() => NewContainer(modules);
@@ -109,6 +117,22 @@ namespace RalneRa.Tests.ProjectSystem
             Assert.Contains("added " + Path.Combine("Util", "Sub", "Helper2.cs"), events);
             Assert.Contains("deleted " + Path.Combine("Commands", "Hello.cs"), events);
             Assert.False(project.FolderExists("Tools"));
+        }
+
+        // a project whose data context is the workbook's table People (Name, Age), in a data-context file Data/Book.dcx
+        internal static ExtensionsProject NewProjectOverPeople(Workbook workbook, string modulesFolder, ICredentialsResolutionStrategy credentials = null)
+        {
+            Worksheet sheet = workbook.Worksheets[1];
+            sheet.get_Range("A1", "B3").Value = new object[,] { { "Name", "Age" }, { "Ann", 30.0 }, { "Bob", 20.0 } };
+            sheet.ListObjects.AddEx(XlListObjectSourceType.xlSrcRange, sheet.get_Range("A1", "B3"), null, XlYesNoGuess.xlYes).Name = "People";
+            var runner = new PassthroughSyncRunner();
+            var unity = new UnityContainer()
+                .RegisterInstance<IWorkbookAccessor>(new SimpleWorkbookAccessor(workbook, runner))
+                .RegisterInstance<ISyncRunner>(runner)
+                .RegisterInstance<IWorkbookDataEventsSource>(new NopWorkbookEventsSource());
+            var project = NewContainer(modulesFolder, unity, credentials: credentials).NewProject("Shop");
+            project.CreateWorkbookDataContextFile("Book");
+            return project;
         }
 
         internal const string FunctionsCode = @"using RalneRa.Apps;
@@ -182,18 +206,8 @@ namespace Calc
         [Fact]
         public void DataContextFile_OverAWorkbookTable_GeneratesATypedContextThatTheBuildCompiles()
         {
-            var workbook = new InMemoryApplication().Workbooks.Add();
-            Worksheet sheet = workbook.Worksheets[1];
-            sheet.get_Range("A1", "B3").Value = new object[,] { { "Name", "Age" }, { "Ann", 30.0 }, { "Bob", 20.0 } };
-            sheet.ListObjects.AddEx(XlListObjectSourceType.xlSrcRange, sheet.get_Range("A1", "B3"), null, XlYesNoGuess.xlYes).Name = "People";
-            var runner = new PassthroughSyncRunner();
-            var unity = new UnityContainer()
-                .RegisterInstance<IWorkbookAccessor>(new SimpleWorkbookAccessor(workbook, runner))
-                .RegisterInstance<ISyncRunner>(runner)
-                .RegisterInstance<IWorkbookDataEventsSource>(new NopWorkbookEventsSource());
-            var project = NewContainer(modules, unity).NewProject("Shop");
+            var project = NewProjectOverPeople(new InMemoryApplication().Workbooks.Add(), modules);
 
-            project.CreateWorkbookDataContextFile("Book");
             project.AddCodeFile("Ages.cs", "namespace Shop { public static class Ages { public static object First(Shop.Data.Book book) => System.Linq.Enumerable.First(book.People).Age; } }");
             project.BuildAsync(CancellationToken.None).Wait();
 

@@ -139,6 +139,7 @@ namespace RalneRa.Engines
         Backticks = 0b00000001,
         DoubleQuotes = 0b00000010,
         Brackets = 0b00000100,
+        Square = Brackets,
         Parenthesees = 0b00001000,
     }
 }

@@ -157,7 +157,7 @@ namespace RalneRa.ProjectSystem
             }
             else
             {
-                string xmlDocsPath = Path.ChangeExtension(new Uri(t.Assembly.CodeBase).LocalPath, "xml");
+                string xmlDocsPath = System.IO.Path.ChangeExtension(new Uri(t.Assembly.CodeBase).LocalPath, "xml");
                 if (File.Exists(xmlDocsPath))
                 {
                     try

@@ -53,6 +53,7 @@ namespace RalneRa.ProjectSystem
 			base.DoInitialize(handlers);
 			this.AssemblyLoader = new ProjectAssemblyLoader(this.ReferencesCollection);
 			this.DataContextService = CreateDataContextService();
+			this.TypeGeneratorService = new TypesGeneratorService(this, DataStore, DataContextService, AssemblyLoader);
 			handlers.Add(new ManifestFileLoader(this));
 			handlers.Add(new DcxFileLoader(this, ReferencesCollection, DataContextService, this.ShadowFileAccessor, this.AssemblyLoader, Container, licenseManager));
 		}
@@ -61,7 +62,6 @@ namespace RalneRa.ProjectSystem
 		{
 			base.OnItemsInitialized(isNew);
 			this.DataContextService.Initialize();
-			this.TypeGeneratorService = new TypesGeneratorService(this, DataStore, DataContextService, AssemblyLoader);
 		}
 
 		protected virtual IDataContextService CreateDataContextService()

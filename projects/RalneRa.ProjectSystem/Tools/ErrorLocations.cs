@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+
+namespace RalneRa.ProjectSystem
+{
+    /// <summary>
+    /// A source file and (1-based) line named by a frame of a stack trace.
+    /// </summary>
+    public class ExceptionLocation
+    {
+        public ExceptionLocation(string path, int line)
+        {
+            Path = path;
+            Line = line;
+        }
+
+        public string Path { get; }
+
+        public int Line { get; }
+
+        /// <summary>
+        /// The frames that name a file, in .NET's form (" in file:line 12") or Mono's (" in file:12").
+        /// </summary>
+        public static IEnumerable<ExceptionLocation> ParseFromStackTrace(string stackTrace)
+            => Regex.Matches(stackTrace ?? "", @" in (?<path>[^\r\n]+?):(line )?(?<line>\d+)\s*$", RegexOptions.Multiline).OfType<Match>()
+                .Select(m => new ExceptionLocation(m.Groups["path"].Value, int.Parse(m.Groups["line"].Value)));
+    }
+
+    public static class ErrorLocationExtensions
+    {
+        public static Exception InnermostException(this Exception exception)
+        {
+            while (exception.InnerException != null)
+                exception = exception.InnerException;
+            return exception;
+        }
+
+        /// <summary>
+        /// The source lines (0-based) of the exception's stack trace.
+        /// </summary>
+        public static IEnumerable<ExceptionLocation> GetErrorLines(this Exception exception)
+            => ExceptionLocation.ParseFromStackTrace(exception.StackTrace).Select(l => new ExceptionLocation(l.Path, l.Line - 1));
+
+        /// <summary>
+        /// The (1-based) line and column of an offset in the text.
+        /// </summary>
+        public static Tuple<int, int> GetLocation(this string text, int offset)
+        {
+            var before = text.Substring(0, Math.Min(Math.Max(offset, 0), text.Length));
+            return Tuple.Create(before.Count(c => c == '\n') + 1, before.Length - before.LastIndexOf('\n'));
+        }
+    }
+}
