@@ -14,7 +14,7 @@ namespace RalneRa.Tests.Engines
         internal static readonly string PostgresConnectionString = Environment.GetEnvironmentVariable("RALNERA_TEST_POSTGRES")
             ?? "Host=127.0.0.1;Port=5432;Username=ralnera;Password=ralnera;Database=ralnera";
 
-        private static readonly string MariaDbConnectionString = Environment.GetEnvironmentVariable("RALNERA_TEST_MARIADB")
+        internal static readonly string MariaDbConnectionString = Environment.GetEnvironmentVariable("RALNERA_TEST_MARIADB")
             ?? "Server=127.0.0.1;Port=3306;User Id=ralnera;Password=ralnera;Database=ralnera;SslMode=None";
 
         public class Sale

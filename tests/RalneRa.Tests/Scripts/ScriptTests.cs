@@ -7,9 +7,14 @@ using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Office.Interop.Excel;
 using Microsoft.Office.Interop.Excel.InMemory;
+using MySql.Data.MySqlClient;
+using Npgsql;
+using RalneRa.Apps.Contract;
+using RalneRa.Authentication;
 using RalneRa.Data;
 using RalneRa.Engines;
 using RalneRa.ProjectSystem;
+using RalneRa.Tests.Engines;
 using RalneRa.Tests.ProjectSystem;
 using RalneRa.Tools.Excel;
 using Xunit;
@@ -86,6 +91,36 @@ namespace RalneRa.Tests.Scripts
             Assert.Equal(new[] { "Name", "Age" }, people.Columns.Where(c => !c.IsHidden).Select(c => c.Name));
             Assert.Contains(script.Catalog.GetScalarFunctions(), f => f.Name == "FormatDateTime" && f.Parameters.Count == 2);
             Assert.Contains(script.Catalog.GetTableValuedFunctions(), f => f.Name == "unpivot");
+        }
+
+        [Fact]
+        public async Task PostgresAndMySqlScripts_ConnectByAConnectionStringOfProjectConfigWithVaultCredentials_LoadTheCatalog_AndQuery()
+        {
+            var pg = new NpgsqlConnectionStringBuilder(DatabaseServerEngineTests.PostgresConnectionString);
+            var my = new MySqlConnectionStringBuilder(DatabaseServerEngineTests.MariaDbConnectionString);
+            var vault = new CredentialsVault(Path.Combine(root, "Vault"));
+            vault.SetCredentials(new Credentials { Username = pg.Username, Password = pg.Password }, "pg-scripts");
+            vault.SetCredentials(new Credentials { Username = my.UserID, Password = my.Password }, "my-scripts");
+            var project = ProjectSystemTests.NewContainer(Path.Combine(root, "Modules"), credentials: new CredentialsResolutionStrategy(null, vault)).NewProject("Db");
+            project.ConfigFile.UpdateConfiguration(c =>
+            {
+                c.ConnectionStrings.SetConnectionString("Postgres", "main", $"Host={pg.Host};Port={pg.Port};Database={pg.Database};Username={{username:pg-scripts}};Password={{password}}");
+                c.ConnectionStrings.SetConnectionString("MySQL", "main", $"Server={my.Server};Port={my.Port};Database={my.Database};User Id={{username:my-scripts}};Password={{password}};SslMode=None");
+            });
+
+            foreach (var script in new SQLScriptBase[] { project.NewPostgreSQLScript(), project.NewMySqlScript() })
+            {
+                script.ConnectionStringName = "main";
+                await script.ConnectAsync();
+                using var disconnect = new Disconnecting(script);
+                await ExecuteAsync(script, "drop table if exists script_people");
+                await ExecuteAsync(script, "create table script_people (name varchar(20), age int)");
+                await ExecuteAsync(script, "insert into script_people values ('Ann', 30), ('Bob', 20)");
+                await script.RefreshCatalogAsync();
+
+                Assert.Equal(new[] { "age", "name" }, script.Catalog.GetTables().Single(t => t.Name == "script_people").Columns.Select(c => c.Name).OrderBy(n => n));
+                Assert.Equal("Ann", Assert.Single((await ExecuteAsync(script, "select name from script_people where age > 25")).Rows).Get("name"));
+            }
         }
     }
 }

@@ -127,7 +127,7 @@ namespace RalneRa.ProjectSystem
             }
 
             var types = await ExecuteAsync("SELECT oid, typname FROM pg_catalog.pg_type", cancellationToken);
-            var typesDict = types.ToDictionary(r => (uint)r.Get("oid"), r => (string)r.Get("typname"));
+            var typesDict = types.ToDictionary(r => Convert.ToUInt32(r.Get("oid")), r => (string)r.Get("typname"));
 
             ITabular functionsData;
             try
@@ -158,27 +158,27 @@ namespace RalneRa.ProjectSystem
 
             if (functionsData.Columns.Any(col => col.Name == "prokind"))
             {
-                functions = functionsData.Where(dr => (char) dr.Get("prokind") != 'p' && typesDict[(uint) dr.Get("prorettype")].ToLower() != "record").Select(dr =>
+                functions = functionsData.Where(dr => Convert.ToChar(dr.Get("prokind")) != 'p' && typesDict[Convert.ToUInt32(dr.Get("prorettype"))].ToLower() != "record").Select(dr =>
                     {
                         var schema = (string) dr.Get("nspname");
                         var name = (string) dr.Get("proname");
-                        var pars = GetParameters(dr.Get("proargnames"), (uint[]) dr.Get("proargtypes"), typesDict);
+                        var pars = GetParameters(dr.Get("proargnames"), dr.Get("proargtypes") as uint[], typesDict);
 
-                        return new FunctionScalar(schema, name, pars, new ColumnInfo("result", typesDict[(uint) dr.Get("prorettype")]))
+                        return new FunctionScalar(schema, name, pars, new ColumnInfo("result", typesDict[Convert.ToUInt32(dr.Get("prorettype"))]))
                         {
-                            Category = categoryMap.ContainsKey((char)dr.Get("prokind")) ? categoryMap[(char)dr.Get("prokind")] : "General"
+                            Category = categoryMap.ContainsKey(Convert.ToChar(dr.Get("prokind"))) ? categoryMap[Convert.ToChar(dr.Get("prokind"))] : "General"
                         };
                     });
-                tabularFunctions = functionsData.Where(dr => (char) dr.Get("prokind") == 'f' && typesDict[(uint) dr.Get("prorettype")].ToLower() == "record")
-                    .Select(dr => new FunctionTabular((string) dr.Get("nspname"), (string) dr.Get("proname"), GetParameters(dr.Get("proargnames"), (uint[]) dr.Get("proargtypes"), typesDict), new ColumnInfo[0])
+                tabularFunctions = functionsData.Where(dr => Convert.ToChar(dr.Get("prokind")) == 'f' && typesDict[Convert.ToUInt32(dr.Get("prorettype"))].ToLower() == "record")
+                    .Select(dr => new FunctionTabular((string) dr.Get("nspname"), (string) dr.Get("proname"), GetParameters(dr.Get("proargnames"), dr.Get("proargtypes") as uint[], typesDict), new ColumnInfo[0])
                     {
-                        Category = categoryMap.ContainsKey((char)dr.Get("prokind")) ? categoryMap[(char)dr.Get("prokind")] : "General"
+                        Category = categoryMap.ContainsKey(Convert.ToChar(dr.Get("prokind"))) ? categoryMap[Convert.ToChar(dr.Get("prokind"))] : "General"
                     });
 
-                procedures = functionsData.Where(dr => (char) dr.Get("prokind") == 'p').Select(dr => new StoredProcedureInfo((string) dr.Get("nspname"), (string) dr.Get("proname"),
-                    GetParameters(dr.Get("proargnames"), (uint[]) dr.Get("proargtypes"), typesDict))
+                procedures = functionsData.Where(dr => Convert.ToChar(dr.Get("prokind")) == 'p').Select(dr => new StoredProcedureInfo((string) dr.Get("nspname"), (string) dr.Get("proname"),
+                    GetParameters(dr.Get("proargnames"), dr.Get("proargtypes") as uint[], typesDict))
                 {
-                    Category = categoryMap.ContainsKey((char)dr.Get("prokind")) ? categoryMap[(char)dr.Get("prokind")] : "General"
+                    Category = categoryMap.ContainsKey(Convert.ToChar(dr.Get("prokind"))) ? categoryMap[Convert.ToChar(dr.Get("prokind"))] : "General"
                 });
             }
             else
@@ -189,7 +189,7 @@ namespace RalneRa.ProjectSystem
                     var name = (string)dr.Get("proname");
                     var pars = ((dr.Get("proargnames") as string[])?.Select(a => new ParameterInfo(a, "unknown"))?.ToArray()) ?? new ParameterInfo[0];
 
-                    return new FunctionScalar(schema, name, pars, new ColumnInfo("result", typesDict[(uint)dr.Get("prorettype")]));
+                    return new FunctionScalar(schema, name, pars, new ColumnInfo("result", typesDict[Convert.ToUInt32(dr.Get("prorettype"))]));
                 });
             }
 
