@@ -12,7 +12,7 @@ namespace RalneRa.ProjectSystem.Items.Templating
         {
             "mscorlib.dll", "System.dll", "System.Core.dll", "System.Data.dll", "System.Xml.dll", "System.Xml.Linq.dll", "Microsoft.CSharp.dll",
             "WindowsBase.dll", "netstandard.dll", "RalneRa.Apps.Contract.dll", "RalneRa.Apps.dll", "RalneRa.Tools.dll", "RalneRa.Data.dll",
-            "Unity.Abstractions.dll"
+            "RalneRa.Engines.dll", "Unity.Abstractions.dll"
         };
 
         private readonly string name;

@@ -198,7 +198,8 @@ namespace {classNamespace}
         public override string TablesFilterString => ""{tablesFilter}"";{members}
     }}");
 
-        private static string Parameters(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $"{CodeGenHelper.GetTypeName(p.Type)} {p.Name.EscapeName()}"));
+        // Excel hands the arguments in as its own values; the engine takes them as they come
+        private static string Parameters(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $"object {p.Name.EscapeName()}"));
 
         private static string Variables(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $@"new Variable(""{p.Name}"", {p.Name.EscapeName()})"));
     }

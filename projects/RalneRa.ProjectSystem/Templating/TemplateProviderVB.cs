@@ -233,7 +233,8 @@ End Namespace
             End Get
         End Property";
 
-        private static string Parameters(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $"{p.Name.EscapeName()} As {CodeGenHelper.GetTypeName(p.Type, "VB")}"));
+        // Excel hands the arguments in as its own values; the engine takes them as they come
+        private static string Parameters(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $"{p.Name.EscapeName()} As Object"));
 
         private static string Variables(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $@"New Variable(""{p.Name}"", {p.Name.EscapeName()})"));
     }

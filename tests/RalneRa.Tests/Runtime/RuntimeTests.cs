@@ -12,6 +12,7 @@ using Microsoft.Office.Interop.Excel.InMemory;
 using NLog;
 using NLog.Config;
 using RalneRa.Apps.Contract;
+using RalneRa.Engines;
 using RalneRa.FileSystem;
 using RalneRa.Logging;
 using RalneRa.NuGet;
@@ -230,6 +231,30 @@ namespace RalneRa.Tests.Runtime
                 catch (COMException) { return false; }
             });
             Assert.Equal(42.0, excel.Run("CALC.TWICE", 21.0));
+        }
+
+        [Fact]
+        public void SQLiteFunctionScript_CodeBehindIsCompiledByTheBuild_AndTheFunctionAnswersInTheRuntime()
+        {
+            StartRuntime();
+            var project = ProjectSystemTests.NewContainer(Path.Combine(root, "appdata", "Modules"), runtimeApi: container.Resolve<RuntimeClientAPI>()).NewProject("Sql");
+            var script = project.NewSQLiteScript();
+            script.ResetContent("{function 'SQL.TWICE'(float x = 1)}\nselect {x} * 2 as twice");
+            script.SaveAs("Twice.sqi");
+            var parse = SQLPreprocessor.Parse(script.Contents);
+            // the code-behind that the SQLite script loader writes when the script is saved (behind the SQL development licence check)
+            project.AddCodeFile("Twice.g.cs", project.TemplateProvider.TemplateScriptFunctionClass(parse.IncludeHaders, script.TableFilter.ToString(), script.IncludeHiddenColumns,
+                parse.RoutineName, "Sql", "Twice", nameof(SQLiteEngineBuilder), script.ConnectionStringName, script.Contents, parse.Parameters));
+            project.BuildAsync(CancellationToken.None).Wait();
+
+            project.Run();
+
+            WaitUntil(() =>
+            {
+                try { return excel.Run("SQL.TWICE", 21.0) is object[,]; }
+                catch (COMException) { return false; }
+            });
+            Assert.Equal(42.0, ((object[,])excel.Run("SQL.TWICE", 21.0))[0, 0]);
         }
 
         [Fact]

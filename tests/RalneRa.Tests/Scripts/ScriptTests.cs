@@ -15,8 +15,10 @@ using RalneRa.Data;
 using RalneRa.Engines;
 using RalneRa.ProjectSystem;
 using RalneRa.Tests.Engines;
+using RalneRa.Tests.Licensing;
 using RalneRa.Tests.ProjectSystem;
 using RalneRa.Tools.Excel;
+using Torbenex.Server;
 using Xunit;
 
 namespace RalneRa.Tests.Scripts
@@ -120,6 +122,36 @@ namespace RalneRa.Tests.Scripts
 
                 Assert.Equal(new[] { "age", "name" }, script.Catalog.GetTables().Single(t => t.Name == "script_people").Columns.Select(c => c.Name).OrderBy(n => n));
                 Assert.Equal("Ann", Assert.Single((await ExecuteAsync(script, "select name from script_people where age > 25")).Rows).Get("name"));
+            }
+        }
+
+        [Fact]
+        public async Task WithoutALicence_EveryScriptIsRefusedToRun_AndNoCodeBehindIsGeneratedOnSave()
+        {
+            var appData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
+            try
+            {
+                using var server = new LicenseServerStandIn();
+                QSLicenserTests.TestQSLicenser.Server = server.Url;
+                var project = ProjectSystemTests.NewContainer(Path.Combine(root, "Modules"), licenseManager: new QSLicenserTests.TestQSLicenser()).NewProject("Locked");
+
+                foreach (var script in new InteractiveScript[] { project.NewCSScript(), project.NewSQLiteScript(), project.NewPostgreSQLScript(), project.NewMySqlScript(),
+                             project.NewMsSqlScript(), project.NewOdbcScript(), project.NewOracleScript(), project.NewSnowlakeSqlScript() })
+                {
+                    await Assert.ThrowsAsync<UnauthorizedAccessException>(script.RunAsync);
+                    Assert.True(script.State.IsDisconnected);
+                }
+
+                var function = project.NewSQLiteScript();
+                function.ResetContent("{function Answer()}\nselect 42");
+                function.SaveAs("Answer.sqi");
+                Assert.True(project.ItemExists("Answer.sqi"));
+                Assert.False(project.FolderExists(function.NestingPath));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
             }
         }
     }
