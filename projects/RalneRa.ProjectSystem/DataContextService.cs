@@ -48,7 +48,7 @@ namespace RalneRa.ProjectSystem.ProjectServices
 
         public Task<IDataContext> GetDataContextAsync(CancellationToken cancellationToken)
         {
-            return contextTask ??= CreateDataContextAsync(contextTypes, cancellationToken);
+            return contextTask ??= CreateDataContextAsync(contextTypes ?? project.Configuration.DataContextTypes.ToArray(), cancellationToken);
         }
 
         private async Task<IDataContext> CreateDataContextAsync(string[] types, CancellationToken cancellationToken)

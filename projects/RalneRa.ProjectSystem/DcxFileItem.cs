@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp;
 using RalneRa.Apps.Contract;
@@ -10,29 +12,57 @@ using RalneRa.Data.Context;
 using RalneRa.ProjectSystem.ProjectServices;
 using RalneRa.ProjectSystem.Tools;
 using RalneRa.Tools;
+using Torbenex;
 using Torbenex.Client;
 using Unity;
 
 namespace RalneRa.ProjectSystem
 {
     /// <summary>
-    /// A data-context file: C# code of a data context class. Saving it compiles the class into a dll in the project's lib folder
-    /// and names the class in project.config's data context types, where the project's code, the IDE and the app find it.
+    /// A data-context file: C# code of a data context class, edited as a C# script over the project's data context. Saving it compiles
+    /// the class into a dll in the project's lib folder and names the class in project.config's data context types, where the project's
+    /// code, the IDE and the app find it.
     /// </summary>
-    public class DcxFileItem : CodeFile
+    public class DcxFileItem : CSScriptBase
     {
         public const string FileExtension = "dcx";
 
         private readonly IReferencesCollection referencesCollection;
+        private readonly IShadowFileAccessor shadowFileAccessor;
+        private readonly IProjectAssemblyLoader assemblyLoader;
+        private readonly IUnityContainer unityContainer;
+        private readonly ILicenseManager licenseManager;
+        private readonly IDataStore dataStore;
 
         public DcxFileItem(IProject project, IReferencesCollection referencesCollection, IShadowFileAccessor shadowFileAccessor, IProjectAssemblyLoader assemblyLoader,
             IUnityContainer unityContainer, ILicenseManager licenseManager, IDataStore dataStore, string path)
-            : base(project, path)
+            : base(project, referencesCollection, new DataContextService(unityContainer, project, assemblyLoader), shadowFileAccessor, assemblyLoader, unityContainer, licenseManager, path)
         {
             this.referencesCollection = referencesCollection;
+            this.shadowFileAccessor = shadowFileAccessor;
+            this.assemblyLoader = assemblyLoader;
+            this.unityContainer = unityContainer;
+            this.licenseManager = licenseManager;
+            this.dataStore = dataStore;
         }
 
-        protected override Commenter Commenter => CSharpCommenter.Instance;
+        protected override Feature RequiredFeature => Features.DotNetDevelopment;
+
+        public override string ConnectionName => "Data context";
+
+        public override string GetFileExtension() => FileExtension;
+
+        public override string GetFileNameTemplate() => $"DataContext{{0}}.{FileExtension}";
+
+        public override string TopNRowsCommand(string tableName, int rowsToTake) => $"{tableName}.Take({rowsToTake})";
+
+        protected override object GetGlobals() => new object();
+
+        protected override Task<IEnumerable<CatalogItemBase>> LoadCatalogAsync(CancellationToken cancellationToken)
+            => Task.FromResult<IEnumerable<CatalogItemBase>>(GetContextItems());
+
+        protected override InteractiveScript CreateDuplicate()
+            => new DcxFileItem(Project, referencesCollection, shadowFileAccessor, assemblyLoader, unityContainer, licenseManager, dataStore, null);
 
         private string AssemblyNamePrefix => $"{Project.Configuration.Name.EscapeNamespaceName()}.{Name.EscapeName()}.";
 
@@ -47,7 +77,7 @@ namespace RalneRa.ProjectSystem
             var assemblyName = AssemblyNamePrefix + Guid.NewGuid().ToString("n").Substring(0, 9);
             var compilation = CSharpCompilation.Create(assemblyName, new[] { CSharpSyntaxTree.ParseText(Contents, path: Path) },
                 referencesCollection.GetReferences(true, true, true, true, true, false).Select(r => r.ToMetadataReference()),
-                new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
+                new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary).WithAssemblyIdentityComparer(DesktopAssemblyIdentityComparer.Default));
             using var dllStream = new MemoryStream();
             var result = compilation.Emit(dllStream);
             Errors = result.Diagnostics.Where(d => d.Severity == DiagnosticSeverity.Error).Select(d =>

@@ -130,20 +130,45 @@ namespace {classNamespace}
 ";
         }
 
-        public string TemplateCSVDataContextClass(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "CSV files");
-
-        public string TemplateMondayDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "monday.com boards");
-
-        public string TemplateAirTableDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "AirTable tables");
-
-        public string TemplateGoogleSheetsDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "Google sheets");
-
-        private static string DataContextClass(string fileNamespace, string fileName, string source) => InNamespace(fileNamespace,
-            "using System.Collections.Generic;\r\nusing System.Threading;\r\nusing System.Threading.Tasks;\r\nusing RalneRa.Data;", $@"    public class {fileName} : DynamicDataContext
+        public string TemplateCSVDataContextClass(string fileNamespace, string fileName) => InNamespace(fileNamespace, "using RalneRa.Data.CSV;", $@"    public class {fileName} : CsvDataContext
     {{
-        // Return the {source} this context exposes as tables.
+        // the folder whose CSV files this context exposes as tables, one for each file
+        public {fileName}() : base(@""C:\Data"")
+        {{
+        }}
+    }}");
+
+        public string TemplateMondayDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "using RalneRa.Data.Monday;", @"
+        // the API key of your monday.com account and the board this context exposes as a table
+        private const string ApiKey = """";
+        private const long BoardId = 0;
+
+        protected override async Task<IReadOnlyCollection<ITabular>> CreateTablesAsync(CancellationToken cancellationToken)
+        {
+            var service = new MondayService(ApiKey);
+            return new ITabular[] { new TabularMonday(service, await service.GetBoardAsync(BoardId, null, cancellationToken), false, null) };
+        }");
+
+        public string TemplateAirTableDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "using RalneRa.Data.AirTable;\r\nusing RalneRa.Data.AirTable.Api;", @"
+        // the API key, the base and the table this context exposes, with the fields it reads
+        private const string ApiKey = """";
+        private const string BaseId = """";
+        private static readonly AirTableTableInfo Table = new AirTableTableInfo { Id = """", Name = ""Table1"", Fields = new List<FieldInfo>() };
+
         protected override Task<IReadOnlyCollection<ITabular>> CreateTablesAsync(CancellationToken cancellationToken)
-            => Task.FromResult<IReadOnlyCollection<ITabular>>(new ITabular[0]);
+            => Task.FromResult<IReadOnlyCollection<ITabular>>(new ITabular[] { new TabularAirtable(new AirtableClient(ApiKey), BaseId, Table, new[] { Table }) });");
+
+        public string TemplateGoogleSheetsDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "using RalneRa.Data.GoogleSheets;", @"
+        // the API key and the spreadsheet whose sheet this context exposes as a table
+        private const string ApiKey = """";
+        private const string SpreadsheetId = """";
+
+        protected override Task<IReadOnlyCollection<ITabular>> CreateTablesAsync(CancellationToken cancellationToken)
+            => Task.FromResult<IReadOnlyCollection<ITabular>>(new ITabular[] { new TabularGoogleSheets(SpreadsheetId, ""Sheet1"", ApiKey) });");
+
+        private static string DataContextClass(string fileNamespace, string fileName, string usings, string members) => InNamespace(fileNamespace,
+            "using System.Collections.Generic;\r\nusing System.Threading;\r\nusing System.Threading.Tasks;\r\nusing RalneRa.Data;\r\n" + usings, $@"    public class {fileName} : DynamicDataContext
+    {{{members}
     }}");
 
         public string TemplateScriptComponentClass(string namespaceName, string className, string engineBuilderTypeName, string scriptConnectionName, string query,

@@ -160,22 +160,48 @@ End Namespace
 ";
         }
 
-        public string TemplateCSVDataContextClass(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "CSV files");
+        public string TemplateCSVDataContextClass(string fileNamespace, string fileName) => InNamespace(fileNamespace, "Imports RalneRa.Data.CSV", $@"    Public Class {fileName}
+        Inherits CsvDataContext
 
-        public string TemplateMondayDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "monday.com boards");
+        ' the folder whose CSV files this context exposes as tables, one for each file
+        Public Sub New()
+            MyBase.New(""C:\Data"")
+        End Sub
+    End Class");
 
-        public string TemplateAirTableDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "AirTable tables");
+        public string TemplateMondayDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "Imports RalneRa.Data.Monday", @"
+        ' the API key of your monday.com account and the board this context exposes as a table
+        Private Const ApiKey As String = """"
+        Private Const BoardId As Long = 0
 
-        public string TemplateGoogleSheetsDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "Google sheets");
+        Protected Overrides Async Function CreateTablesAsync(cancellationToken As CancellationToken) As Task(Of IReadOnlyCollection(Of ITabular))
+            Dim service = New MondayService(ApiKey)
+            Return New ITabular() {New TabularMonday(service, Await service.GetBoardAsync(BoardId, Nothing, cancellationToken), False, Nothing)}
+        End Function");
 
-        private static string DataContextClass(string fileNamespace, string fileName, string source) => InNamespace(fileNamespace,
-            "Imports System.Collections.Generic\r\nImports System.Threading\r\nImports System.Threading.Tasks\r\nImports RalneRa.Data", $@"    Public Class {fileName}
-        Inherits DynamicDataContext
+        public string TemplateAirTableDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "Imports RalneRa.Data.AirTable\r\nImports RalneRa.Data.AirTable.Api", @"
+        ' the API key, the base and the table this context exposes, with the fields it reads
+        Private Const ApiKey As String = """"
+        Private Const BaseId As String = """"
+        Private Shared ReadOnly Table As New AirTableTableInfo With {.Id = """", .Name = ""Table1"", .Fields = New List(Of FieldInfo)()}
 
-        ' Return the {source} this context exposes as tables.
         Protected Overrides Function CreateTablesAsync(cancellationToken As CancellationToken) As Task(Of IReadOnlyCollection(Of ITabular))
-            Return Task.FromResult(Of IReadOnlyCollection(Of ITabular))(New ITabular() {{}})
-        End Function
+            Return Task.FromResult(Of IReadOnlyCollection(Of ITabular))(New ITabular() {New TabularAirtable(New AirtableClient(ApiKey), BaseId, Table, {Table})})
+        End Function");
+
+        public string TemplateGoogleSheetsDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "Imports RalneRa.Data.GoogleSheets", @"
+        ' the API key and the spreadsheet whose sheet this context exposes as a table
+        Private Const ApiKey As String = """"
+        Private Const SpreadsheetId As String = """"
+
+        Protected Overrides Function CreateTablesAsync(cancellationToken As CancellationToken) As Task(Of IReadOnlyCollection(Of ITabular))
+            Return Task.FromResult(Of IReadOnlyCollection(Of ITabular))(New ITabular() {New TabularGoogleSheets(SpreadsheetId, ""Sheet1"", ApiKey)})
+        End Function");
+
+        private static string DataContextClass(string fileNamespace, string fileName, string imports, string members) => InNamespace(fileNamespace,
+            "Imports System.Collections.Generic\r\nImports System.Threading\r\nImports System.Threading.Tasks\r\nImports RalneRa.Data\r\n" + imports, $@"    Public Class {fileName}
+        Inherits DynamicDataContext
+{members}
     End Class");
 
         public string TemplateScriptComponentClass(string namespaceName, string className, string engineBuilderTypeName, string scriptConnectionName, string query,

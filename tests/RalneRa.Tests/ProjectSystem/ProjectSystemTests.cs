@@ -217,5 +217,19 @@ namespace Calc
             Assert.Contains("RalneRa.Data.Workbook.dll", project.Configuration.References);
             Assert.Contains(project.GetItems("bin"), i => contextType.EndsWith(i.Name));
         }
+
+        [Fact]
+        public void DataContextFiles_OfTheDataConnectors_CompileOverTheirClasses_AndAreNamedInTheConfiguration()
+        {
+            var project = NewContainer().NewProject("Sources");
+
+            project.CreateCsvDataContextFile("Csv");
+            project.CreateMondayDataContextFile("Monday");
+            project.CreateAirTableDataContextFile("AirTable");
+            project.CreateGoogleSheetsDataContextFile("Sheets");
+
+            Assert.Equal(new[] { "AirTable", "Csv", "Monday", "Sheets" }, project.Configuration.DataContextTypes.Select(t => new RalneRa.Data.Context.TypeNameString(t).TypeName.Split('.').Last()).OrderBy(n => n));
+            Assert.Contains("RalneRa.Data.Monday.dll", project.Configuration.References);
+        }
     }
 }

@@ -163,7 +163,7 @@ namespace RalneRa.ProjectSystem
 		{
 			return CreateDataContextFile(name,
 				TemplateProvider.TemplateAirTableDataContextFile,
-				new[] { "RalneRa.Data.AirTable.dll" },
+				new[] { "RalneRa.Data.AirTable.dll", "System.Net.Http.dll" },
 				relativeFolderPath);
 		}
 		public virtual CodeFile CreateGoogleSheetsDataContextFile(string name, string relativeFolderPath = "Data")
