@@ -83,18 +83,31 @@ namespace RalneRa.Lang.MsSql.Listeners
 
         public override void ExitFull_table_name(tsqlParser.Full_table_nameContext context)
         {
-            if (context.table == null)
+            // the targets of UPDATE and DELETE are known once their FROM is
+            if (context.table == null || context.Parent is tsqlParser.Ddl_objectContext target && (target.Parent is tsqlParser.Update_statementContext || target.Parent?.Parent is tsqlParser.Delete_statementContext))
                 return;
-            var statement = context.Parent?.Parent;
-            if (context.Parent is tsqlParser.Ddl_objectContext && (statement as tsqlParser.Update_statementContext)?.from_clause() != null
-                || context.Parent?.Parent is tsqlParser.Dml_table_sourceContext && (statement?.Parent as tsqlParser.Delete_statementContext)?.from_clause() != null)
-            {
-                // UPDATE/DELETE alias FROM table alias
-                _analysis.AddTabularRef(context, context.schema, context.table);
+            _analysis.AddTabularSource(context, context.schema?.GetText(), context.table.GetText(), (context.Parent as tsqlParser.Drop_tableContext)?.K_EXISTS() != null, false, false);
+        }
+
+        public override void ExitUpdate_statement(tsqlParser.Update_statementContext context)
+        {
+            AddTarget(context.ddl_object()?.full_table_name(), context.from_clause() != null, true);
+        }
+
+        public override void ExitDelete_statement(tsqlParser.Delete_statementContext context)
+        {
+            AddTarget(context.dml_table_source()?.ddl_object()?.full_table_name(), context.from_clause() != null, false);
+        }
+
+        // UPDATE alias ... FROM table alias: the target is a reference to a source of the FROM
+        private void AddTarget(tsqlParser.Full_table_nameContext name, bool hasFrom, bool inUpdate)
+        {
+            if (name?.table == null)
                 return;
-            }
-            _analysis.AddTabularSource(context, context.schema?.GetText(), context.table.GetText(),
-                (context.Parent as tsqlParser.Drop_tableContext)?.K_EXISTS() != null, false, statement is tsqlParser.Update_statementContext);
+            if (hasFrom)
+                _analysis.AddTabularRef(name, name.schema, name.table);
+            else
+                _analysis.AddTabularSource(name, name.schema?.GetText(), name.table.GetText(), false, false, inUpdate);
         }
 
         public override void ExitVariable_tbl_source(tsqlParser.Variable_tbl_sourceContext context)
@@ -239,7 +252,8 @@ namespace RalneRa.Lang.MsSql.Listeners
                 _analysis.AddMissingTabularSource(_analysis.CaretPosition, !(parser.RuleContext is tsqlParser.Ddl_objectContext || parser.RuleContext is tsqlParser.Dml_table_sourceContext));
             }
             else if (parser.RuleContext is tsqlParser.Select_list_elemContext || parser.RuleContext is tsqlParser.ExpressionContext
-                     || parser.RuleContext is tsqlParser.PredicateContext || parser.RuleContext is tsqlParser.Update_elemContext)
+                     || parser.RuleContext is tsqlParser.PredicateContext || parser.RuleContext is tsqlParser.Update_elemContext
+                     || parser.RuleContext is tsqlParser.Search_conditionContext || parser.RuleContext is tsqlParser.Search_condition_orContext || parser.RuleContext is tsqlParser.Search_condition_notContext)
             {
                 _analysis.AddMissingColumnQualifiable(_analysis.CaretPosition, true, null);
             }

@@ -73,5 +73,33 @@ namespace RalneRa.Tests.Analysis
         }
 
         private static readonly string Nl = System.Environment.NewLine;
+    
+        [Fact]
+        public void Sqlite_ResolvesNamesInTheirScopes_AliasesHideTables_AndDefinitionsCarryTheirColumns()
+        {
+            Assert.Equal(new[] { "7+2 Ambiguous: id, id" }, Errors(Sqlite("select id from customers join orders on customers.id = orders.customer_id")));
+            Assert.Empty(Errors(Sqlite("select name from customers c where exists (select 1 from orders o where o.customer_id = c.id)")));
+            Assert.Empty(Errors(Sqlite("select name from customers union select customer_id from orders")));
+            Assert.Equal(new[] { "7+9 Undefined symbol", "17+2 Undefined symbol" }, Errors(Sqlite("select customers.id from customers c")));
+            Assert.Empty(Errors(Sqlite("select x.n, x.i from (select name n, id as i from customers) x")));
+            Assert.Empty(Errors(Sqlite("with recursive r(n) as (select 1 union select n + 1 from r) select n from r")));
+            Assert.Equal(new[] { "59+4 Undefined symbol" }, Errors(Sqlite("create table t as select id from customers; select t.id, t.name from t")));
+
+            var expand = Sqlite("select x.* from (select * from customers) x", 10).GetCodeCompletionsAsync(default).Result.Single();
+            Assert.Equal(new SourceTextChangeInfo(7, 3, "x.id, x.name"), expand.Changes.Single());
+        }
+
+        [Fact]
+        public void MsSql_UpdateAndDeleteTargets_Variables_TableVariables_TempTables_AndCursors()
+        {
+            Assert.Empty(Errors(MsSql("update c set name = 'x' from customers c where c.id = 1; delete o from orders o join customers c on c.id = o.customer_id")));
+            Assert.Equal(new[] { "18+4 Undefined symbol", "7+6 Undefined symbol" }, Errors(MsSql("update nosuch set name = 'x'")));
+            Assert.Equal(new[] { "24+2 Symbol already defined in line 1" }, Errors(MsSql("declare @x int; declare @x int; set @x = 1")));
+            Assert.Equal(new[] { "47+1 Undefined symbol" }, Errors(MsSql("declare @t table (a int, b int); select t.a, t.c from @t t")));
+            Assert.Equal(new[] { "45+4 Undefined symbol" }, Errors(MsSql("select id into #t from customers; select id, name from #t")));
+            Assert.Empty(Errors(MsSql("create table #u (a int); insert into #u (a) select id from customers; select a from #u")));
+            Assert.Equal(new[] { "61+1 Undefined symbol" }, Errors(MsSql("declare c cursor for select id from customers; open c; close d")));
+            Assert.Equal(new[] { "customers", "dbo.customers", "id", "name", "twice" }, Completions(MsSql("select * from customers where ")));
+        }
     }
 }
