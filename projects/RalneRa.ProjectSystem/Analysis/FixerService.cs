@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Immutable;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -7,17 +8,18 @@ using System.Threading.Tasks;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CodeActions;
 using Microsoft.CodeAnalysis.CodeFixes;
+using Microsoft.CodeAnalysis.Completion;
 using Microsoft.CodeAnalysis.Text;
 
 namespace RalneRa.ProjectSystem
 {
     /// <summary>
-    /// The code fixes that Roslyn's features assemblies export for the diagnostics in a span of a document.
+    /// The code fixes that Roslyn's features assemblies (C#) export for the diagnostics in a span of a document.
     /// </summary>
     internal static class FixerService
     {
         private static readonly Lazy<(CodeFixProvider Provider, string[] Languages)[]> providers = new(() =>
-            new[] { "Microsoft.CodeAnalysis.Features", "Microsoft.CodeAnalysis.CSharp.Features", "Microsoft.CodeAnalysis.VisualBasic.Features" }
+            new[] { typeof(CompletionService).Assembly, Assembly.Load("Microsoft.CodeAnalysis.CSharp.Features") }
                 .SelectMany(GetTypes)
                 .Select(t => (Type: t, Export: t.GetCustomAttribute<ExportCodeFixProviderAttribute>()))
                 .Where(t => t.Export != null && !t.Type.IsAbstract && typeof(CodeFixProvider).IsAssignableFrom(t.Type) && t.Type.GetConstructor(Type.EmptyTypes) != null)
@@ -32,7 +34,7 @@ namespace RalneRa.ProjectSystem
                 foreach (var (provider, _) in providers.Value.Where(p => p.Languages.Contains(document.Project.Language) && p.Provider.FixableDiagnosticIds.Contains(diagnostic.Id)))
                 {
                     await provider.RegisterCodeFixesAsync(new CodeFixContext(document, diagnostic,
-                        (action, _) => fixes.Add(new FixerAction(action.Title, ct => ApplyAsync(action, document, applyAsync, ct))), cancellationToken));
+                        (action, _) => fixes.AddRange(Flatten(action).Select(a => new FixerAction(a.Title, ct => ApplyAsync(a, document, applyAsync, ct)))), cancellationToken));
                 }
             }
             return fixes;
@@ -44,19 +46,21 @@ namespace RalneRa.ProjectSystem
                 await applyAsync(operation.ChangedSolution.GetProject(document.Project.Id), cancellationToken);
         }
 
-        private static IEnumerable<Type> GetTypes(string assemblyName)
+        // a group of fixes (e.g. where to generate a member) offers each of them; Roslyn 4.8 keeps the group's actions internal
+        private static readonly PropertyInfo nestedActions = typeof(CodeAction).GetProperty("NestedCodeActions", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        private static IEnumerable<CodeAction> Flatten(CodeAction action) =>
+            nestedActions?.GetValue(action) is ImmutableArray<CodeAction> nested && !nested.IsDefaultOrEmpty ? nested.SelectMany(Flatten) : new[] { action };
+
+        private static IEnumerable<Type> GetTypes(Assembly assembly)
         {
             try
             {
-                return Assembly.Load(assemblyName).GetTypes();
+                return assembly.GetTypes();
             }
             catch (ReflectionTypeLoadException e)
             {
                 return e.Types.Where(t => t != null);
-            }
-            catch (System.IO.FileNotFoundException)
-            {
-                return Type.EmptyTypes;
             }
         }
     }
