@@ -130,32 +130,102 @@ namespace {classNamespace}
 ";
         }
 
-        public string TemplateCSVDataContextClass(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "CSV files");
-
-        public string TemplateMondayDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "monday.com boards");
-
-        public string TemplateAirTableDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "AirTable tables");
-
-        public string TemplateGoogleSheetsDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "Google sheets");
-
-        private static string DataContextClass(string fileNamespace, string fileName, string source) => InNamespace(fileNamespace,
-            "using System.Collections.Generic;\r\nusing System.Threading;\r\nusing System.Threading.Tasks;\r\nusing RalneRa.Data;", $@"    public class {fileName} : DynamicDataContext
+        public string TemplateCSVDataContextClass(string fileNamespace, string fileName) => InNamespace(fileNamespace, "using RalneRa.Data.CSV;", $@"    public class {fileName} : CsvDataContext
     {{
-        // Return the {source} this context exposes as tables.
+        // the folder whose CSV files this context exposes as tables, one for each file
+        public {fileName}() : base(@""C:\Data"")
+        {{
+        }}
+    }}");
+
+        public string TemplateMondayDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "using RalneRa.Data.Monday;", @"
+        // the API key of your monday.com account and the board this context exposes as a table
+        private const string ApiKey = """";
+        private const long BoardId = 0;
+
+        protected override async Task<IReadOnlyCollection<ITabular>> CreateTablesAsync(CancellationToken cancellationToken)
+        {
+            var service = new MondayService(ApiKey);
+            return new ITabular[] { new TabularMonday(service, await service.GetBoardAsync(BoardId, null, cancellationToken), false, null) };
+        }");
+
+        public string TemplateAirTableDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "using RalneRa.Data.AirTable;\r\nusing RalneRa.Data.AirTable.Api;", @"
+        // the API key, the base and the table this context exposes, with the fields it reads
+        private const string ApiKey = """";
+        private const string BaseId = """";
+        private static readonly AirTableTableInfo Table = new AirTableTableInfo { Id = """", Name = ""Table1"", Fields = new List<FieldInfo>() };
+
         protected override Task<IReadOnlyCollection<ITabular>> CreateTablesAsync(CancellationToken cancellationToken)
-            => Task.FromResult<IReadOnlyCollection<ITabular>>(new ITabular[0]);
+            => Task.FromResult<IReadOnlyCollection<ITabular>>(new ITabular[] { new TabularAirtable(new AirtableClient(ApiKey), BaseId, Table, new[] { Table }) });");
+
+        public string TemplateGoogleSheetsDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "using RalneRa.Data.GoogleSheets;", @"
+        // the API key and the spreadsheet whose sheet this context exposes as a table
+        private const string ApiKey = """";
+        private const string SpreadsheetId = """";
+
+        protected override Task<IReadOnlyCollection<ITabular>> CreateTablesAsync(CancellationToken cancellationToken)
+            => Task.FromResult<IReadOnlyCollection<ITabular>>(new ITabular[] { new TabularGoogleSheets(SpreadsheetId, ""Sheet1"", ApiKey) });");
+
+        private static string DataContextClass(string fileNamespace, string fileName, string usings, string members) => InNamespace(fileNamespace,
+            "using System.Collections.Generic;\r\nusing System.Threading;\r\nusing System.Threading.Tasks;\r\nusing RalneRa.Data;\r\n" + usings, $@"    public class {fileName} : DynamicDataContext
+    {{{members}
     }}");
 
         public string TemplateScriptComponentClass(string namespaceName, string className, string engineBuilderTypeName, string scriptConnectionName, string query,
             IEnumerable<string> triggers, IEnumerable<PPParameterInfo> parameterInfos, string tablesFilter, bool includeHiddenColumns)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderTypeName, scriptConnectionName, query, tablesFilter, includeHiddenColumns, string.Concat(triggers.Select(t => $@"
+
+        [EventHandler(""{t}"")]
+        public Task On{t.EscapeName()}() => ExecuteQueryAsync();")));
 
         public string TemplateScriptFunctionClass(bool includeHeaders, string tableFilterString, bool includeHiddenColumns, string functionName, string namespaceName,
             string className, string engineBuilderTypeName, string scriptConnectionName, string query, IEnumerable<PPParameterInfo> parameterInfos)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderTypeName, scriptConnectionName, query, tableFilterString, includeHiddenColumns, $@"
+
+        [ExcelFunction(Name = ""{functionName}"")]
+        public async Task<object> {functionName.EscapeName()}({Parameters(parameterInfos)})
+        {{
+            var result = await ExecuteQueryAsync({Variables(parameterInfos)});{(includeHeaders ? @"
+            return result;" : @"
+            var values = new object[result.Rows.Count, result.Columns.Count];
+            for (var i = 0; i < result.Rows.Count; i++)
+                for (var j = 0; j < result.Columns.Count; j++)
+                    values[i, j] = result.Rows[i][j];
+            return values;")}
+        }}");
 
         public string TemplateScriptQueryClass(string namespaceName, string className, string engineBuilderName, string connectionStringName, string tablesFilter,
             bool includeHiddenColumns, string contents, IEnumerable<PPParameterInfo> parameters, string resultTypeName)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderName, connectionStringName, contents, tablesFilter, includeHiddenColumns, $@"
+
+        public async Task<{resultTypeName ?? "ITabular"}> ExecuteAsync({Parameters(parameters)})
+        {{
+            var result = await ExecuteQueryAsync({Variables(parameters)});
+            return {(resultTypeName == null ? "result" : $"new {resultTypeName}(result, new RelationshipNavigator(dataContext))")};
+        }}");
+
+        private static string ScriptClass(string namespaceName, string className, string engineBuilderTypeName, string connectionName, string query, string tablesFilter,
+            bool includeHiddenColumns, string members) => InNamespace(namespaceName, "using System.Threading.Tasks;\r\nusing RalneRa.Apps;\r\nusing RalneRa.Data;\r\nusing RalneRa.Engines;", $@"    public class {className} : ScriptComponentBase
+    {{
+        private readonly IDataContext dataContext;
+
+        public {className}({engineBuilderTypeName} engineBuilder, IDataContext dataContext) : base(engineBuilder, dataContext)
+        {{
+            this.dataContext = dataContext;
+        }}
+
+        public override string ConnectionName => ""{connectionName}"";
+
+        public override bool IncludeHiddenColmns => {(includeHiddenColumns ? "true" : "false")};
+
+        public override string Query => @""{query.Replace("\"", "\"\"")}"";
+
+        public override string TablesFilterString => ""{tablesFilter}"";{members}
+    }}");
+
+        // Excel hands the arguments in as its own values; the engine takes them as they come
+        private static string Parameters(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $"object {p.Name.EscapeName()}"));
+
+        private static string Variables(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $@"new Variable(""{p.Name}"", {p.Name.EscapeName()})"));
     }
 }

@@ -160,34 +160,108 @@ End Namespace
 ";
         }
 
-        public string TemplateCSVDataContextClass(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "CSV files");
+        public string TemplateCSVDataContextClass(string fileNamespace, string fileName) => InNamespace(fileNamespace, "Imports RalneRa.Data.CSV", $@"    Public Class {fileName}
+        Inherits CsvDataContext
 
-        public string TemplateMondayDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "monday.com boards");
+        ' the folder whose CSV files this context exposes as tables, one for each file
+        Public Sub New()
+            MyBase.New(""C:\Data"")
+        End Sub
+    End Class");
 
-        public string TemplateAirTableDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "AirTable tables");
+        public string TemplateMondayDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "Imports RalneRa.Data.Monday", @"
+        ' the API key of your monday.com account and the board this context exposes as a table
+        Private Const ApiKey As String = """"
+        Private Const BoardId As Long = 0
 
-        public string TemplateGoogleSheetsDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "Google sheets");
+        Protected Overrides Async Function CreateTablesAsync(cancellationToken As CancellationToken) As Task(Of IReadOnlyCollection(Of ITabular))
+            Dim service = New MondayService(ApiKey)
+            Return New ITabular() {New TabularMonday(service, Await service.GetBoardAsync(BoardId, Nothing, cancellationToken), False, Nothing)}
+        End Function");
 
-        private static string DataContextClass(string fileNamespace, string fileName, string source) => InNamespace(fileNamespace,
-            "Imports System.Collections.Generic\r\nImports System.Threading\r\nImports System.Threading.Tasks\r\nImports RalneRa.Data", $@"    Public Class {fileName}
-        Inherits DynamicDataContext
+        public string TemplateAirTableDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "Imports RalneRa.Data.AirTable\r\nImports RalneRa.Data.AirTable.Api", @"
+        ' the API key, the base and the table this context exposes, with the fields it reads
+        Private Const ApiKey As String = """"
+        Private Const BaseId As String = """"
+        Private Shared ReadOnly Table As New AirTableTableInfo With {.Id = """", .Name = ""Table1"", .Fields = New List(Of FieldInfo)()}
 
-        ' Return the {source} this context exposes as tables.
         Protected Overrides Function CreateTablesAsync(cancellationToken As CancellationToken) As Task(Of IReadOnlyCollection(Of ITabular))
-            Return Task.FromResult(Of IReadOnlyCollection(Of ITabular))(New ITabular() {{}})
-        End Function
+            Return Task.FromResult(Of IReadOnlyCollection(Of ITabular))(New ITabular() {New TabularAirtable(New AirtableClient(ApiKey), BaseId, Table, {Table})})
+        End Function");
+
+        public string TemplateGoogleSheetsDataContextFile(string fileNamespace, string fileName) => DataContextClass(fileNamespace, fileName, "Imports RalneRa.Data.GoogleSheets", @"
+        ' the API key and the spreadsheet whose sheet this context exposes as a table
+        Private Const ApiKey As String = """"
+        Private Const SpreadsheetId As String = """"
+
+        Protected Overrides Function CreateTablesAsync(cancellationToken As CancellationToken) As Task(Of IReadOnlyCollection(Of ITabular))
+            Return Task.FromResult(Of IReadOnlyCollection(Of ITabular))(New ITabular() {New TabularGoogleSheets(SpreadsheetId, ""Sheet1"", ApiKey)})
+        End Function");
+
+        private static string DataContextClass(string fileNamespace, string fileName, string imports, string members) => InNamespace(fileNamespace,
+            "Imports System.Collections.Generic\r\nImports System.Threading\r\nImports System.Threading.Tasks\r\nImports RalneRa.Data\r\n" + imports, $@"    Public Class {fileName}
+        Inherits DynamicDataContext
+{members}
     End Class");
 
         public string TemplateScriptComponentClass(string namespaceName, string className, string engineBuilderTypeName, string scriptConnectionName, string query,
             IEnumerable<string> triggers, IEnumerable<PPParameterInfo> parameterInfos, string tablesFilter, bool includeHiddenColumns)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderTypeName, scriptConnectionName, query, tablesFilter, includeHiddenColumns, string.Concat(triggers.Select(t => $@"
+
+        <EventHandler(""{t}"")>
+        Public Function On{t.EscapeName()}() As Task
+            Return ExecuteQueryAsync()
+        End Function")));
 
         public string TemplateScriptFunctionClass(bool includeHeaders, string tableFilterString, bool includeHiddenColumns, string functionName, string namespaceName,
             string className, string engineBuilderTypeName, string scriptConnectionName, string query, IEnumerable<PPParameterInfo> parameterInfos)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderTypeName, scriptConnectionName, query, tableFilterString, includeHiddenColumns, $@"
+
+        <ExcelFunction(Name:=""{functionName}"")>
+        Public Async Function {functionName.EscapeName()}({Parameters(parameterInfos)}) As Task(Of Object)
+            Dim result = Await ExecuteQueryAsync({Variables(parameterInfos)}){(includeHeaders ? @"
+            Return result" : @"
+            Dim values(result.Rows.Count - 1, result.Columns.Count - 1) As Object
+            For i = 0 To result.Rows.Count - 1
+                For j = 0 To result.Columns.Count - 1
+                    values(i, j) = result.Rows(i)(j)
+                Next
+            Next
+            Return values")}
+        End Function");
 
         public string TemplateScriptQueryClass(string namespaceName, string className, string engineBuilderName, string connectionStringName, string tablesFilter,
             bool includeHiddenColumns, string contents, IEnumerable<PPParameterInfo> parameters, string resultTypeName)
-            => throw new NotSupportedException("Script code-behind classes come with the interactive scripts.");
+            => ScriptClass(namespaceName, className, engineBuilderName, connectionStringName, contents, tablesFilter, includeHiddenColumns, $@"
+
+        Public Async Function ExecuteAsync({Parameters(parameters)}) As Task(Of {resultTypeName ?? "ITabular"})
+            Dim result = Await ExecuteQueryAsync({Variables(parameters)})
+            Return {(resultTypeName == null ? "result" : $"New {resultTypeName}(result, New RelationshipNavigator(dataContext))")}
+        End Function");
+
+        private static string ScriptClass(string namespaceName, string className, string engineBuilderTypeName, string connectionName, string query, string tablesFilter,
+            bool includeHiddenColumns, string members) => InNamespace(namespaceName, "Imports System.Threading.Tasks\r\nImports RalneRa.Apps\r\nImports RalneRa.Data\r\nImports RalneRa.Engines", $@"    Public Class {className}
+        Inherits ScriptComponentBase
+
+        Private ReadOnly dataContext As IDataContext
+
+        Public Sub New(engineBuilder As {engineBuilderTypeName}, dataContext As IDataContext)
+            MyBase.New(engineBuilder, dataContext)
+            Me.dataContext = dataContext
+        End Sub{Property("ConnectionName", "String", $"\"{connectionName}\"")}{Property("IncludeHiddenColmns", "Boolean", includeHiddenColumns ? "True" : "False")}{Property("Query", "String", $"\"{query.Replace("\"", "\"\"")}\"")}{Property("TablesFilterString", "String", $"\"{tablesFilter}\"")}{members}
+    End Class");
+
+        private static string Property(string name, string type, string value) => $@"
+
+        Public Overrides ReadOnly Property {name} As {type}
+            Get
+                Return {value}
+            End Get
+        End Property";
+
+        // Excel hands the arguments in as its own values; the engine takes them as they come
+        private static string Parameters(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $"{p.Name.EscapeName()} As Object"));
+
+        private static string Variables(IEnumerable<PPParameterInfo> parameters) => string.Join(", ", parameters.Select(p => $@"New Variable(""{p.Name}"", {p.Name.EscapeName()})"));
     }
 }

@@ -120,11 +120,12 @@ namespace RalneRa.ProjectSystem
         ProjectVb,
         EditorAndVsImageModule,
         EditorAndVsImageNamespace,
-        Asterisk,
+        Hidden,
         Class,
+        Lambda,
+        Asterisk,
         Commands,
         ExceptCte,
-        Lambda,
         NamespaceNameReference,
         ParameterReference,
         PrivateProperty,
@@ -151,6 +152,6 @@ namespace RalneRa.ProjectSystem
         SqlVariableScalar,
         SqlVariableValue,
         SqlView,
-        SqlViewColumn,
+        SqlViewColumn
     }
 }
