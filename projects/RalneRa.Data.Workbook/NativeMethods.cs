@@ -2,10 +2,18 @@ using System;
 using System.Runtime.InteropServices;
 using System.Text;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("RalneRa.IDE.Library")]
+
 namespace RalneRa.Native
 {
     internal static class NativeMethods
     {
+        [DllImport("user32.dll")]
+        public static extern IntPtr SetCapture(IntPtr hWnd);
+
+        [DllImport("user32.dll")]
+        public static extern bool ReleaseCapture();
+
         public delegate void WinEventDelegate(IntPtr hWinEventHook, uint eventType, IntPtr hwnd, int idObject, int idChild, uint dwEventThread, uint dwmsEventTime);
 
         [DllImport("user32.dll")]

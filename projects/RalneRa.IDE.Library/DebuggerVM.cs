@@ -46,6 +46,9 @@ namespace RalneRa.UI.Main
 
         public VarValue ExceptionVar { get; private set; }
 
+        /// <summary>The statement the debugger paused on, null while running or detached.</summary>
+        public SourcePosition Position { get; private set; }
+
         public ObservableCollection<WatchValue> Autos { get; private set; } = new ObservableCollection<WatchValue>();
 
         public async Task Attach(int processId, Rid sourceLocation)
@@ -60,6 +63,8 @@ namespace RalneRa.UI.Main
         private async void OnEngineStateChanged()
         {
             OnPropertyChanged(nameof(State));
+            Position = null;
+            OnPropertyChanged(nameof(Position));
             if (State != TargetState.Paused)
                 return;
             ExceptionVar = engine.Exception;
@@ -70,6 +75,8 @@ namespace RalneRa.UI.Main
             var frame = (await engine.GetFramesAsync(thread.Id)).First();
             Autos = new ObservableCollection<WatchValue>((await frame.GetLocalsAsync()).Select(v => new WatchValue(v, false)));
             OnPropertyChanged(nameof(Autos));
+            Position = frame.Position;
+            OnPropertyChanged(nameof(Position));
             var text = frame.Position.File.Text;
             var line = text.Substring(0, frame.Position.StartPosition).Count(c => c == '\n');
             DebuggerPausedFirstChance?.Invoke(this, new DebuggerPausedLocation(frame.Position.File.Path, line, frame.MethodName));
@@ -96,8 +103,10 @@ namespace RalneRa.UI.Main
             await engine.DetachAsync();
             engine = null;
             ExceptionVar = null;
+            Position = null;
             Autos = new ObservableCollection<WatchValue>();
             OnPropertyChanged(nameof(State));
+            OnPropertyChanged(nameof(Position));
             OnPropertyChanged(nameof(ExceptionVar));
             OnPropertyChanged(nameof(Autos));
         }

@@ -1,24 +1,29 @@
+using System;
 using System.Collections.Generic;
 using RalneRa.ProjectSystem;
 using RalneRa.Tools;
 
 namespace RalneRa.IDE.Library
 {
-    /// <summary>Remembers the positions the editor was sent to (go to definition, errors) and goes back and forward through them.</summary>
+    /// <summary>Remembers the places the editors' carets went (one entry per place, moves within a few lines update it) and
+    /// goes back and forward through them.</summary>
     public class EditorPositionNavigationService
     {
+        private const int PlaceLines = 10;
         private readonly EventAggregator eventAggregator;
         private readonly List<ItemLineData> history = new List<ItemLineData>();
         private int current = -1;
-        private bool navigating;
 
         public EditorPositionNavigationService(EventAggregator eventAggregator)
         {
             this.eventAggregator = eventAggregator;
-            eventAggregator.Subscribe(UIEvents.RequestFocusLineEvent, position =>
+            eventAggregator.Subscribe(UIEvents.EditorPositionChangedEvent, position =>
             {
-                if (navigating)
+                if (current >= 0 && history[current].Item == position.Item && Math.Abs(history[current].Line - position.Line) < PlaceLines)
+                {
+                    history[current] = position;
                     return;
+                }
                 history.RemoveRange(current + 1, history.Count - current - 1);
                 history.Add(position);
                 current = history.Count - 1;
@@ -34,15 +39,7 @@ namespace RalneRa.IDE.Library
             if (index < 0 || index >= history.Count)
                 return;
             current = index;
-            navigating = true;
-            try
-            {
-                eventAggregator.Send(UIEvents.RequestFocusLineEvent, history[index]);
-            }
-            finally
-            {
-                navigating = false;
-            }
+            eventAggregator.Send(UIEvents.RequestFocusLineEvent, history[index]);
         }
     }
 }

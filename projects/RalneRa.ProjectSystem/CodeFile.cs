@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -12,7 +13,15 @@ namespace RalneRa.ProjectSystem
 
         protected CodeFile(IProject project, string path) : base(project, path)
         {
+            PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName == nameof(Contents) || e.PropertyName == nameof(SelectionStart))
+                    UpdateAnalysisSuggested?.Invoke(this, EventArgs.Empty);
+            };
         }
+
+        /// <summary>Raised when the text or the caret changed, so that the editor analyses the file again.</summary>
+        public event EventHandler UpdateAnalysisSuggested;
 
         protected abstract Commenter Commenter { get; }
 

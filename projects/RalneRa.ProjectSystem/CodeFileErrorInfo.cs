@@ -17,6 +17,8 @@ namespace RalneRa.ProjectSystem
 
         public bool IsCompilationError { get; }
 
+        public bool IsCompileTime => IsCompilationError;
+
         public string Message { get; }
 
         public CodeFile CodeFile { get; }

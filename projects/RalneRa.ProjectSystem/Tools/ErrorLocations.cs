@@ -46,10 +46,10 @@ namespace RalneRa.ProjectSystem
         /// <summary>
         /// The (1-based) line and column of an offset in the text.
         /// </summary>
-        public static Tuple<int, int> GetLocation(this string text, int offset)
+        public static (int, int) GetLocation(this string text, int offset)
         {
             var before = text.Substring(0, Math.Min(Math.Max(offset, 0), text.Length));
-            return Tuple.Create(before.Count(c => c == '\n') + 1, before.Length - before.LastIndexOf('\n'));
+            return (before.Count(c => c == '\n') + 1, before.Length - before.LastIndexOf('\n'));
         }
     }
 }

@@ -9,6 +9,14 @@ namespace ICSharpCode.AvalonEdit.Document
         int EndOffset { get; }
     }
 
+    public class TextSegment : ISegment
+    {
+        public int StartOffset { get; set; }
+        public int Length { get; set; }
+        public int EndOffset => StartOffset + Length;
+        int ISegment.Offset => StartOffset;
+    }
+
     public sealed class DocumentLine : ISegment
     {
         internal DocumentLine(int lineNumber, int offset, int length, int delimiterLength)

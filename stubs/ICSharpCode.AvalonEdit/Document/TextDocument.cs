@@ -19,7 +19,6 @@ namespace ICSharpCode.AvalonEdit.Document
             this.text = text ?? "";
         }
 
-        public event EventHandler<DocumentChangeEventArgs> Changing;
         public event EventHandler<DocumentChangeEventArgs> Changed;
         public event EventHandler TextChanged;
 
@@ -51,7 +50,6 @@ namespace ICSharpCode.AvalonEdit.Document
         {
             CheckRange(offset, length);
             var args = new DocumentChangeEventArgs(offset, text.Substring(offset, length), newText ?? "");
-            Changing?.Invoke(this, args);
             text = text.Substring(0, offset) + args.InsertedText + text.Substring(offset + length);
             lines = null;
             Changed?.Invoke(this, args);

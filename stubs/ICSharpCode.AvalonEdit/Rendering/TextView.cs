@@ -111,7 +111,7 @@ namespace ICSharpCode.AvalonEdit.Rendering
 
         public void InvalidateLayer(KnownLayer knownLayer) => InvalidateVisual();
 
-        internal void Redraw()
+        public void Redraw()
         {
             visualLines = null;
             InvalidateVisual();

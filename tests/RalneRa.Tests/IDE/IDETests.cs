@@ -34,7 +34,9 @@ namespace RalneRa.Tests.IDE
         }
 
         private class ExternalWorkbookProjects(IExcelAccessor excel, IRuntimeClientAPI runtime, TrustedAppsCollection trustedApps)
-            : WorkbookProjectsContainer(excel, runtime, null, new UnityContainer(), null, trustedApps, null, null, new PassthroughSyncRunner());
+            : WorkbookProjectsContainer(excel, runtime, null,
+                new UnityContainer().RegisterInstance(new Jot.Tracker(new Jot.Storage.JsonFileStore(Path.Combine(Path.GetTempPath(), "RalneRa.IDETests.State")))),
+                null, trustedApps, null, null, new PassthroughSyncRunner());
 
         [Fact]
         public void WorkbookProjects_LiveInTheActiveWorkbook_AreFoundAgain_ExportedAndImported_AndRunByTheRuntime()

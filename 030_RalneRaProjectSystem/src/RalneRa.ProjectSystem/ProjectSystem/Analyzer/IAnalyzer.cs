@@ -10,19 +10,19 @@ namespace RalneRa.ProjectSystem
 
         int CaretPosition { get; }
 
-        Task<IEnumerable<FixerAction>> GetFixerActionsAsync(int caretPosition, int selectionLength, CancellationToken cancellationToken);
+        Task<IEnumerable<FixerAction>> GetFixerActionsAsync(int caretPosition, int selectionLength, CancellationToken cancellationToken = default);
 
-        Task<IReadOnlyCollection<ICompletionOption>> GetCodeCompletionsAsync(CancellationToken cancellationToken);
+        Task<IReadOnlyCollection<ICompletionOption>> GetCodeCompletionsAsync(CancellationToken cancellationToken = default);
 
-        Task<IReadOnlyCollection<Symbols.Base.SymbolBase>> GetSymbolsAsync(CancellationToken cancellationToken);
+        Task<IReadOnlyCollection<Symbols.Base.SymbolBase>> GetSymbolsAsync(CancellationToken cancellationToken = default);
 
-        Task<IReadOnlyCollection<ErrorInfo>> GetErrorsAsync(CancellationToken cancellationToken);
+        Task<IReadOnlyCollection<ErrorInfo>> GetErrorsAsync(CancellationToken cancellationToken = default);
 
-        Task<InsightInfo> GetInsightInfoAsync(CancellationToken cancellationToken);
+        Task<InsightInfo> GetInsightInfoAsync(CancellationToken cancellationToken = default);
 
-        Task<IReadOnlyCollection<Segment>> GetFoldingSegmentsAsync(CancellationToken cancellationToken);
+        Task<IReadOnlyCollection<Segment>> GetFoldingSegmentsAsync(CancellationToken cancellationToken = default);
 
-        Task<IReadOnlyCollection<SegmentGroup>> GetSegmentGroupsAsync(CancellationToken cancellationToken);
+        Task<IReadOnlyCollection<SegmentGroup>> GetSegmentGroupsAsync(CancellationToken cancellationToken = default);
     }
 
     public interface IAnalyzer

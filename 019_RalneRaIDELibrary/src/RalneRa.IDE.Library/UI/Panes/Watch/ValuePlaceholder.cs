@@ -1,5 +1,4 @@
 using ICSharpCode.TreeView;
-using RalneRa.Model;
 using RalneRa.Tools;
 using RalneRa.UI.Main;
 using System;

@@ -1,6 +1,7 @@
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.Editing;
 using RalneRa.Debugger;
+using RalneRa.ProjectSystem;
 using RalneRa.Tools;
 using System.Collections.Generic;
 using System.Reactive.Linq;
