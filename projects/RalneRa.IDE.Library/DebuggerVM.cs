@@ -51,13 +51,14 @@ namespace RalneRa.UI.Main
 
         public ObservableCollection<WatchValue> Autos { get; private set; } = new ObservableCollection<WatchValue>();
 
+        /// <summary>Attaches to the app's process with its project's code files and breakpoints, and lets the app run on.</summary>
         public async Task Attach(int processId, Rid sourceLocation)
         {
             var project = projectsSource.GetAllProjects().First(p => p.SourceRid.StoreName == sourceLocation.StoreName && p.SourceRid.Path == sourceLocation.Path);
             engine = new DebuggerEngine { StopOnExceptions = stopOnExceptions };
             engine.StateChanged += (s, e) => syncRunner.Enqueue(OnEngineStateChanged, false);
-            await engine.Attach(processId, new ProjectSourceFiles(project), project.BreakpointsStore);
-            syncRunner.Enqueue(OnEngineStateChanged, false);
+            await engine.Attach(processId, project, project.BreakpointsStore);
+            _ = engine.Resume();
         }
 
         private async void OnEngineStateChanged()
@@ -65,21 +66,21 @@ namespace RalneRa.UI.Main
             OnPropertyChanged(nameof(State));
             Position = null;
             OnPropertyChanged(nameof(Position));
-            if (State != TargetState.Paused)
-                return;
-            ExceptionVar = engine.Exception;
+            ExceptionVar = State == TargetState.Paused ? engine.Exception : null;
             OnPropertyChanged(nameof(ExceptionVar));
-            var thread = engine.Threads.FirstOrDefault(t => t.IsActive);
-            if (thread == null)
+            var thread = engine?.Threads.FirstOrDefault(t => t.IsActive);
+            if (State != TargetState.Paused || thread == null)
                 return;
             var frame = (await engine.GetFramesAsync(thread.Id)).First();
+            var position = frame.Position;
+            DebuggerPausedFirstChance?.Invoke(this, position == null ? null
+                : new DebuggerPausedLocation(position.File.Path, position.File.Text.GetLocation(position.StartPosition).Item1, frame.MethodName));
+            if (State != TargetState.Paused)
+                return;
+            Position = position;
+            OnPropertyChanged(nameof(Position));
             Autos = new ObservableCollection<WatchValue>((await frame.GetLocalsAsync()).Select(v => new WatchValue(v, false)));
             OnPropertyChanged(nameof(Autos));
-            Position = frame.Position;
-            OnPropertyChanged(nameof(Position));
-            var text = frame.Position.File.Text;
-            var line = text.Substring(0, frame.Position.StartPosition).Count(c => c == '\n');
-            DebuggerPausedFirstChance?.Invoke(this, new DebuggerPausedLocation(frame.Position.File.Path, line, frame.MethodName));
         }
 
         public async Task<WatchValue> WatchExpressionAsync(string expression)
@@ -109,11 +110,6 @@ namespace RalneRa.UI.Main
             OnPropertyChanged(nameof(Position));
             OnPropertyChanged(nameof(ExceptionVar));
             OnPropertyChanged(nameof(Autos));
-        }
-
-        private class ProjectSourceFiles(ProjectWithScripting project) : ISourceFileStore
-        {
-            public Option<SourceFile> TryGetSourceFile(string path) => project.TryGetItem<CodeFile>(path).Map(f => new SourceFile(f.Path, () => f.Contents));
         }
     }
 

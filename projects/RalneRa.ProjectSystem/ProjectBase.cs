@@ -15,7 +15,7 @@ using Torbenex.Client;
 
 namespace RalneRa.ProjectSystem.ProjectServices.Implementation
 {
-    public abstract class ProjectBase : IProject
+    public abstract class ProjectBase : IProject, ISourceFileStore
     {
         protected const string LibFolderName = "lib";
         protected const string ContentFolderName = "Content";
@@ -58,7 +58,7 @@ namespace RalneRa.ProjectSystem.ProjectServices.Implementation
 
         public ProjectConfigFile ConfigFile { get; private set; }
 
-        public IBreakpointStore BreakpointsStore { get; protected set; }
+        public IBreakpointStore BreakpointsStore { get; } = new BreakpointsStore();
 
         public ProjectState State => state;
 
@@ -131,6 +131,9 @@ namespace RalneRa.ProjectSystem.ProjectServices.Implementation
         public IEnumerable<ProjectItem> GetItems(string folderPath, bool recursive = false) => ItemsSystem.GetItems<ProjectItem>(folderPath, recursive);
 
         public Option<T> TryGetItem<T>(string path) where T : ProjectItem => ItemsSystem.TryGetItem<T>(path);
+
+        /// <summary>The code file at a path that the debugger names (the build gives the documents their item paths).</summary>
+        public Option<SourceFile> TryGetSourceFile(string path) => TryGetItem<CodeFile>(path).Map(f => new SourceFile(f.Path, () => f.Contents));
 
         public void Save(ProjectItem projectItem) => ItemsSystem.SaveItem(projectItem);
 

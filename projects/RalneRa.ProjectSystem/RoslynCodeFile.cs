@@ -16,7 +16,10 @@ namespace RalneRa.ProjectSystem
             : base(project, path)
         {
             Workspace = workspace;
+            Breakpoints = new FileBreakpointsCollection(breakpointStore, this);
         }
+
+        public override IFileBreakpointsCollection Breakpoints { get; }
 
         protected IRoslynWorkspace Workspace { get; }
 
