@@ -7,7 +7,6 @@ using RalneRa.Debugger;
 using RalneRa.IDE.Library;
 using RalneRa.ProjectSystem;
 using RalneRa.Runtime.Client;
-using RalneRa.Tools;
 using RalneRa.UI.Panes.Watch;
 using Thingie.WPF;
 

@@ -218,7 +218,7 @@ namespace RalneRa.Tests.Debugger
         {
             var debuggee = new MDbgProcess(9104);
             var fail = debuggee.AddModule("App.dll", "App.pdb").AddFunction("App.Program.Fail", FilePath,
-                new Statement(3, 5, 10) { Throws = new FormatException("Bad") , Caught = true },
+                new Statement(3, 5, 10) { Throws = new FormatException("Bad"), Caught = true },
                 new Statement(4, 5, 10) { Throws = new InvalidOperationException("Boom") });
             debuggee.AddThread(1, fail);
             var shown = 0;
