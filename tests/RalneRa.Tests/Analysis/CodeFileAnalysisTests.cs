@@ -128,6 +128,8 @@ namespace RalneRa.Tests.Analysis
 
             var completions = script.AnalyzeAsync(default).Result.GetCodeCompletionsAsync(default).Result;
             Assert.Equal(new[] { "Age", "Name" }, completions.Where(c => c.Type == SymbolType.Column).Select(c => c.DisplayText).OrderBy(n => n));
+            script.Contents = "select count(*), max(Age), substr(Name, 1, 1) from People";
+            Assert.Empty(script.AnalyzeAsync(default).Result.GetErrorsAsync(default).Result);
         }
     }
 }
