@@ -19,6 +19,7 @@ using RalneRa.NuGet;
 using RalneRa.NuGet.Pack;
 using RalneRa.Runtime.Client;
 using RalneRa.Runtime.Library;
+using RalneRa.Tests.Excel;
 using RalneRa.Tests.ProjectSystem;
 using RalneRa.Tests.UI;
 using RalneRa.Tools;
@@ -234,6 +235,39 @@ namespace RalneRa.Tests.Runtime
         }
 
         [Fact]
+        public void DataContextFileProject_ItsHandlerBoundToTheWorkbooksTable_RunsWhenTheTableChanges()
+        {
+            var workbook = excel.Workbooks.Add();
+            var modules = Path.Combine(root, "appdata", "Modules");
+            var project = ProjectSystemTests.NewProjectOverPeople(workbook, modules);
+            project.AddCodeFile("Watcher.cs", @"using RalneRa.Apps;
+using RalneRa.Apps.Contract;
+namespace Shop
+{
+    public class Watcher : ComponentBase
+    {
+        private readonly IDialogService dialogs;
+        public Watcher(IDialogService dialogs) { this.dialogs = dialogs; }
+
+        [EventHandler(""People"")]
+        public void PeopleChanged(object parameter) => dialogs.ShowInfo(""People changed"", ""Shop"");
+    }
+}");
+            project.BuildAsync(CancellationToken.None).Wait();
+
+            var bin = new FileDataStore(Path.Combine(modules, "Shop", "bin"));
+            var logs = container.Resolve<BackgroundLogManager>();
+            var proxy = new InProcessAppProxy(new StandInExcelAccessor(excel));
+            proxy.InitializeProxy(RuntimeAddin.CurrentVersion, ApplicationManifest.Deserialize(bin.ReadAsString(ApplicationManifest.ManifestFileName)), bin, logs.GetLogger("Shop"),
+                new AppShortcutService(new ShortcutService(), new GlobalBoundaryChecker(), new PassthroughSyncRunner(), logs), null, dialogs, null);
+            proxy.Start();
+            workbook.GetTable("People").Delete();
+
+            WaitUntil(() => dialogs.Infos.Contains("Shop: People changed"));
+            proxy.Unload();
+        }
+
+        [Fact]
         public void SQLiteFunctionScript_CodeBehindIsCompiledByTheBuild_AndTheFunctionAnswersInTheRuntime()
         {
             StartRuntime();
@@ -370,6 +404,26 @@ namespace RalneRa.Tests.Runtime
             for (int i = 0; i < 200 && !condition(); i++)
                 Thread.Sleep(50);
             Assert.True(condition());
+        }
+
+        // The app proxy as the add-in's AppDomain proxy is, with the app reaching the in-memory Excel directly: the add-in's proxy finds
+        // Excel by its window (HwndExcelAccessor) and runs on Excel's message loop, which neither exists here.
+        private class InProcessAppProxy : ApplicationProxy
+        {
+            private readonly IExcelAccessor excelAccessor;
+
+            public InProcessAppProxy(IExcelAccessor excelAccessor)
+            {
+                this.excelAccessor = excelAccessor;
+            }
+
+            protected override ISyncRunner SyncRunner { get; } = new PassthroughSyncRunner();
+
+            protected override void CreateExcelAccessors(out IExcelAccessor excel, out IWorkbookAccessor workbook)
+            {
+                excel = excelAccessor;
+                workbook = new ActiveWorkbookAccessor(excelAccessor);
+            }
         }
 
         private class ActionAddIn : IExcelAddIn
