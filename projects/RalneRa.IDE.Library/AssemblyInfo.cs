@@ -1,3 +1,5 @@
+using System.Reflection;
 using System.Runtime.CompilerServices;
 
+[assembly: AssemblyVersion("1.0.0.0")]
 [assembly: InternalsVisibleTo("RalneRa.Tests")]

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Jot;
 using RalneRa.Apps;
@@ -45,6 +46,19 @@ namespace RalneRa.Services
 
         public void ShowPublishDialog(IProject project) => dialogService.ShowWindowDialog(new PublishDialog(project, new PackageHandler(), dialogService, tracker));
 
-        public void ShowUpdatesDialog() => dialogService.ShowWindowDialog(new UpdaterWindow(new QSDeploymentServiceClient(new DeploymentClient(), generalSettings), dialogService));
+        public async void ShowUpdatesDialog()
+        {
+            var updater = new UpdaterWindow(new QSDeploymentServiceClient(new DeploymentClient(), generalSettings), dialogService);
+            try
+            {
+                await updater.InitAsync();
+            }
+            catch (Exception e)
+            {
+                dialogService.ShowError("Could not get the releases: " + e.Message, "Updates");
+                return;
+            }
+            dialogService.ShowWindowDialog(updater);
+        }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in plumbing for the web services that can't be reached here (monday.com, AirTable, Google Sheets): an HTTP
-// listener on a free loopback port that hands each request to the service and writes its JSON answer.
+// listener on a free loopback port that hands each request to the service and writes its JSON answer (or the bytes of a
+// download, answered as a JValue of bytes).
 using System;
 using System.Collections.Specialized;
 using System.IO;
@@ -57,9 +58,11 @@ namespace DataWebServices
                 {
                     (status, answer) = (HttpStatusCode.InternalServerError, new JObject { ["error"] = e.Message });
                 }
-                var bytes = Encoding.UTF8.GetBytes(answer.ToString(Formatting.None));
+                var download = answer.Type == JTokenType.Bytes;
+                var bytes = download ? (byte[])((JValue)answer).Value : Encoding.UTF8.GetBytes(answer.ToString(Formatting.None));
                 ctx.Response.StatusCode = (int)status;
-                ctx.Response.ContentType = "application/json";
+                ctx.Response.ContentType = download ? "application/octet-stream" : "application/json";
+                ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.Close();
             }

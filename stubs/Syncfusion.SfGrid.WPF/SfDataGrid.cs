@@ -1,6 +1,6 @@
-// Stand-in for Syncfusion's WPF SfDataGrid (not served here), the members the merge dialog calls, over WPF's own DataGrid:
-// cell selection, the current cell, scrolling, sorting through registered comparers, and columns whose cell template
-// sees the bound value as Value.
+// Stand-in for Syncfusion's WPF SfDataGrid (not served here), the members the merge dialog and the IDE's results grid call,
+// over WPF's own DataGrid: cell selection, the current cell, scrolling, sorting through registered comparers, text columns
+// whose cell template sees the bound value as Value, and check-box columns.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,12 +10,12 @@ using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 using Syncfusion.Data;
-using Syncfusion.UI.Xaml.Grid.Helpers;
 using Syncfusion.UI.Xaml.ScrollAxis;
 
 [assembly: XmlnsDefinition("http://schemas.syncfusion.com/wpf", "Syncfusion.UI.Xaml.Grid")]
@@ -75,7 +75,7 @@ namespace Syncfusion.UI.Xaml.Grid
             }
         }
 
-        public IList<GridCellInfo> GetSelectedCells() => SelectedCells.Select(c => new GridCellInfo((GridTextColumn)c.Column, c.Item)).ToList();
+        public IList<GridCellInfo> GetSelectedCells() => SelectedCells.Select(c => new GridCellInfo((GridColumn)c.Column, c.Item)).ToList();
 
         public void MoveCurrentCell(RowColumnIndex index)
         {
@@ -134,7 +134,8 @@ namespace Syncfusion.UI.Xaml.Grid
         }
     }
 
-    public class GridTextColumn : DataGridTemplateColumn
+    /// <summary>A column showing the value that ValueBinding (with UseBindingValue) or MappingName picks from the row.</summary>
+    public class GridColumn : DataGridTemplateColumn
     {
         public string MappingName
         {
@@ -158,9 +159,19 @@ namespace Syncfusion.UI.Xaml.Grid
             set => CanUserSort = value;
         }
 
+        public bool AllowGrouping { get; set; }
+
+        public string HeaderText
+        {
+            get => Header as string;
+            set => Header = value;
+        }
+
+        protected string ValuePath => UseBindingValue ? ((Binding)ValueBinding).Path.Path : MappingName;
+
         protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
         {
-            var path = UseBindingValue ? ((Binding)ValueBinding).Path.Path : MappingName;
+            var path = ValuePath;
             if (CellTemplate == null)
             {
                 var text = new TextBlock();
@@ -188,6 +199,33 @@ namespace Syncfusion.UI.Xaml.Grid
 
             public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => ((CellValue)value).Value;
         }
+    }
+
+    public class GridTextColumn : GridColumn
+    {
+    }
+
+    /// <summary>A read-only check box per row for a boolean value.</summary>
+    public class GridCheckBoxColumn : GridColumn
+    {
+        protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
+        {
+            var checkBox = new CheckBox { IsEnabled = false, HorizontalAlignment = HorizontalAlignment.Center };
+            checkBox.SetBinding(ToggleButton.IsCheckedProperty, new Binding(ValuePath) { Mode = BindingMode.OneWay });
+            return checkBox;
+        }
+    }
+
+    public class GridCellInfo
+    {
+        public GridCellInfo(GridColumn column, object rowData)
+        {
+            Column = column;
+            RowData = rowData;
+        }
+
+        public GridColumn Column { get; }
+        public object RowData { get; }
     }
 
     public class RecordsView
@@ -226,16 +264,9 @@ namespace Syncfusion.UI.Xaml.Grid
 
 namespace Syncfusion.UI.Xaml.Grid.Helpers
 {
-    public class GridCellInfo
+    // The merge viewer imports this namespace and calls nothing of it.
+    internal static class Anchor
     {
-        public GridCellInfo(GridTextColumn column, object rowData)
-        {
-            Column = column;
-            RowData = rowData;
-        }
-
-        public GridTextColumn Column { get; }
-        public object RowData { get; }
     }
 }
 

@@ -36,6 +36,15 @@ namespace RalneRa.UI.Dialogs
             browser.Navigating += Browser_Navigating;
         }
 
+        private void btnStartStop_Click(object sender, RoutedEventArgs e) => ((UpdaterVM)DataContext).StartStop();
+
+        private async void versions_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var notes = await ((UpdaterVM)DataContext).SelectedVersion.ReleaseNotes;
+            if (notes != "")
+                browser.NavigateToString(notes);
+        }
+
         private void Browser_Navigating(object sender, NavigatingCancelEventArgs e)
         {
             // do not navigate (if user clicked a hyperlink, navigate to the page via external browser)

@@ -1,6 +1,6 @@
 // Stand-in for the Thingie.WPF library (not served here): a plain property grid. It lists the [Editable] properties of
 // Target (or of the DataContext) by category and order, with a check box, a choice list or a text box for each, checks
-// [Range], and writes the values at once (AutoCommit) or on Commit().
+// [Range], and writes the values at once (AutoCommit) or on Commit(). A shortcut service shows its shortcuts' keys instead.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,10 +11,12 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
+using System.Windows.Input;
 using System.Windows.Media;
 using Thingie.WPF.Attributes;
 using Thingie.WPF.Controls.PropertiesEditor.CustomEditing;
 using Thingie.WPF.Controls.PropertiesEditor.DefaultFactory.Attributes;
+using Thingie.WPF.KeyboardShortcuts;
 
 namespace Thingie.WPF.Controls.PropertiesEditor
 {
@@ -25,7 +27,7 @@ namespace Thingie.WPF.Controls.PropertiesEditor
 
         private readonly StackPanel panel = new StackPanel { Margin = new Thickness(4) };
         private readonly Dictionary<PropertyInfo, object> pending = new Dictionary<PropertyInfo, object>();
-        private readonly HashSet<PropertyInfo> errors = new HashSet<PropertyInfo>();
+        private readonly HashSet<object> errors = new HashSet<object>();
 
         public PropertiesEditorUC()
         {
@@ -62,6 +64,11 @@ namespace Thingie.WPF.Controls.PropertiesEditor
             var target = EditedObject;
             if (target == null)
                 return;
+            if (target is ShortcutService shortcuts)
+            {
+                BuildShortcuts(shortcuts);
+                return;
+            }
 
             var groups = target.GetType().GetProperties()
                 .Where(p => p.GetCustomAttribute<EditableAttribute>() != null || typeof(ICustomEditor).IsAssignableFrom(p.PropertyType))
@@ -81,6 +88,50 @@ namespace Thingie.WPF.Controls.PropertiesEditor
                     if (when != null)
                         editor.SetBinding(IsEnabledProperty, new Binding(when) { Source = target });
                     row.Children.Add(editor);
+                    panel.Children.Add(row);
+                }
+            }
+        }
+
+        // A shortcut service's shortcuts by category, each edited as text such as "Ctrl+Shift+B".
+        private void BuildShortcuts(ShortcutService shortcuts)
+        {
+            foreach (var group in shortcuts.Shortcuts.GroupBy(s => s.Category ?? "General"))
+            {
+                panel.Children.Add(new TextBlock { Text = group.Key, FontWeight = FontWeights.Bold, Margin = new Thickness(0, 6, 0, 2) });
+                foreach (var shortcut in group)
+                {
+                    var row = new DockPanel { Margin = new Thickness(0, 1, 0, 1) };
+                    var label = new TextBlock { Text = shortcut.Name, Width = 160 };
+                    DockPanel.SetDock(label, Dock.Left);
+                    row.Children.Add(label);
+                    var textBox = new TextBox { Text = shortcut.ModifierKeys == ModifierKeys.None ? shortcut.Key.ToString() : $"{new ModifierKeysConverter().ConvertToInvariantString(shortcut.ModifierKeys)}+{shortcut.Key}" };
+                    var defaultBorder = textBox.BorderBrush;
+                    textBox.TextChanged += (s, e) =>
+                    {
+                        var parts = textBox.Text.Split('+');
+                        var valid = Enum.TryParse(parts.Last().Trim(), true, out Key key);
+                        var modifiers = ModifierKeys.None;
+                        try
+                        {
+                            if (parts.Length > 1)
+                                modifiers = (ModifierKeys)new ModifierKeysConverter().ConvertFromInvariantString(string.Join("+", parts.Take(parts.Length - 1)));
+                        }
+                        catch (NotSupportedException)
+                        {
+                            valid = false;
+                        }
+                        textBox.BorderBrush = valid ? defaultBorder : Brushes.Red;
+                        if (!valid)
+                        {
+                            errors.Add(shortcut);
+                            return;
+                        }
+                        errors.Remove(shortcut);
+                        shortcut.Key = key;
+                        shortcut.ModifierKeys = modifiers;
+                    };
+                    row.Children.Add(textBox);
                     panel.Children.Add(row);
                 }
             }

@@ -30,6 +30,8 @@ namespace RalneRa.UI.Dialogs
             tracker.Track(VM);
             this.DataContext = VM;
         }
+
+        private void btnPublish_Click(object sender, RoutedEventArgs e) => ((PublishDialogVM)DataContext).Publish();
     }
 
     internal class PublishDialogVM : ChangeNotifierBase, System.ComponentModel.IDataErrorInfo

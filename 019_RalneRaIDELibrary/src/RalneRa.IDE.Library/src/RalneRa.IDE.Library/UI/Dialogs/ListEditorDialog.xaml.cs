@@ -48,6 +48,8 @@ namespace RalneRa.UI.Dialogs
 
             this.DataContext = vm;
         }
+
+        private void btnAccept_Click(object sender, RoutedEventArgs e) => ((EditableListVM)DataContext).Accept();
     }
 
     internal sealed class EditableListVM : ChangeNotifierBase
