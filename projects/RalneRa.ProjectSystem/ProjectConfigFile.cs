@@ -4,11 +4,13 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.ProjectSystem
 {
-    public class ProjectConfigFile : TxtFileItem
+    public class ProjectConfigFile : CodeFile
     {
         public ProjectConfigFile(IProject project, string path) : base(project, path)
         {
         }
+
+        protected override Commenter Commenter => CSharpCommenter.Instance;
 
         public ProjectConfiguration GetConfiguration(bool fromSavedContents = true)
         {

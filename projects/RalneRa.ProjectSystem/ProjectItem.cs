@@ -34,6 +34,9 @@ namespace RalneRa.ProjectSystem
 
         public string Extension => System.IO.Path.GetExtension(Path).TrimStart('.');
 
+        /// <summary>The project's own build output (under bin), which the code explorer does not list.</summary>
+        public bool IsInternal => Project.PathResolver.IsDescendantOf(Path, "bin");
+
         internal virtual Task PrepareForProjectBuildAsync() => Task.CompletedTask;
 
         protected virtual void OnPropertyChanged(string propertyName)

@@ -1,9 +1,12 @@
 // Stand-in for AvalonDock (not served here): shows its Layout as nested grids with splitters (panels) and tab controls
 // (panes; hidden anchorables and empty tool panes are left out), rebuilt when the layout changes. ActiveContent is the
 // content of the selected tab that was chosen last, and setting it selects that content's tab. There are no floating
-// windows, so ShowCenteredAction is kept but never needed.
+// windows, so ShowCenteredAction is kept but never needed. The items of DocumentsSource are shown as documents (placed by
+// LayoutUpdateStrategy, else in the first document pane), each in one document control for its lifetime, through LayoutItemTemplate.
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -19,7 +22,15 @@ namespace AvalonDock
         public static readonly DependencyProperty ActiveContentProperty = DependencyProperty.Register(nameof(ActiveContent), typeof(object), typeof(DockingManager),
             new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((DockingManager)d).SelectActiveContent()));
 
+        public static readonly DependencyProperty DocumentsSourceProperty = DependencyProperty.Register(nameof(DocumentsSource), typeof(IEnumerable), typeof(DockingManager),
+            new FrameworkPropertyMetadata(null, (d, e) => ((DockingManager)d).OnDocumentsSourceChanged((IEnumerable)e.OldValue, (IEnumerable)e.NewValue)));
+
+        public static readonly DependencyProperty LayoutItemTemplateProperty = DependencyProperty.Register(nameof(LayoutItemTemplate), typeof(DataTemplate), typeof(DockingManager));
+
+        public static readonly DependencyProperty LayoutUpdateStrategyProperty = DependencyProperty.Register(nameof(LayoutUpdateStrategy), typeof(ILayoutUpdateStrategy), typeof(DockingManager));
+
         private readonly Border host = new Border();
+        private readonly Dictionary<LayoutContent, LayoutDocumentControl> documentControls = new Dictionary<LayoutContent, LayoutDocumentControl>();
         private readonly List<TabItem> tabs = new List<TabItem>();
         private LayoutRoot layout;
         private bool building;
@@ -38,6 +49,24 @@ namespace AvalonDock
             set => SetValue(ActiveContentProperty, value);
         }
 
+        public IEnumerable DocumentsSource
+        {
+            get => (IEnumerable)GetValue(DocumentsSourceProperty);
+            set => SetValue(DocumentsSourceProperty, value);
+        }
+
+        public DataTemplate LayoutItemTemplate
+        {
+            get => (DataTemplate)GetValue(LayoutItemTemplateProperty);
+            set => SetValue(LayoutItemTemplateProperty, value);
+        }
+
+        public ILayoutUpdateStrategy LayoutUpdateStrategy
+        {
+            get => (ILayoutUpdateStrategy)GetValue(LayoutUpdateStrategyProperty);
+            set => SetValue(LayoutUpdateStrategyProperty, value);
+        }
+
         public LayoutRoot Layout
         {
             get => layout;
@@ -48,6 +77,7 @@ namespace AvalonDock
                 layout = value;
                 if (layout != null)
                     layout.Updated += Layout_Updated;
+                AddDocuments(DocumentsSource);
                 Rebuild();
             }
         }
@@ -60,12 +90,54 @@ namespace AvalonDock
 
         private void Layout_Updated(object sender, EventArgs e) => Rebuild();
 
+        private void OnDocumentsSourceChanged(IEnumerable oldSource, IEnumerable newSource)
+        {
+            if (oldSource is INotifyCollectionChanged oldItems)
+                oldItems.CollectionChanged -= DocumentsSource_CollectionChanged;
+            if (newSource is INotifyCollectionChanged newItems)
+                newItems.CollectionChanged += DocumentsSource_CollectionChanged;
+            foreach (var item in oldSource ?? new object[0])
+                RemoveDocument(item);
+            AddDocuments(newSource);
+        }
+
+        private void DocumentsSource_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            foreach (var item in e.OldItems ?? new object[0])
+                RemoveDocument(item);
+            AddDocuments(e.NewItems);
+        }
+
+        private LayoutDocument FindDocument(object item) => layout?.Descendents().OfType<LayoutDocument>().FirstOrDefault(d => d.Content == item);
+
+        private void AddDocuments(IEnumerable items)
+        {
+            var pane = layout?.Descendents().OfType<LayoutDocumentPane>().FirstOrDefault();
+            foreach (var item in pane == null ? new object[0] : items ?? new object[0])
+            {
+                if (FindDocument(item) != null)
+                    continue;
+                var document = new LayoutDocument { Content = item };
+                if (LayoutUpdateStrategy?.BeforeInsertDocument(layout, document, pane) != true)
+                    pane.Children.Add(document);
+                LayoutUpdateStrategy?.AfterInsertDocument(layout, document);
+            }
+        }
+
+        private void RemoveDocument(object item)
+        {
+            var document = FindDocument(item);
+            (document?.Parent as LayoutDocumentPane)?.Children.Remove(document);
+        }
+
         private void Rebuild()
         {
             building = true;
             foreach (var tab in tabs)
-                ((ContentControl)(tab.Content as LayoutDocumentControl) ?? tab).Content = null;
+                tab.Content = null;
             tabs.Clear();
+            foreach (var closed in documentControls.Keys.Where(d => d.Parent == null).ToList())
+                documentControls.Remove(closed);
             host.Child = layout?.RootPanel == null ? null : Build(layout.RootPanel);
             building = false;
             SelectActiveContent();
@@ -133,7 +205,7 @@ namespace AvalonDock
             foreach (var content in contents)
             {
                 var tab = new TabItem { Header = BuildHeader(content), ToolTip = content.ToolTip, Tag = content };
-                tab.Content = content is LayoutDocument ? new LayoutDocumentControl { Model = content, Content = content.Content } : content.Content;
+                tab.Content = content is LayoutDocument ? DocumentControl(content) : content.Content;
                 tabs.Add(tab);
                 tabControl.Items.Add(tab);
             }
@@ -144,6 +216,13 @@ namespace AvalonDock
                     ActiveContent = ((LayoutContent)tab.Tag).Content;
             };
             return tabControl;
+        }
+
+        private LayoutDocumentControl DocumentControl(LayoutContent document)
+        {
+            if (!documentControls.TryGetValue(document, out var control))
+                documentControls[document] = control = new LayoutDocumentControl { Model = document, Content = document.Content, ContentTemplate = LayoutItemTemplate };
+            return control;
         }
 
         private static object BuildHeader(LayoutContent content)

@@ -36,6 +36,7 @@ namespace Microsoft.Office.Interop.Excel
         string Name { get; set; }
         Range Range { get; }
         Range DataBodyRange { get; }
+        void Delete();
     }
 
     public interface ListRows : IEnumerable

@@ -24,3 +24,10 @@ namespace System.Windows
         Maximized
     }
 }
+
+namespace System.Windows.Controls
+{
+    public class Control : FrameworkElement
+    {
+    }
+}

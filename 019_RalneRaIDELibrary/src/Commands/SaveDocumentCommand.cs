@@ -26,7 +26,7 @@ namespace RalneRa.UI.Main.Commands
 
         protected override bool IsInterestedInDocumentPropertyChange(string propertyName)
         {
-            return propertyName == nameof(Document.HasChanges);
+            return propertyName == nameof(ProjectSystem.TxtFileItem.HasChanges);
         }
 
         protected override Task DoExecuteAsync()

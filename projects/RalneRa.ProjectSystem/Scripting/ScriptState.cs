@@ -5,7 +5,7 @@ namespace RalneRa.ProjectSystem
     /// </summary>
     public class ScriptState
     {
-        public static readonly ScriptState Disconnected = new ScriptState(nameof(Disconnected)) { IsDisconnected = true };
+        public static readonly ScriptState Disconnected = new ScriptState(nameof(Disconnected)) { IsDisconnected = true, CanConnect = true };
         public static readonly ScriptState Connecting = new ScriptState(nameof(Connecting));
         public static readonly ScriptState Ready = new ScriptState(nameof(Ready)) { IsLoaded = true, CanStartRun = true };
         public static readonly ScriptState Running = new ScriptState(nameof(Running)) { IsLoaded = true, CanCancel = true };
@@ -24,6 +24,8 @@ namespace RalneRa.ProjectSystem
         public bool CanStartRun { get; private set; }
 
         public bool CanCancel { get; private set; }
+
+        public bool CanConnect { get; private set; }
 
         public override string ToString() => name;
     }

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 namespace RalneRa.ProjectSystem
 {
     /// <summary>
-    /// A source file and (1-based) line named by a frame of a stack trace.
+    /// A source file and line (0-based, as the project's lines) named by a frame of a stack trace.
     /// </summary>
     public class ExceptionLocation
     {
@@ -25,7 +25,7 @@ namespace RalneRa.ProjectSystem
         /// </summary>
         public static IEnumerable<ExceptionLocation> ParseFromStackTrace(string stackTrace)
             => Regex.Matches(stackTrace ?? "", @" in (?<path>[^\r\n]+?):(line )?(?<line>\d+)\s*$", RegexOptions.Multiline).OfType<Match>()
-                .Select(m => new ExceptionLocation(m.Groups["path"].Value, int.Parse(m.Groups["line"].Value)));
+                .Select(m => new ExceptionLocation(m.Groups["path"].Value, int.Parse(m.Groups["line"].Value) - 1));
     }
 
     public static class ErrorLocationExtensions
@@ -41,7 +41,7 @@ namespace RalneRa.ProjectSystem
         /// The source lines (0-based) of the exception's stack trace.
         /// </summary>
         public static IEnumerable<ExceptionLocation> GetErrorLines(this Exception exception)
-            => ExceptionLocation.ParseFromStackTrace(exception.StackTrace).Select(l => new ExceptionLocation(l.Path, l.Line - 1));
+            => ExceptionLocation.ParseFromStackTrace(exception.StackTrace);
 
         /// <summary>
         /// The (1-based) line and column of an offset in the text.

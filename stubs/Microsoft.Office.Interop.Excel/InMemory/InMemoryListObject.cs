@@ -145,13 +145,14 @@ namespace Microsoft.Office.Interop.Excel.InMemory
             {
                 Move(-size, down);
             }
-            else if (from <= start)
+            else if (from <= start && to >= end)
             {
                 Sheet.Tables.Remove(this);
             }
             else if (from <= end)
             {
-                Grow(-(Math.Min(to, end) - from + 1), down);
+                Move(-Math.Max(start - from, 0), down);
+                Grow(-(Math.Min(to, end) - Math.Max(from, start) + 1), down);
                 if (down && Area.Rows == 1)
                 {
                     Area = new Area(Area.Top, Area.Left, Area.Top + 1, Area.Right);
@@ -249,6 +250,9 @@ namespace Microsoft.Office.Interop.Excel.InMemory
         public Range Range => new InMemoryRange(table.Sheet, new[] { new Area(table.Area.Top, SheetColumn, table.Area.Bottom, SheetColumn) });
 
         public Range DataBodyRange => table.EmptyBody ? null : new InMemoryRange(table.Sheet, new[] { new Area(table.Area.Top + 1, SheetColumn, table.Area.Bottom, SheetColumn) });
+
+        // removes the column's cells from the table, shifting the table's cells to its right leftwards
+        public void Delete() => table.Sheet.Shift(new Area(table.Area.Top, SheetColumn, table.Area.Bottom, SheetColumn), false, false);
     }
 
     public class InMemoryAutoFilter : AutoFilter

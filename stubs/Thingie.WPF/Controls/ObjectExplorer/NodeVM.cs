@@ -179,6 +179,17 @@ namespace Thingie.WPF.Controls.ObjectExplorer
                 node.Visit(action);
         }
 
+        public IEnumerable<NodeVM> GetNodesRecursive(bool includeSelf)
+        {
+            return (includeSelf ? new[] { this } : Enumerable.Empty<NodeVM>()).Concat(Nodes.SelectMany(n => n.GetNodesRecursive(true)));
+        }
+
+        public IEnumerable<NodeVM> GetAncestors()
+        {
+            for (var node = Parent; node != null; node = node.Parent)
+                yield return node;
+        }
+
         internal void ApplyFilter(IEnumerable<string> filterSegments, List<string> nodePathSegments)
         {
             var path = nodePathSegments.Concat(new[] { SearchName }).ToList();

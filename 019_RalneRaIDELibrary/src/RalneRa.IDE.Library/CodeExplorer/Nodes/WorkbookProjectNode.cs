@@ -10,6 +10,7 @@ using RalneRa.ProjectSystem.Excel;
 using RalneRa.IDE.Library;
 using RalneRa.IDE.Library.Resources;
 using RalneRa.Apps.Contract;
+using RalneRa.UI.Panes.CodeExplorer.Commands;
 
 namespace RalneRa.UI.Panes.CodeExplorer.Nodes
 {

@@ -210,6 +210,11 @@ namespace RalneRa.UI.Main
 			}
 		}
 
+		private void CodeEditor_Initialized(object sender, EventArgs e)
+		{
+			((Panes.CodeEditor.CodeEditor)sender).Container = ((Workspace2)DataContext).Container;
+		}
+
 		private void FocusError(CodeFileErrorInfo cfei)
 		{
 			workspace.GoTo(new ItemLineData(cfei.CodeFile, cfei.Line, cfei.CharIndex, true));
