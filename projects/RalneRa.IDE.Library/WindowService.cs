@@ -19,7 +19,7 @@ using Torbenex.Client.Http;
 namespace RalneRa.Services
 {
     /// <summary>Opens the IDE's dialogs over its main window.</summary>
-    public class WindowService(DialogService dialogService, Tracker tracker, EditorSettings editorSettings, GeneralSettings generalSettings, TQShortcutService shortcutService)
+    public class WindowService(IDialogService dialogService, Tracker tracker, EditorSettings editorSettings, GeneralSettings generalSettings, TQShortcutService shortcutService)
     {
         public class NewProjectInfo(string projectName, Language projectLanguage)
         {

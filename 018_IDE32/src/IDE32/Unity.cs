@@ -179,6 +179,9 @@ namespace RalneRa
                 return manager;
             }, new ContainerControlledLifetimeManager());
 
+            container.RegisterFactory<IWorkbookDataEventsSource>(c => new DebouncedWorkbookEventsSource(c.Resolve<IWorkbookAccessor>(),
+                new BasicWorkbookChangedDataEventsSource(c.Resolve<IWorkbookAccessor>())), new HierarchicalLifetimeManager());
+
             container.RegisterType<ProjectsSource>(new ContainerControlledLifetimeManager());
 
             container.RegisterInstance(new DocumentPositionsRegistry(container.Resolve<EventAggregator>()));

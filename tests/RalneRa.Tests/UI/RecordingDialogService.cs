@@ -6,12 +6,13 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.Tests.UI
 {
-    // Test double of IDialogService: answers credential prompts and yes/no questions from queues and records prompts, questions,
+    // Test double of IDialogService: answers credential prompts, yes/no questions and input prompts from queues and records prompts, questions,
     // infos and errors.
     internal class RecordingDialogService : IDialogService
     {
         public readonly Queue<Credentials> CredentialsAnswers = new Queue<Credentials>();
         public readonly Queue<bool> YesNoAnswers = new Queue<bool>();
+        public readonly Queue<string> InputAnswers = new Queue<string>();
         public readonly List<string> Prompts = new List<string>();
         public readonly List<string> Questions = new List<string>();
         public readonly List<string> Infos = new List<string>();
@@ -41,7 +42,11 @@ namespace RalneRa.Tests.UI
 
         public string DisplayOpenFolderDialog(string initialPath = null) => FolderAnswer ?? throw new NotSupportedException();
         public string DisplaySaveFileDialog(string initialPath, string filter) => throw new NotSupportedException();
-        public string PromptUserForInput(string titleText, string initialText = "") => throw new NotSupportedException();
+        public string PromptUserForInput(string titleText, string initialText = "")
+        {
+            Prompts.Add(titleText);
+            return InputAnswers.Dequeue();
+        }
         public bool? ShowDialogYNC(string message, string caption, string messageTitle = null) => throw new NotSupportedException();
         public void ShowWindow(Window window) => throw new NotSupportedException();
         public bool? ShowWindowDialog(Window window) => throw new NotSupportedException();

@@ -188,7 +188,7 @@ namespace RalneRa.ProjectSystem
                 
                 if ((string)obj.Get("type") == "table")
                 {
-                    if ((long) obj.Get("rootpage") != 0)
+                    if (Convert.ToInt64(obj.Get("rootpage")) != 0)
                     {
                         long? rowCount = null;
                         try
@@ -197,7 +197,7 @@ namespace RalneRa.ProjectSystem
                                 "select MAX(_ROWID_) as rowcount from " + SQLiteQuoteHelper.SQLiteIdentifierService.QuoteIdentifier(objName),
                                 cancellationToken);
 
-                            rowCount = (long?) objects.ElementAt(0).Get("rowcount");
+                            rowCount = Convert.ToInt64(objects.ElementAt(0).Get("rowcount"));
                         }
                         catch
                         {
