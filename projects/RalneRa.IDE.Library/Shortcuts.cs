@@ -6,10 +6,10 @@ using Thingie.WPF.KeyboardShortcuts;
 
 namespace RalneRa.Tools
 {
-    /// <summary>A shortcut that runs a workspace command wherever the focus is.</summary>
+    /// <summary>A shortcut that runs a workspace command wherever the focus is; of the commands on one key, the one shown and enabled runs.</summary>
     public class GlobalShortcut(string name, Key key, ModifierKeys modifierKeys, Func<IRalneRaCommand> command) : ShortcutHandle(name, key, modifierKeys)
     {
-        public override bool CanExecute() => command().CanExecute();
+        public override bool CanExecute() => command().IsVisible && command().CanExecute();
 
         public override void Execute() => command().ExecuteAsync();
     }

@@ -431,7 +431,7 @@ namespace RalneRa.Tests.IDE
         }
 
         [Fact]
-        public void Shortcuts_RunTheWorkspaceCommands_ScopedOnesOnlyWhileTheIDEHasTheFocus()
+        public void Shortcuts_RunTheWorkspaceCommands_ScopedOnesOnlyWhileTheIDEHasTheFocus_AKeyTheShownCommandOfItsOwn()
         {
             var ide = NewIDE(new RuntimeClientAPI(new PassthroughSyncRunner(), new RelayLogListener()));
             var workspace = ide.Resolve<Workspace2>();
@@ -451,6 +451,7 @@ namespace RalneRa.Tests.IDE
 
             Assert.False(app.HasChanges);
             Assert.EndsWith("// saved by the shortcut", File.ReadAllText(Path.Combine(root, "Modules", "Shop", "App.cs")));
+            Assert.Equal("Debug", shortcuts.Shortcuts.First(s => s.Key == Key.F5 && s.ModifierKeys == ModifierKeys.None && s.IsInScope() && s.CanExecute()).Name);
             var connect = shortcuts.Shortcuts.Single(s => s.Key == Key.T && s.ModifierKeys == (ModifierKeys.Alt | ModifierKeys.Control));
             connect.Execute();
             Assert.Single(dialogs.Errors);
