@@ -14,7 +14,7 @@ namespace RalneRa
 {
     /// <summary>
     /// The IDE process: builds the container, shows the main window over the workspace, publishes IIDEAPI and the debugger
-    /// API on the IPC channel "IDEX" and signals the "IDEX" event for whoever started it (the runtime's "Launch IDE").
+    /// API on the IPC channel "IDEX" and signals the "IDEX" event for whoever started it (026's "Launch IDE App").
     /// </summary>
     static class Program
     {
