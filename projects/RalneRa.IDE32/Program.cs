@@ -34,6 +34,8 @@ namespace RalneRa
                 started.Set();
                 app.Run(window);
             }
+            // settings without an event that persists them (the shortcuts' keys) are kept on leaving
+            container.Resolve<Jot.Tracker>().PersistAll();
         }
 
         private class IDEAPI(Window window) : MBRO, IIDEAPI

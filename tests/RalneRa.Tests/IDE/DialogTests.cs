@@ -2,8 +2,10 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using DataWebServices;
 using Jot;
 using Jot.Storage;
@@ -17,6 +19,7 @@ using RalneRa.Licensing;
 using RalneRa.NuGet;
 using RalneRa.ProjectSystem;
 using RalneRa.ProjectSystem.Scripting.Common;
+using RalneRa.Services;
 using RalneRa.Tests.Engines;
 using RalneRa.Tests.ProjectSystem;
 using RalneRa.Tests.Scripts;
@@ -27,6 +30,7 @@ using RalneRa.UI.Dialogs.Connect.ScriptBuilders;
 using RalneRa.UI.Panes.CodeEditor;
 using RalneRa.UI.Panes.ResultsGrid;
 using Torbenex.Client.Http;
+using Unity;
 using Xunit;
 
 namespace RalneRa.Tests.IDE
@@ -139,31 +143,41 @@ namespace RalneRa.Tests.IDE
             }
         }
 
+        // The settings objects as the IDE resolves them: tracked when built, the shortcuts when the shortcut service starts.
+        private (EditorSettings, GeneralSettings, TQShortcutService, Tracker) StartSettings()
+        {
+            var tracker = NewTracker();
+            var editor = new EditorSettings();
+            var general = new GeneralSettings(new QSLicenser(null));
+            tracker.Track(editor);
+            tracker.Track(general);
+            var shortcuts = new TQShortcutService(new UnityContainer().RegisterInstance(tracker));
+            typeof(TQShortcutService).GetMethod("OnStarted", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(shortcuts, null);
+            return (editor, general, shortcuts, tracker);
+        }
+
         [Fact]
         public void Settings_EditedInTheListEditor_AreKeptByJot()
         {
-            var editor = new EditorSettings();
-            var general = new GeneralSettings(new QSLicenser(null));
-            var tracker = NewTracker();
-            tracker.Track(editor);
-            tracker.Track(general);
+            var (editor, general, shortcuts, tracker) = StartSettings();
             var accepted = 0;
-            var vm = new EditableListVM(new object[] { editor, general }, tracker, null, () => ++accepted > 0);
+            var vm = new EditableListVM(new object[] { editor, general, shortcuts }, tracker, null, () => ++accepted > 0);
             Assert.Same(editor, vm.SelectedObject);
 
-            // the properties editor sets the selected object's properties
+            // the properties editor sets the selected object's properties, or a shortcut's keys
             ((EditorSettings)vm.SelectedObject).FontSize = 18;
             vm.SelectedIndex = 1;
             ((GeneralSettings)vm.SelectedObject).NumberFormatting = "0.00";
+            vm.SelectedIndex = 2;
+            var format = ((TQShortcutService)vm.SelectedObject).Shortcuts.Single(s => s.Name == "Format");
+            (format.Key, format.ModifierKeys) = (Key.F6, ModifierKeys.Alt);
             vm.Accept();
             Assert.Equal((1, null), (accepted, vm.Message));
+            tracker.PersistAll(); // as the IDE leaves
 
-            var restoredEditor = new EditorSettings();
-            var restoredGeneral = new GeneralSettings(new QSLicenser(null));
-            var restarted = NewTracker();
-            restarted.Track(restoredEditor);
-            restarted.Track(restoredGeneral);
+            var (restoredEditor, restoredGeneral, restoredShortcuts, _) = StartSettings();
             Assert.Equal((18.0, "0.00"), (restoredEditor.FontSize, restoredGeneral.NumberFormatting));
+            Assert.Equal((Key.F6, ModifierKeys.Alt), restoredShortcuts.Shortcuts.Where(s => s.Name == "Format").Select(s => (s.Key, s.ModifierKeys)).Single());
         }
 
         [Fact]
