@@ -27,14 +27,18 @@ namespace RalneRa.UI.Dialogs.Connect.ScriptBuilders
             this.script = script;
             includeSpecialColumns = script.IncludeHiddenColumns;
             tablesVM = new CustomEditorSelectTablesVM(script);
-            tablesVM.PropertyChanged += (s, e) =>
+            tablesVM.PropertyChanged += (s, e) => ShowTableFilter();
+            ShowTableFilter();
+        }
+
+        // The script's tables are checked once the data context's tables are listed.
+        private void ShowTableFilter()
+        {
+            if (tablesVM.Nodes != null && !tablesLoaded)
             {
-                if (e.PropertyName == nameof(tablesVM.Nodes) && !tablesLoaded)
-                {
-                    tablesLoaded = true;
-                    tablesVM.SetFilter(script.TableFilter);
-                }
-            };
+                tablesLoaded = true;
+                tablesVM.SetFilter(script.TableFilter);
+            }
         }
 
         public string Name => script.GetFriendlyName();
