@@ -14,12 +14,11 @@ using RalneRa.UI.Panes.CodeEditor;
 using RalneRa.UI.Dialogs;
 using RalneRa.UI.Dialogs.Connect;
 using RalneRa.UI.Panes.CodeEditor;
-using Torbenex.Client.Http;
 
 namespace RalneRa.Services
 {
     /// <summary>Opens the IDE's dialogs over its main window.</summary>
-    public class WindowService(IDialogService dialogService, Tracker tracker, EditorSettings editorSettings, GeneralSettings generalSettings, TQShortcutService shortcutService)
+    public class WindowService(IDialogService dialogService, Tracker tracker, EditorSettings editorSettings, GeneralSettings generalSettings, TQShortcutService shortcutService, QSDeploymentServiceClient deploymentClient)
     {
         public class NewProjectInfo(string projectName, Language projectLanguage)
         {
@@ -48,7 +47,7 @@ namespace RalneRa.Services
 
         public async void ShowUpdatesDialog()
         {
-            var updater = new UpdaterWindow(new QSDeploymentServiceClient(new DeploymentClient(), generalSettings), dialogService);
+            var updater = new UpdaterWindow(deploymentClient, dialogService);
             try
             {
                 await updater.InitAsync();

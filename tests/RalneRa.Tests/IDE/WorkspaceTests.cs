@@ -10,6 +10,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using DataWebServices;
+using Torbenex.Client.Http;
 using Jot;
 using Jot.Storage;
 using Microsoft.Office.Interop.Excel;
@@ -68,6 +69,7 @@ namespace RalneRa.Tests.IDE
         private readonly string oldAppData = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
         private readonly string oldPackages = Environment.GetEnvironmentVariable("NUGET_PACKAGES");
         private readonly LicenseServerStandIn licenceServer = new LicenseServerStandIn();
+        private readonly DeploymentStandIn releases = new DeploymentStandIn();
         private readonly ChatCompletionStandIn gpt = new ChatCompletionStandIn(messages => $"SELECT COUNT(*) FROM People -- {messages.Last()["content"]}");
         private readonly RecordingDialogService dialogs = new RecordingDialogService();
         private readonly HiddenWindow window = new HiddenWindow();
@@ -89,6 +91,7 @@ namespace RalneRa.Tests.IDE
         public void Dispose()
         {
             gpt.Dispose();
+            releases.Dispose();
             licenceServer.Dispose();
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldAppData);
             Environment.SetEnvironmentVariable("NUGET_PACKAGES", oldPackages);
@@ -125,6 +128,7 @@ namespace RalneRa.Tests.IDE
             container.RegisterType<GeneralSettings>(new ContainerControlledLifetimeManager());
             container.RegisterType<IAboutSheetConfig, GeneralSettings>(new ContainerControlledLifetimeManager());
             container.RegisterFactory<IGptService>(c => new GptTurboService(c.Resolve<GeneralSettings>()) { BaseAddress = new Uri(gpt.Url + "v1/") });
+            container.RegisterInstance(new DeploymentClient(releases.Url));
             container.RegisterType<EditorSearchHistory>(new ContainerControlledLifetimeManager());
             container.RegisterType<EventAggregator>(new ContainerControlledLifetimeManager());
             container.RegisterType<IDebuggerAPI, DebuggerAPI>(new ContainerControlledLifetimeManager());

@@ -305,7 +305,7 @@ namespace RalneRa.Model
 
 
                 ActivateLicenseCommand     = new ActivateLicenseCommand    (licenser, dialogService),
-                UpdateCommand              = new UpdateCommand(new IDE.Library.Services.QSDeploymentServiceClient(new Torbenex.Client.Http.DeploymentClient(), pluginSettings), windowService),
+                UpdateCommand              = new UpdateCommand(container.Resolve<IDE.Library.Services.QSDeploymentServiceClient>(), windowService),
                 DetachCommand               = new DetachCommand(debuggerVM, dialogService),
                 BreakCommand               = new BreakCommand(debuggerVM, dialogService),
                 ContinueCommand               = new ContinueCommand(debuggerVM, dialogService),
