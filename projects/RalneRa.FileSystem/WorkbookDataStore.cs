@@ -9,7 +9,7 @@ using RalneRa.Apps.Contract;
 
 namespace RalneRa.FileSystem
 {
-    public class WorkbookDataStore : IDataStore
+    public class WorkbookDataStore : ICachedDataStore
     {
         private static readonly XNamespace ns = "urn:ralnera:workbook-data-store";
         private static readonly XName FileElement = ns + "file";
@@ -157,6 +157,18 @@ namespace RalneRa.FileSystem
         }
 
         public IDataStore Sub(string childFolderPath) => new RelativeDataStore(this, childFolderPath);
+
+        public void OnFileWrittenExternally(string path) => FileWritten?.Invoke(this, new PathEventArgs(Normalize(path)));
+
+        public void OnFileDeletedExternally(string path) => FileDeleted?.Invoke(this, new PathEventArgs(Normalize(path)));
+
+        public void OnFileMovedExternally(string originalPath, string newPath) => FileMoved?.Invoke(this, new PathMovedEventArgs(Normalize(originalPath), Normalize(newPath)));
+
+        public void OnFolderCreatedExternally(string path) => FolderCreated?.Invoke(this, new PathEventArgs(Normalize(path)));
+
+        public void OnFolderDeletedExternally(string path) => FolderDeleted?.Invoke(this, new PathEventArgs(Normalize(path)));
+
+        public void OnFolderMovedExtenally(string originalPath, string newPath) => FolderMoved?.Invoke(this, new PathMovedEventArgs(Normalize(originalPath), Normalize(newPath)));
 
         private static string Normalize(string path)
         {

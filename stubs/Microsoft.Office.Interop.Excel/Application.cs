@@ -19,6 +19,7 @@ namespace Microsoft.Office.Interop.Excel
         RTD RTD { get; }
         bool Ready { get; }
         bool ScreenUpdating { get; set; }
+        bool Interactive { get; set; }
         int Hwnd { get; }
         CommandBars CommandBars { get; }
         Range Intersect(Range Arg1, Range Arg2, object Arg3 = null, object Arg4 = null);
@@ -70,6 +71,7 @@ namespace Microsoft.Office.Interop.Excel
     public interface Window
     {
         dynamic Zoom { get; set; }
+        int Hwnd { get; }
         int PointsToScreenPixelsX(int Points);
         int PointsToScreenPixelsY(int Points);
     }

@@ -8,6 +8,13 @@ namespace Microsoft.Office.Core
         msoControlPopup = 10,
     }
 
+    public enum MsoCTPDockPosition
+    {
+        msoCTPDockPositionTop = 1,
+        msoCTPDockPositionRight = 2,
+        msoCTPDockPositionBottom = 3,
+    }
+
     public enum CertificateDetail
     {
         certdetAvailable = 0,

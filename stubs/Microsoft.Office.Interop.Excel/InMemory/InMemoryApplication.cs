@@ -19,12 +19,13 @@ namespace Microsoft.Office.Interop.Excel.InMemory
     {
         private static int nextHwnd = 0x10010;
         private readonly InMemoryWorkbooks workbooks;
-        private readonly InMemoryWindow window = new InMemoryWindow();
+        private readonly InMemoryWindow window;
 
         public InMemoryApplication()
         {
             workbooks = new InMemoryWorkbooks(this);
             Hwnd = Interlocked.Increment(ref nextHwnd);
+            window = new InMemoryWindow(Interlocked.Increment(ref nextHwnd));
             CommandBars = new InMemoryCommandBars("Cell", "Row", "Column", "Ply", "List Range Popup");
         }
 
@@ -42,6 +43,7 @@ namespace Microsoft.Office.Interop.Excel.InMemory
         public dynamic StatusBar { get; set; } = false;
         public bool Ready => true;
         public bool ScreenUpdating { get; set; } = true;
+        public bool Interactive { get; set; } = true;
         public int Hwnd { get; }
         public CommandBars CommandBars { get; }
 
@@ -213,7 +215,13 @@ namespace Microsoft.Office.Interop.Excel.InMemory
 
     public class InMemoryWindow : Window
     {
+        public InMemoryWindow(int hwnd)
+        {
+            Hwnd = hwnd;
+        }
+
         public dynamic Zoom { get; set; } = 100.0;
+        public int Hwnd { get; }
 
         public int PointsToScreenPixelsX(int Points)
         {

@@ -73,6 +73,34 @@ namespace RalneRa.Tests.IDE
             Assert.False(started.AttachDebugger);
         }
 
+        // The docked IDE (026) as its Bootstrapper joins it: the workbook projects of the Excel it is docked in, and the projects source over them.
+        [Fact]
+        public void DockedIDE_ListsAndSelectsTheActiveWorkbooksProject_AndCreatesOneWhereItHasNone()
+        {
+            var excel = new InMemoryApplication();
+            var first = excel.Workbooks.Add();
+            var excelAccessor = new StandInExcelAccessor(excel);
+            var runtime = new RuntimeClientAPI(new PassthroughSyncRunner(), new RelayLogListener());
+            var container = new UnityContainer().RegisterInstance(new Jot.Tracker(new Jot.Storage.JsonFileStore(Path.Combine(root, "State"))));
+            var projects = new WorkbookProjectsManagerDockedIDE(excelAccessor, runtime, null, container, null, new TrustedAppsCollection(Path.Combine(root, "Trusted")),
+                null, null, new PassthroughSyncRunner());
+            projects.Initialize();
+            var source = new ProjectsSourceDockedIDE(null, projects, excelAccessor);
+
+            var created = source.GetOrChooseSelectedProject();
+            Assert.StartsWith("WorkbookApp-", created.Name);
+            Assert.Same(created, Assert.Single(projects.Projects));
+            Assert.Contains(created.GetItems("").OfType<CodeFile>(), f => f.NameWithExtension == "App.cs");
+
+            var second = excel.Workbooks.Add();
+            Assert.Empty(projects.Projects);
+            var secondProject = projects.CreateProject("SecondApp", Language.CSharp);
+            Assert.Same(secondProject, source.SelectedProject);
+
+            ((Microsoft.Office.Interop.Excel.Worksheet)first.Worksheets[1]).Activate();
+            Assert.Same(created, Assert.Single(projects.Projects));
+        }
+
         [Fact]
         public async Task GptService_SendsThePromptMessages_AndReturnsTheAnswer_OrThrowsWhenRefused()
         {
