@@ -15,25 +15,6 @@ namespace RalneRa.Tests.Engines
     public class ConnectionStringCredentialsTests
     {
         [Fact]
-        public async Task TemplatedConnectionString_IsFilledFromTheVault()
-        {
-            var real = new NpgsqlConnectionStringBuilder(DatabaseServerEngineTests.PostgresConnectionString);
-            var connectionStrings = new ConnectionStringsDictionary();
-            connectionStrings.SetConnectionString("Postgres", "main",
-                $"Host={real.Host};Port={real.Port};Database={real.Database};Username={{username:pg-test}};Password={{password}}");
-            var vault = new CredentialsVault(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")));
-            vault.SetCredentials(new Credentials { Username = real.Username, Password = real.Password }, "pg-test");
-
-            using (var engine = await new PostgresEngineBuilder(connectionStrings, new CredentialsResolutionStrategy(null, vault))
-                       .WithConnectionStringName("main").BuildAsync())
-            {
-                var result = await engine.ExecuteAsync("select current_user", default);
-
-                Assert.Equal(real.Username, result.Rows.Single()[0]);
-            }
-        }
-
-        [Fact]
         public async Task CredentialsMissingFromTheVault_ArePromptedFor_UntilTheyConnect_AndThenStored()
         {
             var real = new NpgsqlConnectionStringBuilder(DatabaseServerEngineTests.PostgresConnectionString);

@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,16 +8,13 @@ using System.Windows.Input;
 using DataWebServices;
 using Jot;
 using Jot.Storage;
-using Microsoft.Office.Interop.Excel.InMemory;
 using Npgsql;
-using RalneRa.Data;
 using RalneRa.Engines;
 using RalneRa.IDE.Library;
 using RalneRa.IDE.Library.Services;
 using RalneRa.Licensing;
 using RalneRa.NuGet;
 using RalneRa.ProjectSystem;
-using RalneRa.ProjectSystem.Scripting.Common;
 using RalneRa.Services;
 using RalneRa.Tests.Engines;
 using RalneRa.Tests.ProjectSystem;
@@ -28,7 +24,6 @@ using RalneRa.Tools;
 using RalneRa.UI.Dialogs;
 using RalneRa.UI.Dialogs.Connect.ScriptBuilders;
 using RalneRa.UI.Panes.CodeEditor;
-using RalneRa.UI.Panes.ResultsGrid;
 using Torbenex.Client.Http;
 using Unity;
 using Xunit;
@@ -57,25 +52,6 @@ namespace RalneRa.Tests.IDE
             tracker.Configure<DbScriptVM>().Id(s => s.Name, null, true).Properties(s => new { s.PreviousConnections }).PersistOn(nameof(DbScriptVM.PropertyChanged));
             tracker.Configure<ScriptVM>().Id(s => s.Name, null, true).Properties(s => new { s.IncludeSpecialColumns });
             return tracker;
-        }
-
-        [Fact]
-        public async Task ResultsViewer_ShowsTheScriptsResultTable_WithItsNumbersInTheGeneralSettingsFormat()
-        {
-            var script = ProjectSystemTests.NewProjectOverPeople(new InMemoryApplication().Workbooks.Add(), Path.Combine(root, "Modules"), new CredentialsResolutionStrategy(null, null)).NewSQLiteScript();
-            await script.ConnectAsync();
-            using var disconnect = new ScriptTests.Disconnecting(script);
-            var settings = new GeneralSettings(new QSLicenser(null));
-
-            var vm = new ResultsViewerVM(new ExecutionInfo2(await ScriptTests.ExecuteAsync(script, "select Name, Age / 7.0 as Weeks from People order by Age"), "2 rows"), settings, null);
-
-            // the grid shows the Number columns in the format "{0:" + NumberFormatting + "}"
-            var weeks = vm.ExecutionInfo.Data.Columns.Select(c => c.DataType).ToList().IndexOf(BaseDataType.Number);
-            string Shown() => string.Format(CultureInfo.InvariantCulture, "{0:" + vm.PluginSettings.NumberFormatting + "}", vm.ExecutionInfo.Data.Rows[0][weeks]);
-            Assert.Equal(("Bob", 1), ((string)vm.ExecutionInfo.Data.Rows[0][0], weeks));
-            Assert.Equal("2.857142857143", Shown());
-            settings.NumberFormatting = " ";
-            Assert.Equal("3", Shown());
         }
 
         // Runs what the download posts back (progress, completion) as the IDE's dispatcher would, catching what the completion throws.

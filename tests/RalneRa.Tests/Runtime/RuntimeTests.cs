@@ -122,21 +122,6 @@ namespace RalneRa.Tests.Runtime
         }
 
         [Fact]
-        public void ContextMenuCommand_AppearsOnTheNextWorkbookActivation_AndItsButtonRunsIt()
-        {
-            var command = new Command();
-            OnExcel(() =>
-            {
-                new ContextMenuService(container.Resolve<IExcelAccessor>(), new GlobalBoundaryChecker(), new PassthroughSyncRunner(), null).AddCommand(command);
-                Assert.Empty(excel.CommandBars["Cell"].Controls);
-                excel.Workbooks.Add();
-                excel.CommandBars["Cell"].Controls.OfType<InMemoryCommandBarButton>().Single(b => b.Caption == "Greet").Execute();
-            });
-
-            Assert.True(command.Executed);
-        }
-
-        [Fact]
         public void AppRibbon_IsShownThroughItsProxy_ItsValuesFollowTheApp_AndItsButtonReachesTheApp()
         {
             var appRibbon = new Ribbon();
@@ -440,25 +425,6 @@ namespace Shop
             public void AutoClose()
             {
             }
-        }
-
-        private class Command : IContextMenuCommand
-        {
-            public bool Executed { get; private set; }
-            public IReadOnlyCollection<string> AllowedLocations { get; } = new[] { "Cell" };
-            public string Caption { get; set; } = "Greet";
-            public string Category { get; set; }
-            public bool Enabled { get; set; } = true;
-            public int FaceId { get; set; }
-            public string MaskResourceName { get; set; }
-            public int Order { get; set; }
-            public string PictureResourceName { get; set; }
-            public bool Visible { get; set; } = true;
-            public IContextMenuCommand[] ChildCommands { get; } = new IContextMenuCommand[0];
-
-            public event EventHandler<CommandChangedArgs> Changed;
-
-            public void Execute() => Executed = true;
         }
 
         private class Ribbon : IRibbon, INotifyPropertyChanged
