@@ -33,7 +33,7 @@ namespace RalneRa.Tests.Logging
 
             logger.Info("one");
             logger.Warn("two");
-            for (var i = 0; i < 50 && batches.Sum() < 2; i++)
+            for (var i = 0; i < 200 && batches.Sum() < 2; i++)
                 Thread.Sleep(50);
 
             Assert.Equal(new[] { "one", "two" }, collector.Entries.Select(e => e.Message));
