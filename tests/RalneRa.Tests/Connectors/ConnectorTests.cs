@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using ExcelDna.Integration;
 using Microsoft.Office.Core.InMemory;
 using Microsoft.Office.Interop.Excel;
 using Microsoft.Office.Interop.Excel.InMemory;
@@ -13,12 +14,16 @@ using RalneRa.Connectors.UI.Diff;
 using RalneRa.Connectors.UI.VM;
 using RalneRa.Data;
 using RalneRa.FileSystem;
+using RalneRa.Logging;
+using RalneRa.Runtime.Library;
 using RalneRa.Tests.Excel;
 using RalneRa.Tests.UI;
 using RalneRa.Tools;
 using RalneRa.Tools.Excel;
 using RalneRa.Tools.Sync;
 using RalneRa.XLL;
+using RalneRa.XLL.Logging;
+using RalneRa.XLL.Ribbons;
 using RalneRa.XLL.Services;
 using Xunit;
 
@@ -41,7 +46,7 @@ namespace RalneRa.Tests.Connectors
         private readonly FileDataStore appData;
         private readonly NotesService service = new NotesService();
         private readonly NotesConnectorApp app;
-        private readonly Worksheet sheet;
+        private Worksheet sheet;
         private IConnection connection;
 
         public ConnectorTests()
@@ -136,6 +141,27 @@ namespace RalneRa.Tests.Connectors
             Assert.Equal(new object[] { "Task", "Done", "Id", "fix door", "yes", 2.0 }, Cells("A1", "C1").Concat(Cells("A3", "C3")));
             Assert.True(app.Resolve<INamedQueriesStore>().TryGetQuery("Tasks", out _));
             Assert.False(ribbon.CanPush);
+        }
+
+        [Fact]
+        public void Ribbon_OfTheAppLoadedWithNoWorkbookOpen_IsShown_AndFollowsTheWorkbookOpenedLater()
+        {
+            sheet.Parent.Close();
+            var adapter = (RibbonAdapter)Activator.CreateInstance(typeof(RibbonAdapter), true);
+            adapter.Initialize("NotesConnector", new RibbonProxy(app.GetRibbon()), syncRunner, new GlobalBoundaryChecker(), null,
+                new BackgroundLogManager(new LogCollectorService(a => a()), new RelayLogListener()));
+            adapter.UpdateAsync().Wait();
+            ExcelComAddInHelper.LoadComAddIn(adapter);
+            var ribbonUI = ExcelDnaStandIn.Ribbons.Last();
+            Assert.Equal(new object[] { true, false, false }, new[] { "btn_pull", "btn_refresh", "btn_save" }.Select(b => ribbonUI.Get(b, "getVisible")));
+
+            sheet = excel.Workbooks.Add().Worksheets[1];
+            Pull("Notes");
+            sheet.get_Range("E1").Select();
+
+            Assert.Equal(new object[] { true, true, true }, new[] { "btn_pull", "btn_refresh", "btn_save" }.Select(b => ribbonUI.Get(b, "getVisible")));
+            sheet.get_Range("A2").Select();
+            Assert.Equal(false, ribbonUI.Get("btn_pull", "getVisible"));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace RalneRa.Connectors
 
         public IEnumerable<string> GetQueryNames()
         {
-            return this.linkStore.GetAll().Keys;
+            return this.linkStore.GetAll()?.Keys;
         }
 
         public bool TryGetQuery(string tableName, out IQuery query)
