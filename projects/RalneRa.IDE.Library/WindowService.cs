@@ -28,13 +28,13 @@ namespace RalneRa.Services
 
         public bool ConfigureScriptDialog(InteractiveScript script) => dialogService.ShowWindowDialog(new ConnectDialog(tracker, script)) == true;
 
-        /// <summary>Asks for the new project's name; projects are created in C#.</summary>
+        /// <summary>Asks for the new project's name and language (C# or Visual Basic).</summary>
         public Option<NewProjectInfo> NewProject(string defaultName)
         {
             var name = dialogService.PromptUserForInput("Project name", defaultName);
             if (string.IsNullOrWhiteSpace(name))
                 return None.Value;
-            return new NewProjectInfo(name.Trim(), Language.CSharp);
+            return new NewProjectInfo(name.Trim(), dialogService.ShowDialogYN("Create the project in C#? (No: Visual Basic)", "New project") ? Language.CSharp : Language.VisualBasic);
         }
 
         public void Settings() => dialogService.ShowWindowDialog(new ListEditorDialog(tracker, new List<object> { editorSettings, generalSettings, shortcutService }));

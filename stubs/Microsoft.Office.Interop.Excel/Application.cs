@@ -37,6 +37,7 @@ namespace Microsoft.Office.Interop.Excel
     public delegate void AppEvents_WorkbookActivateEventHandler(Workbook Wb);
     public delegate void AppEvents_WorkbookDeactivateEventHandler(Workbook Wb);
     public delegate void AppEvents_WorkbookBeforeCloseEventHandler(Workbook Wb, ref bool Cancel);
+    public delegate void AppEvents_WorkbookBeforeSaveEventHandler(Workbook Wb, bool SaveAsUI, ref bool Cancel);
     public delegate void AppEvents_WorkbookAfterSaveEventHandler(Workbook Wb, bool Success);
     public delegate void AppEvents_SheetActivateEventHandler(object Sh);
     public delegate void AppEvents_SheetChangeEventHandler(object Sh, Range Target);
@@ -47,6 +48,7 @@ namespace Microsoft.Office.Interop.Excel
         event AppEvents_WorkbookActivateEventHandler WorkbookActivate;
         event AppEvents_WorkbookDeactivateEventHandler WorkbookDeactivate;
         event AppEvents_WorkbookBeforeCloseEventHandler WorkbookBeforeClose;
+        event AppEvents_WorkbookBeforeSaveEventHandler WorkbookBeforeSave;
         event AppEvents_WorkbookAfterSaveEventHandler WorkbookAfterSave;
         event AppEvents_SheetActivateEventHandler SheetActivate;
         event AppEvents_SheetChangeEventHandler SheetChange;

@@ -46,6 +46,7 @@ namespace Microsoft.Office.Interop.Excel
     public interface Sheets : IEnumerable
     {
         dynamic this[object Index] { get; }
+        dynamic Add(object Before = null, object After = null, object Count = null, object Type = null);
     }
 
     public interface Worksheets : IEnumerable

@@ -29,6 +29,7 @@ namespace RalneRa.ProjectSystem.Excel
         private readonly ILicenseManager licenseManager;
         private readonly TrustedAppsCollection trustedAppsCollection;
         private readonly ISQLCodeSettings sqlCodeSettings;
+        private readonly IAboutSheetConfig aboutSheetConfig;
         private readonly ISyncRunner syncRunner;
 
         protected WorkbookProjectsContainer(IExcelAccessor excelAccessor, IRuntimeClientAPI runtimeApi, ICredentialsResolutionStrategy credentialsResolutionStrategy,
@@ -42,6 +43,7 @@ namespace RalneRa.ProjectSystem.Excel
             this.licenseManager = licenseManager;
             this.trustedAppsCollection = trustedAppsCollection;
             this.sqlCodeSettings = sqlCodeSettings;
+            this.aboutSheetConfig = aboutSheetConfig;
             this.syncRunner = syncRunner;
         }
 
@@ -55,8 +57,16 @@ namespace RalneRa.ProjectSystem.Excel
                     Load(workbook);
                 app.WorkbookActivate += workbook =>
                 {
-                    if (ShouldCheckWorkbook() && Load(workbook))
+                    if (ShouldCheckWorkbook())
+                    {
+                        Load(workbook);
                         OnProjectsListChanged();
+                    }
+                };
+                app.WorkbookBeforeSave += (Workbook workbook, bool saveAsUI, ref bool cancel) =>
+                {
+                    if (projects.Keys.Any(p => p.WorkbookAccessor.Workbook == workbook))
+                        AddAboutSheet(workbook);
                 };
                 app.WorkbookBeforeClose += (Workbook workbook, ref bool cancel) =>
                 {
@@ -112,8 +122,26 @@ namespace RalneRa.ProjectSystem.Excel
             var project = Add(workbook, new WorkbookDataStore(new SimpleWorkbookAccessor(workbook, syncRunner)), name);
             project.Initialize(true, language);
             project.CreateApplicationFile();
+            excelAccessor.Run(_ => AddAboutSheet(workbook));
             OnProjectsListChanged();
             return project;
+        }
+
+        /// <summary>Adds the About sheet, once, to a workbook whose project is created or saved, when the settings ask for it.</summary>
+        private void AddAboutSheet(Workbook workbook)
+        {
+            if (!aboutSheetConfig.AutoGenerateAboutSheet || workbook.Worksheets.Cast<Worksheet>().Any(s => s.Name == "About"))
+                return;
+            var active = workbook.ActiveSheet;
+            Worksheet sheet = workbook.Worksheets.Add(After: workbook.Worksheets.Cast<Worksheet>().Last());
+            sheet.Name = "About";
+            sheet.get_Range("A1", "A3").Value = new object[,]
+            {
+                { "About this workbook" },
+                { "RalneRa is an Excel add-in platform: it runs apps written in .NET inside Excel, with their own functions, commands and data connections." },
+                { "This workbook holds a RalneRa app, which runs only where the RalneRa add-in is installed in Excel." }
+            };
+            active.Activate();
         }
 
         protected override void DoDelete(ProjectWithScripting project)

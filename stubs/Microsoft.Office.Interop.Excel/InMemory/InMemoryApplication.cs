@@ -113,6 +113,7 @@ namespace Microsoft.Office.Interop.Excel.InMemory
         public event AppEvents_WorkbookActivateEventHandler WorkbookActivate;
         public event AppEvents_WorkbookDeactivateEventHandler WorkbookDeactivate;
         public event AppEvents_WorkbookBeforeCloseEventHandler WorkbookBeforeClose;
+        public event AppEvents_WorkbookBeforeSaveEventHandler WorkbookBeforeSave;
         public event AppEvents_WorkbookAfterSaveEventHandler WorkbookAfterSave;
         public event AppEvents_SheetActivateEventHandler SheetActivate;
         public event AppEvents_SheetChangeEventHandler SheetChange;
@@ -129,6 +130,13 @@ namespace Microsoft.Office.Interop.Excel.InMemory
         {
             bool cancel = false;
             Events.Raise(WorkbookBeforeClose, h => h(wb, ref cancel));
+            return cancel;
+        }
+
+        internal bool OnWorkbookBeforeSave(Workbook wb)
+        {
+            bool cancel = false;
+            Events.Raise(WorkbookBeforeSave, h => h(wb, false, ref cancel));
             return cancel;
         }
     }

@@ -145,6 +145,10 @@ namespace Microsoft.Office.Interop.Excel.InMemory
 
         private void Write(string fullName)
         {
+            if (application.OnWorkbookBeforeSave(this))
+            {
+                return;
+            }
             new XElement("workbook",
                 SheetList.Select(s => s.ToXml()),
                 names.ToXml(),

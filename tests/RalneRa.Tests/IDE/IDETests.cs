@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using DataWebServices;
+using Microsoft.Office.Interop.Excel;
 using Microsoft.Office.Interop.Excel.InMemory;
 using RalneRa.Apps;
 using RalneRa.Apps.Contract;
@@ -33,10 +34,15 @@ namespace RalneRa.Tests.IDE
                 Directory.Delete(root, true);
         }
 
-        private class ExternalWorkbookProjects(IExcelAccessor excel, IRuntimeClientAPI runtime, TrustedAppsCollection trustedApps)
+        private class ExternalWorkbookProjects(IExcelAccessor excel, IRuntimeClientAPI runtime, TrustedAppsCollection trustedApps, IAboutSheetConfig aboutSheet)
             : WorkbookProjectsContainer(excel, runtime, null,
                 new UnityContainer().RegisterInstance(new Jot.Tracker(new Jot.Storage.JsonFileStore(Path.Combine(Path.GetTempPath(), "RalneRa.IDETests.State")))),
-                null, trustedApps, null, null, new PassthroughSyncRunner());
+                null, trustedApps, null, aboutSheet, new PassthroughSyncRunner());
+
+        private class AboutSheetSetting : IAboutSheetConfig
+        {
+            public bool AutoGenerateAboutSheet { get; set; }
+        }
 
         [Fact]
         public void WorkbookProjects_LiveInTheActiveWorkbook_AreFoundAgain_ExportedAndImported_AndRunByTheRuntime()
@@ -47,7 +53,7 @@ namespace RalneRa.Tests.IDE
             WorkbookAppStartRequest started = null;
             runtime.WorkbookAppStartRequested += (s, e) => started = e;
             var trustedApps = new TrustedAppsCollection(Path.Combine(root, "Trusted"));
-            var projects = new ExternalWorkbookProjects(new StandInExcelAccessor(excel), runtime, trustedApps);
+            var projects = new ExternalWorkbookProjects(new StandInExcelAccessor(excel), runtime, trustedApps, new AboutSheetSetting());
             projects.Initialize();
             Assert.Empty(projects.Projects);
 
@@ -55,7 +61,7 @@ namespace RalneRa.Tests.IDE
             Assert.Same(project, Assert.Single(projects.Projects));
             Assert.Equal(book.Name, project.WorkbookAccessor.Eval(w => w.Name));
 
-            var reopened = new ExternalWorkbookProjects(new StandInExcelAccessor(excel), runtime, trustedApps);
+            var reopened = new ExternalWorkbookProjects(new StandInExcelAccessor(excel), runtime, trustedApps, new AboutSheetSetting());
             reopened.Initialize();
             var found = (WorkbookApplicationProject)Assert.Single(reopened.Projects);
             Assert.Equal("BookApp", found.Name);
@@ -73,6 +79,34 @@ namespace RalneRa.Tests.IDE
             Assert.False(started.AttachDebugger);
         }
 
+        [Fact]
+        public void AboutSheet_IsAddedOnce_ToAWorkbookWhoseProjectIsCreatedOrSaved_WhileTheSettingIsOn()
+        {
+            var excel = new InMemoryApplication();
+            var book = excel.Workbooks.Add();
+            var setting = new AboutSheetSetting();
+            var projects = new ExternalWorkbookProjects(new StandInExcelAccessor(excel), new RuntimeClientAPI(new PassthroughSyncRunner(), new RelayLogListener()),
+                new TrustedAppsCollection(Path.Combine(root, "Trusted")), setting);
+            projects.Initialize();
+            Directory.CreateDirectory(root);
+            int AboutSheets(Workbook workbook) => workbook.Worksheets.Cast<Worksheet>().Count(s => s.Name == "About");
+
+            projects.CreateProject("BookApp", Language.CSharp);
+            Assert.Equal(0, AboutSheets(book));
+            setting.AutoGenerateAboutSheet = true;
+            book.SaveAs(Path.Combine(root, "Book.xlsx"));
+            book.SaveAs(Path.Combine(root, "Book.xlsx"));
+            Assert.Equal(1, AboutSheets(book));
+            Assert.Contains("RalneRa add-in", (string)((Worksheet)book.Worksheets["About"]).get_Range("A3").Value);
+            Assert.Equal("Sheet1", ((Worksheet)book.ActiveSheet).Name);
+
+            var plain = excel.Workbooks.Add();
+            plain.SaveAs(Path.Combine(root, "Plain.xlsx"));
+            Assert.Equal(0, AboutSheets(plain));
+            projects.CreateProject("PlainApp", Language.CSharp);
+            Assert.Equal(1, AboutSheets(plain));
+        }
+
         // The docked IDE (026) as its Bootstrapper joins it: the workbook projects of the Excel it is docked in, and the projects source over them.
         [Fact]
         public void DockedIDE_ListsAndSelectsTheActiveWorkbooksProject_AndCreatesOneWhereItHasNone()
@@ -83,7 +117,7 @@ namespace RalneRa.Tests.IDE
             var runtime = new RuntimeClientAPI(new PassthroughSyncRunner(), new RelayLogListener());
             var container = new UnityContainer().RegisterInstance(new Jot.Tracker(new Jot.Storage.JsonFileStore(Path.Combine(root, "State"))));
             var projects = new WorkbookProjectsManagerDockedIDE(excelAccessor, runtime, null, container, null, new TrustedAppsCollection(Path.Combine(root, "Trusted")),
-                null, null, new PassthroughSyncRunner());
+                null, new GeneralSettings(new QSLicenser(null)), new PassthroughSyncRunner());
             projects.Initialize();
             var source = new ProjectsSourceDockedIDE(null, projects, excelAccessor);
 
@@ -97,8 +131,9 @@ namespace RalneRa.Tests.IDE
             var secondProject = projects.CreateProject("SecondApp", Language.CSharp);
             Assert.Same(secondProject, source.SelectedProject);
 
-            ((Microsoft.Office.Interop.Excel.Worksheet)first.Worksheets[1]).Activate();
+            ((Worksheet)first.Worksheets[1]).Activate();
             Assert.Same(created, Assert.Single(projects.Projects));
+            Assert.Same(created, source.SelectedProject);
         }
 
         [Fact]

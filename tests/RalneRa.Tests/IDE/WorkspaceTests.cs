@@ -191,6 +191,7 @@ namespace RalneRa.Tests.IDE
         {
             var workbookRoot = (WorkbookRootNode)workspace.CodeExplorerVM.Nodes.Single(n => n.Name == WorkbookRootNode.NAME);
             dialogs.InputAnswers.Enqueue("BookApp");
+            dialogs.YesNoAnswers.Enqueue(true);
             Execute(workbookRoot, "Create project");
             var projectNode = (WorkbookProjectNode)Assert.Single(workbookRoot.Nodes);
             dialogs.InputAnswers.Enqueue("BookContext");
@@ -392,6 +393,7 @@ namespace RalneRa.Tests.IDE
             var workspace = NewWorkspace();
             var machine = workspace.CodeExplorerVM.Nodes.Single(n => n.Name == ExtModulesRootNode.NAME);
             dialogs.InputAnswers.Enqueue("Shop");
+            dialogs.YesNoAnswers.Enqueue(true);
             Execute(machine, "New extension project");
             var project = Assert.IsType<ExtensionProjectNode>(Assert.Single(machine.Nodes));
             var folder = Path.Combine(root, "Modules", "Shop");
@@ -432,6 +434,24 @@ namespace RalneRa.Tests.IDE
             customer.Delete();
             Assert.Empty(Directory.GetFiles(folder, "Client.cs", SearchOption.AllDirectories));
             Assert.True(SpinWait.SpinUntil(() => !project.GetNodesRecursive(false).Any(n => n.Name == "Client"), 5000));
+        }
+
+        // The language is asked after the name (No: Visual Basic); without a licence the settings add the About sheet.
+        [Fact]
+        public void CreateProject_AsksTheNameAndTheLanguage_MakesAVisualBasicProject_InAWorkbookGivenTheAboutSheet()
+        {
+            var workspace = NewWorkspace();
+            var workbookRoot = workspace.CodeExplorerVM.Nodes.Single(n => n.Name == WorkbookRootNode.NAME);
+            dialogs.InputAnswers.Enqueue("VbApp");
+            dialogs.YesNoAnswers.Enqueue(false);
+            Execute(workbookRoot, "Create project");
+
+            Assert.Empty(dialogs.Errors);
+            var project = Assert.IsType<WorkbookProjectNode>(Assert.Single(workbookRoot.Nodes)).Project;
+            Assert.Equal(Language.VisualBasic, project.Configuration.Language);
+            Assert.Contains(project.GetItems("").OfType<CodeFile>(), f => f.NameWithExtension == "App.vb");
+            Worksheet about = book.Worksheets["About"];
+            Assert.Contains("RalneRa add-in", (string)about.get_Range("A3").Value);
         }
 
         [Fact]
