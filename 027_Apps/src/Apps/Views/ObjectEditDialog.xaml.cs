@@ -3,6 +3,8 @@ namespace RalneRa.Apps.Views
     using RalneRa.Apps.Contract;
     using System;
     using System.Windows;
+    using System.Windows.Input;
+    using Thingie.WPF;
 
     public partial class ObjectEditDialog : Window
     {
@@ -24,9 +26,12 @@ namespace RalneRa.Apps.Views
             {
                 this.Target = promptTarget;
                 this.closeAction = closeAction;
+                this.OkCommand = new RelayCommand(_ => this.Ok(), _ => this.CanClose());
             }
 
             public IPromptVM2 Target { get; }
+
+            public ICommand OkCommand { get; }
 
             public bool CanClose() => this.Target.CanClose();
 
