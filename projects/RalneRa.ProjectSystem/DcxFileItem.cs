@@ -48,6 +48,8 @@ namespace RalneRa.ProjectSystem
 
         protected override Feature RequiredFeature => Features.DotNetDevelopment;
 
+        protected override TablesFilter GetDefaultTableFilter() => TablesFilter.AllowAll;
+
         public override string ConnectionName => "Data context";
 
         public override string GetFileExtension() => FileExtension;

@@ -185,8 +185,10 @@ namespace RalneRa.ProjectSystem.ProjectServices.Implementation
         public DllItem AddLibDll(string fileName, byte[] bytes)
         {
             var path = PathResolver.CombinePath(LibFolderName, fileName);
+            if (!PathResolver.HasExtension(path, DllItem.FileExtension))
+                throw new InvalidOperationException($"'{fileName}' is not a dll.");
             ItemsSystem.WriteItemBytes(path, bytes);
-            return TryGetItem<DllItem>(path).Reduce(() => throw new InvalidOperationException($"'{fileName}' is not a dll."));
+            return this.GetItem<DllItem>(path);
         }
 
         public void RemoveLibDll(DllItem dll) => Delete(dll);

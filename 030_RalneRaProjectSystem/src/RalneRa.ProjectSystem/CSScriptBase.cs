@@ -242,7 +242,7 @@ namespace RalneRa.ProjectSystem
 		{
 		}
 
-		Microsoft.CodeAnalysis.Document RoslynDocument => workspace.CurrentSolution.GetDocument(scriptDocumentId);
+		Microsoft.CodeAnalysis.Document RoslynDocument => workspace?.CurrentSolution.GetDocument(scriptDocumentId);
 
 		protected string GenerateUniqueName() => $"{Name}.{Guid.NewGuid().ToString("n").Substring(0, 9)}";
 

@@ -116,6 +116,7 @@ namespace RalneRa.ProjectSystem
                 Context = new FilteredDataContext(await dataContextService.GetDataContextAsync(cancellationToken), TableFilter.IsIncluded);
                 Context.SchemaChanged += Context_SchemaChanged;
                 await DoConnectAsync(cancellationToken);
+                await RefreshCatalogAsync(cancellationToken);
             }
             catch
             {
@@ -123,7 +124,6 @@ namespace RalneRa.ProjectSystem
                 throw;
             }
             State = ScriptState.Ready;
-            await RefreshCatalogAsync(cancellationToken);
         }
 
         public void Disconnect()

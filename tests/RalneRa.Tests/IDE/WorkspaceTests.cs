@@ -299,12 +299,15 @@ namespace RalneRa.Tests.IDE
         {
             var workspace = NewWorkspace();
             NewWorkbookProject(workspace);
+            var context = Assert.IsType<DcxFileItem>(workspace.CurrentDocument);
+            WaitUntilConnected(context);
+            Assert.Contains(context.Catalog.GetImportedTables(), t => t.Name == "People");
             var sqlite = await ConnectBehindTheLicenceCheck(workspace, workspace.ConnectSQLiteCommand);
             using var disconnect = new ScriptTests.Disconnecting(sqlite);
             WaitUntilConnected(sqlite);
             await ScriptTests.ExecuteAsync(sqlite, "create table Orders (Id int, Total real)");
             await ScriptTests.ExecuteAsync(sqlite, "create view BigOrders as select * from Orders where Total > 100");
-            await sqlite.RefreshCatalogAsync();
+            await workspace.RefreshSchemaCommand.ExecuteAsync();
             workspace.CurrentDocument = null;
             workspace.CurrentDocument = sqlite;
 
@@ -387,7 +390,7 @@ namespace RalneRa.Tests.IDE
         }
 
         [Fact]
-        public void CodeExplorer_ListsTheMachinesProjects_AddsEachKindOfFileFromItsTemplate_OpensIt_AndRenamesAndDeletesFiles()
+        public async Task CodeExplorer_ListsTheMachinesProjects_AddsEachKindOfFileFromItsTemplate_OpensIt_AndRenamesAndDeletesFiles()
         {
             var workspace = NewWorkspace();
             var machine = workspace.CodeExplorerVM.Nodes.Single(n => n.Name == ExtModulesRootNode.NAME);
@@ -419,6 +422,16 @@ namespace RalneRa.Tests.IDE
             }
             Assert.Empty(dialogs.Errors);
             Assert.All(added.Values, f => Assert.Single(Directory.GetFiles(folder, f, SearchOption.AllDirectories)));
+            // the CSV template's folder C:\Data is missing: its connect fails, and the file is left disconnected, to be deleted
+            var files = project.GetNodesRecursive(false).OfType<CodeFileNode>().Single(n => n.Name == "Files");
+            var dcx = (DcxFileItem)files.Document;
+            workspace.CurrentDocument = dcx;
+            Assert.True(SpinWait.SpinUntil(() => dcx.State.IsDisconnected, 10000), dcx.State.ToString());
+            await workspace.ReconnectCommand.ExecuteAsync();
+            Assert.Contains(@"C:\Data", Assert.Single(dialogs.Errors));
+            dialogs.YesNoAnswers.Enqueue(true);
+            files.Delete();
+            Assert.Empty(Directory.GetFiles(folder, "Files.dcx", SearchOption.AllDirectories));
             dialogs.InputAnswers.Enqueue("Models");
             Execute(project, "Add...", "New folder");
             Assert.True(Directory.Exists(Path.Combine(folder, "Models")));

@@ -188,6 +188,8 @@ namespace Calc
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             var project = NewContainer().NewProject("Refs");
             project.AddLibDll(Path.Combine(bin, "RalneRa.Tests.SampleApp.dll"));
+            Assert.Throws<InvalidOperationException>(() => project.AddLibDll("readme.txt", new byte[1]));
+            Assert.False(project.ItemExists(Path.Combine("lib", "readme.txt")));
             project.ConfigFile.UpdateConfiguration(c => c.References.Add(Path.Combine(bin, "Humanizer.dll")));
             var json = Path.Combine(bin, "Newtonsoft.Json.dll");
             project.AddPackageAsync(new Dependency(new PackageMetadata("Json", "13.0.3"),

@@ -113,9 +113,12 @@ namespace RalneRa.Tests.Scripts
             foreach (var script in new SQLScriptBase[] { project.NewPostgreSQLScript(), project.NewMySqlScript() })
             {
                 script.ConnectionStringName = "main";
-                await script.ConnectAsync();
+                var connecting = script.ConnectAsync();
                 using var disconnect = new Disconnecting(script);
+                // run as soon as the script can start one (the Run command's check), while the connect may still be going on
+                Assert.True(SpinWait.SpinUntil(() => script.State.CanStartRun, 30000));
                 await ExecuteAsync(script, "drop table if exists script_people");
+                await connecting;
                 await ExecuteAsync(script, "create table script_people (name varchar(20), age int)");
                 await ExecuteAsync(script, "insert into script_people values ('Ann', 30), ('Bob', 20)");
                 await script.RefreshCatalogAsync();

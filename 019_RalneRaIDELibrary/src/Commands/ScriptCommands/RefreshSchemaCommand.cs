@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using RalneRa.IDE.Library.Resources;
 using RalneRa.Model;
 using RalneRa.Apps.Contract;
@@ -19,5 +20,7 @@ namespace RalneRa.UI.Main.Commands.ScriptCommands
 		{
 			return true;
 		}
+
+		protected override Task DoExecuteAsync() => ActiveScriptDocument.RefreshContextAsync();
 	}
 }
