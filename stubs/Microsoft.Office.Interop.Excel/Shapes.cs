@@ -11,6 +11,7 @@ namespace Microsoft.Office.Interop.Excel
     public interface Shape
     {
         string Name { get; }
+        object Parent { get; }
     }
 
     public interface OLEObjects : IEnumerable

@@ -113,7 +113,7 @@ namespace RalneRa.Tools.Excel
             : target is Microsoft.Office.Interop.Excel.Application
             ? new TargetIdentifier(TargetKindApplication, null)
             : target is Microsoft.Office.Interop.Excel.Shape shp
-            ? new TargetIdentifier(TargetKindShape, shp.Name)
+            ? new TargetIdentifier(TargetKindShape, $"{((dynamic)shp.Parent).Name}!{shp.Name}")
             : target is CommandButton btn
             ? new TargetIdentifier(TargetKindButton, $"{((dynamic)btn).Parent.Name}!{((dynamic)btn).Name}")
             : (object)target;
