@@ -73,8 +73,9 @@ namespace RalneRa.XLL
             //note: this happens both for regular File/Save and File/Save As
             if (!workbookManifests.ContainsKey(Wb.FullName))
             {
-                workbookManifests.SingleOptional(x => x.Value == Wb)
-                    .Do(x =>
+                var openNames = Wb.Application.Workbooks.Cast<Workbook>().Select(w => w.FullName).ToList();
+                workbookManifests.Where(x => !openNames.Contains(x.Key)).ToList()
+                    .ForEach(x =>
                     {
                         OnRemoved(x.Key, x.Value);
                     });

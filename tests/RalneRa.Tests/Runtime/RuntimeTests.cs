@@ -172,6 +172,11 @@ namespace RalneRa.Tests.Runtime
             Assert.Equal("WorkbookApp", added[1].ApplicationInfo.Manifest.ApplicationId);
             Assert.Equal("Workbook", added[1].ApplicationInfo.RootFolderLocation.StoreKind);
             Assert.True(added[1].ShouldRecalculate);
+
+            var removed = new List<AppRemovedArgs>();
+            appsContainer.ApplicationRemoved += (s, e) => removed.Add(e);
+            OnExcel(() => excel.ActiveWorkbook.SaveAs(Path.Combine(root, "Renamed.xlsx")));
+            Assert.Equal(location.StoreName, Assert.Single(removed).ApplicationInfo.RootFolderLocation.StoreName);
         }
 
         [Fact]
