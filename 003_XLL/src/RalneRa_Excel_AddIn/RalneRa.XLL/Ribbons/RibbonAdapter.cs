@@ -310,7 +310,7 @@ namespace RalneRa.XLL.Ribbons
         private static object[] CreateParamsArr(string controlId, object[] additionalParameters)
         {
             return (new object[] { controlId })
-                .Union(additionalParameters)
+                .Concat(additionalParameters)
                 .ToArray();
         }
 
