@@ -79,6 +79,9 @@ namespace RalneRa.XLL.Ribbons
                 eventHandlerAdapter.PropertyChanged -= RibbonProxy_PropertyChanged;
                 eventHandlerAdapter.ControlUpdateRequired -= RibbonProxy_ControlChangeRequired;
 
+                if (propertyBindings.Any(pb => pb.AttributeName.StartsWith("getItem")))
+                    propertyBindings = propertyBindings.Union(propertyBindingInfos.Where(pb => pb.AttributeName == "getItemCount"));
+
                 int? itemCount = default;
                 await propertyBindings.SingleOptional(pb => pb.AttributeName == "getItemCount")
                     .DoAsync(async (item) =>
