@@ -264,6 +264,8 @@ namespace RalneRa.XLL
             {
                 base.UpdateControl(control);
                 var button = (CommandBarButton)control;
+                if (button == null)
+                    return;
                 button.FaceId = faceId;
                 if (picture != null)
                     button.Picture = picture;
