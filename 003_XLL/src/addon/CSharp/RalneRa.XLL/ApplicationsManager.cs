@@ -73,7 +73,7 @@ namespace RalneRa.XLL {
 
         public void StartApps(){
             // now start
-            this.loaders.ForEach(kvp => StartApp(kvp.Key,kvp.Value));
+            this.loaders.ToList().ForEach(kvp => StartApp(kvp.Key,kvp.Value));
 
             this.appsContainer.ApplicationAdded += async (s, e) => {
                 AsyncHelperDNA.EnsureHasSyncContext();
