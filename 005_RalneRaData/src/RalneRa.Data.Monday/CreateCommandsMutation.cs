@@ -114,7 +114,7 @@ namespace RalneRa.Data.Monday
         public string Id { get; private set; }
         public string GetMutationString()
         {
-            return $"create_group (board_id: {BoardId}, group_name:\\\"{GroupName}\\\" ) {{ id }}";
+            return $"create_group (board_id: {BoardId}, group_name:{MondayService.ToJson(this.GroupName)} ) {{ id }}";
         }
 
         public void ParseResponse(JObject response)
