@@ -15,6 +15,8 @@ namespace RalneRa.Data
     {
         private SchemaChangedEventArgs args;
 
+        private readonly List<ITabular> knownTables = new List<ITabular>();
+
         private ILogger logger = LogManager.GetLogger(nameof(AdHocDataContext));
 
 
@@ -86,7 +88,16 @@ namespace RalneRa.Data
 
         private void Tables_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            foreach (ITabular t in e.OldItems ?? Array.Empty<ITabular>())
+            if (e.Action == NotifyCollectionChangedAction.Move)
+            {
+                return;
+            }
+
+            System.Collections.IList oldItems = e.Action == NotifyCollectionChangedAction.Reset
+                ? knownTables.Except(Tables).ToList()
+                : e.OldItems;
+
+            foreach (ITabular t in oldItems ?? Array.Empty<ITabular>())
             {
                 args.DeletedTables.Add(t.Name);
 
@@ -100,6 +111,9 @@ namespace RalneRa.Data
             {
                 args.AddedTables.Add(t.Name);
             }
+
+            knownTables.Clear();
+            knownTables.AddRange(Tables);
         }
 
         private void Variables_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
