@@ -6,7 +6,7 @@ namespace RalneRa.Data
 	{
 		public object From(object value)
 		{
-			return ((DateTimeOffset)value).DateTime;
+			return ((DateTimeOffset)value).LocalDateTime;
 		}
 
 		public object Back(object value)
