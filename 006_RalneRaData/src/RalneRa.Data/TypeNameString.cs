@@ -16,9 +16,9 @@ namespace RalneRa.Data.Context
 
         public TypeNameString(string str)
         {
-            string[] tokens = str.Split(new []{ ','}).Select(x => x.Trim()).ToArray();
-            this.TypeName = tokens[0];
-            this.AssemblyName = tokens[1];
+            int index = str.LastIndexOf(',');
+            this.TypeName = (index < 0 ? str : str.Substring(0, index)).Trim();
+            this.AssemblyName = index < 0 ? null : str.Substring(index + 1).Trim();
         }
 
         public override string ToString()
