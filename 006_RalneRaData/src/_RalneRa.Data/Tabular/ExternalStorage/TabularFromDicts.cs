@@ -67,7 +67,8 @@ namespace RalneRa.Data
 
             protected override object ReadPayloadValue(IDictionary<string, object> payload)
             {
-                return payload[key];
+                object value;
+                return payload.TryGetValue(key, out value) ? value : null;
             }
 
             protected override void WritePayloadValue(IDictionary<string, object> payload, object value)
