@@ -57,12 +57,12 @@ namespace RalneRa.Data
 			{
 				var converted = values.Cast<object>().Select(x => new { Value = x }).ToList();
 				values = converted;
-				valueType = converted.First().GetType();
+				valueType = converted.GetType().GetGenericArguments()[0];
 			}
 
 			if (typeof(IDictionary<string, object>).IsAssignableFrom(valueType))
 			{
-				return new TabularFromDicts(name, (IEnumerable<IDictionary<string, object>>) values);
+				return new TabularFromDicts(name, values.Cast<IDictionary<string, object>>());
 			}
 			else
 				return FromIEnumerableUnknown(values, name, valueType);
