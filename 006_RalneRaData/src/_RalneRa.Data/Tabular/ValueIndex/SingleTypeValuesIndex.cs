@@ -189,6 +189,11 @@ namespace RalneRa.Data
     {
         public static int FindLowerBound(object[] sortedObjects, object target, int from, int to, bool fromInclusive, IComparer<object> comparer)
         {
+            if (to < from)
+            {
+                //not found
+                return -1;
+            }
             int middle = (to + from) / 2;
             if (IsGreaterThan(sortedObjects[middle], target, fromInclusive,comparer))
             {
@@ -213,6 +218,11 @@ namespace RalneRa.Data
         }
         public static int FindUpperBound(object[] sortedObjects, object target, int from, int to, bool toInclusive, IComparer<object> comparer)
         {
+            if (to < from)
+            {
+                //not found
+                return -1;
+            }
             int middle = (to + from+1) / 2;
             if (IsLessThan(sortedObjects[middle], target, toInclusive, comparer))
             {
