@@ -452,6 +452,8 @@ namespace RalneRa.Data
 
 			private void ClearRowFromUpdatesIfPreset(ITabularRow row)
 			{
+				if (rowDiffs.TryGetValue(row, out var existingDiff))
+					updatedRows.Remove(existingDiff);
 				rowDiffs.Remove(row);
 			}
 
@@ -504,6 +506,11 @@ namespace RalneRa.Data
 			//if we've loaded the data first, then we're having Refresh calls, we want to clear the loaded data make fields lazy again
 			bool requireOnReset = rowsLazy?.IsValueCreated == true;
 			ResetDiff();
+			lock (key)
+			{
+				columnsTask = null;
+				rowsTask = null;
+			}
 			columnsLazy = new Lazy<ColumnsCollection<IPayloadColumn>>(() => CreateColumns());
 			rowsLazy = new Lazy<PayloadRowsCollection>(() => {
 				var rows = GetData().Select(payload => new TabularBase<T>.PayloadRow(this, payload, nextId++, columnsLazy.Value)).ToList();

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using RalneRa.Data;
 using Xunit;
 using Op = RalneRa.Data.FilterCriterion.Operator;
@@ -89,6 +90,7 @@ namespace RalneRa.Tests.Data
             var added = t.AddRow();
             added.Set("Name", "Eve");
             ann.Set("Age", 31.0);
+            bob.Set("Age", 21.0);
             t.Delete(bob);
 
             Assert.True(t.Diff.HasChanges());
@@ -102,6 +104,20 @@ namespace RalneRa.Tests.Data
             t.SaveChanges();
 
             Assert.False(t.Diff.HasChanges());
+        }
+
+        [Fact]
+        public async Task Reset_LoadsTheSourceAgain()
+        {
+            var source = new List<IDictionary<string, object>> { new Dictionary<string, object> { ["Name"] = "Ann" } };
+            var t = TabularBuilder.Instance.FromIEnumerable(source, "People");
+            await t.EnsureLoadedAsync(TabularLoadScope.Full, null);
+
+            source.Add(new Dictionary<string, object> { ["Name"] = "Bob" });
+            t.Reset();
+            await t.EnsureLoadedAsync(TabularLoadScope.Full, null);
+
+            Assert.Equal(new[] { "Ann", "Bob" }, t.Rows.Select(r => r.Get("Name")));
         }
     }
 }
