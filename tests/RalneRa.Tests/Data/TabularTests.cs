@@ -32,6 +32,10 @@ namespace RalneRa.Tests.Data
             Assert.Equal(BaseDataType.Number, mapped.Columns["Months"].DataType);
             Assert.Equal(new[] { "Ann", "Cid" }, mapped.Rows.Select(r => r.Get("FullName")));
             Assert.Equal(480.0, mapped.Rows[1].Get("Months"));
+
+            mapped.Original.Rows[0].Set("City", "Bergen");
+            mapped.Original.Rows[0].Set("Name", "Anna");
+            Assert.Equal(new[] { "FullName" }, mapped.Diff.UpdatedRows.Single().Changes.Select(c => c.ColumnName));
         }
 
         [Fact]

@@ -75,7 +75,7 @@ namespace RalneRa.Data
                 original.UpdatedRows
                     .Select(rd => new RowDiff(
                         tabular.MapRow(rd.Row),
-                        rd.Changes.ToDictionary(ch => originalToOurColumnsMap[ch.ColumnName], ch => new RowChange(ch.ColumnName, ch.OriginalValue)))
+                        rd.Changes.Where(ch => originalToOurColumnsMap.ContainsKey(ch.ColumnName)).ToDictionary(ch => originalToOurColumnsMap[ch.ColumnName], ch => new RowChange(originalToOurColumnsMap[ch.ColumnName], ch.OriginalValue)))
                     )
                     .AsReadonly();
         }
