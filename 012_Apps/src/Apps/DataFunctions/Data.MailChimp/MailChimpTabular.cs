@@ -153,6 +153,11 @@ namespace RalneRa.Data.MailChimp
 
             public object From(object value)
             {
+                return JsonConvert.SerializeObject(value);
+            }
+
+            public object Back(object value)
+            {
                 try
                 {
                     return JsonConvert.DeserializeObject((string)value, columnType);
@@ -161,11 +166,6 @@ namespace RalneRa.Data.MailChimp
                 {
                     throw new ArgumentException(string.Format("Failed to deserialize to type {0}. Value was: {1}", columnType.Name, value), inner);
                 }
-            }
-
-            public object Back(object value)
-            {
-                return JsonConvert.SerializeObject(value);
             }
         }
 
@@ -252,7 +252,7 @@ namespace RalneRa.Data.MailChimp
                 {
                     await item.column.WriteToUpdateDictAsync(updateData, member, postSaveActions, progress);
                 }
-                if (!updateData.ContainsKey("status"))
+                if (typeof(T) == typeof(Member) && !updateData.ContainsKey("status"))
                 {
                     updateData["status"] = "subscribed";
                 }
