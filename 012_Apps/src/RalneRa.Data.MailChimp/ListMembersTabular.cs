@@ -334,12 +334,14 @@ namespace RalneRa.Data.MailChimp
 
 		protected override IEnumerable<List> GetData()
 		{
-			return Manager.Lists.GetAll(new ListRequest() { FieldsToInclude = FieldsToInclude });
+			Func<ListRequest, IEnumerable<List>> listFunc = r => Manager.Lists.GetAll(r);
+			return MailchimpPagingHelper.ReadAllPages(new ListRequest() { Limit = 250, FieldsToInclude = FieldsToInclude }, listFunc);
 		}
 
-		protected override Task<IEnumerable<List>> GetDataAsync(Apps.Contract.IProgressObserver progressObserver)
+		protected override async Task<IEnumerable<List>> GetDataAsync(Apps.Contract.IProgressObserver progressObserver)
 		{
-			return Manager.Lists.GetAllAsync(new ListRequest() { FieldsToInclude = FieldsToInclude }, progressObserver.CancellationToken);
+			Func<ListRequest, Apps.Contract.IProgressObserver, Task<IEnumerable<List>>> listFunc = (r, o) => Manager.Lists.GetAllAsync(r, o.CancellationToken);
+			return await MailchimpPagingHelper.ReadAllPagesAsync(new ListRequest() { Limit = 250, FieldsToInclude = FieldsToInclude }, listFunc, progressObserver);
 		}
 	}
 }
