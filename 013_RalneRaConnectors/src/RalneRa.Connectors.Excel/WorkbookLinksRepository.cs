@@ -69,6 +69,8 @@ namespace RalneRa.Connectors
         public void SaveAll(Dictionary<string, LinkData> data)
         {
             var dataStore = dataStoreGetter.Get();
+            if (dataStore == null)
+                return;
             var jsonTxt = JsonConvert.SerializeObject(new LinksRepositoryData(CurrentRepositoryVersion, data), jsonSettings);
             var bindingsFileName = GetBindingsFileName(dataStore.PathResolver);
             dataStore.Save(bindingsFileName, jsonTxt);
@@ -81,7 +83,7 @@ namespace RalneRa.Connectors
             var dataStore = dataStoreGetter.Get();
             if (dataStore == null)
             {
-                return null;
+                return new Dictionary<string, LinkData>();
             }
             var bindingsFileName = GetBindingsFileName(dataStore.PathResolver);
             if (dataStore.FileExists(bindingsFileName))
