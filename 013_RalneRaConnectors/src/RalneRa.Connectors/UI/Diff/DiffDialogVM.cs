@@ -216,8 +216,10 @@ namespace RalneRa.Connectors.UI.Diff
                 // text was specified, it has precedence over other options
                 if (c.SelectedMergeOption?.Value?.ToString()?.IndexOf(SearchText, 0, StringComparison.OrdinalIgnoreCase) >= 0)
                 {
-                    return false;
+                    return true;
                 }
+
+                return false;
             }
 
             if (SearchInResolvedMergeConfictCells == false && SearchInUnresolvedMergeConfictCells == false
