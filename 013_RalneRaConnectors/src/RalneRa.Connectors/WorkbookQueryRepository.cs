@@ -85,7 +85,7 @@ namespace RalneRa.Connectors
         {
             var dataStore = dataStoreGetter.Get();
             if (dataStore == null)
-                return default;
+                return new Dictionary<string, IQueryDefinition>();
 
             var fileName = GetBindingsFileName(dataStore.PathResolver);
             if (dataStore.FileExists(fileName))
@@ -99,6 +99,8 @@ namespace RalneRa.Connectors
         public void SaveAll(Dictionary<string, IQueryDefinition> data)
         {
             var dataStore = dataStoreGetter.Get();
+            if (dataStore == null)
+                return;
             string json = JsonConvert.SerializeObject(data, serializerSettings);
 
             var fileName = GetBindingsFileName(dataStore.PathResolver);
