@@ -494,7 +494,7 @@ namespace RalneRa.Connectors.UI.VM
 
 				if (ui.ShowMergeDialog("Sync changes for table " + localTabular.Name, mergeData, out ITabular res))
 				{
-					return new Some<ITabular>(mergeData.GetTabular());
+					return new Some<ITabular>(res);
 				}
 				else
 				{
@@ -539,9 +539,9 @@ namespace RalneRa.Connectors.UI.VM
 						IEnumerable<QueryVM> queryMetas = await GetCatalogQueriesVMsAsync(conn, cred, progress);
 						var remoteService = remoteUIServiceLocator.Get(conn.Remote);
 						var dialog = new EditQueryVM(queryStore, queryMetas.ToList(), q: null,
-							localDataService.GetTablesNames(), dialogService, remoteService.TableConceptName,
+							localDataService.GetTablesNames().Except(new[] { localTableName }), dialogService, remoteService.TableConceptName,
 							"Link Excel table '" + localTableName + "' to an existing " + remoteService.TableConceptName,
-							localTableName: null, useLinkNaming: true);
+							localTableName, useLinkNaming: true);
 
 						res = ui.ShowEditQueryDialog(dialog).Map(qi => qi.Query);
 					});
