@@ -39,7 +39,7 @@ namespace RalneRa.Connectors.UI
             {
                 selectedQuery = value;
                 OnPropertyChanged(nameof(SelectedQuery));
-                LocalTableName = value.SuggestedLocalTableName;
+                LocalTableName = value?.SuggestedLocalTableName;
             }
         }
 
