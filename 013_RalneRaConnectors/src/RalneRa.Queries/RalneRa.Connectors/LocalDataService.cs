@@ -31,7 +31,7 @@ namespace RalneRa.Connectors
 
         private void A_SheetActivate(object Sh)
         {
-            ExcelSelectionChanged(Sh, (Sh as _Worksheet).Application.GetSelectedRange());
+            ExcelSelectionChanged(Sh, (Sh as _Worksheet)?.Application.GetSelectedRange());
         }
 
         private void ExcelSelectionChanged(object Sh, Range Target)
