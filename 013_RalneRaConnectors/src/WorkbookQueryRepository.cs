@@ -57,7 +57,7 @@ namespace RalneRa.Connectors
         {
             var dataStore = dataStoreGetter.Get();
             if (dataStore == null) 
-                return null;
+                return new Dictionary<string, T>();
 
             var file = GetBindingsFileName(dataStore.PathResolver);
 
@@ -76,6 +76,8 @@ namespace RalneRa.Connectors
         public void WriteToFile(Dictionary<string, T> data)
         {
             var dataStore = dataStoreGetter.Get();
+            if (dataStore == null)
+                return;
             var json = JsonConvert.SerializeObject(data);
             var file = GetBindingsFileName(dataStore.PathResolver);
 
