@@ -39,7 +39,8 @@ namespace RalneRa.Engines
         protected override async Task DoAddTableAsync(ITabular data, bool includeHiddenColumns, CancellationToken cancellationToken)
         {   
             var columns = data.Columns.Where(c => includeHiddenColumns || !c.IsHidden);
-            var tempTableName = $"ORA$PTT_{IdentifierService.QuoteIdentifier(data.Name)}";
+            var tempTableName = TempTableName(data.Name);
+            var columnIndexes = data.Columns.Select((c, idx) => new { c, idx }).Where(x => includeHiddenColumns || !x.c.IsHidden).Select(x => x.idx).ToArray();
             var sql = new StringBuilder($"CREATE PRIVATE TEMPORARY TABLE {tempTableName}(");
             foreach (var column in columns)
                 sql.Append($"{IdentifierService.QuoteIdentifier(column.Name)} {GetSqlTypeString(column.DataType)},");
@@ -67,14 +68,14 @@ namespace RalneRa.Engines
                     stringInsertCommand.Append("(");
                     for (int j = 0; j < columns.Count(); j++)
                     {
-                        var item = rows[i][j];
+                        var item = rows[i][columnIndexes[j]];
                         var paramName = $"p{parameters.Count}";
                         parameters.Add(new OracleParameter(paramName, item));
                         stringInsertCommand.Append($":{paramName}, ");
                     }
                     stringInsertCommand.Remove(stringInsertCommand.Length - 2, 2);
                     stringInsertCommand.Append("), ");
-                    if (stringInsertCommand.Length >= 100000)
+                    if (stringInsertCommand.Length >= 100000 && i < rows.Length - 1)
                     {
                         stringInsertCommand.Remove(stringInsertCommand.Length - 2, 2);
                         sqlCreateTableCommand = stringInsertCommand.ToString();
@@ -100,8 +101,11 @@ namespace RalneRa.Engines
 
         protected override async Task DoRemoveTableAsync(string name, CancellationToken cancellationToken)
         {
-            await ExecuteNonQuery($"drop table ORA$PTT_{IdentifierService.QuoteIdentifier(name)}", cancellationToken);
+            await ExecuteNonQuery($"drop table {TempTableName(name)}", cancellationToken);
         }
+
+        private static string TempTableName(string name) =>
+            IdentifierService.QuoteIdentifier(name) == name ? $"ORA$PTT_{name}" : IdentifierService.QuoteIdentifier($"ORA$PTT_{name}");
 
         private string GetSqlTypeString(BaseDataType type)
         {
