@@ -413,14 +413,14 @@ namespace RalneRa.Engines
     {
         public static int Calculate(double lat1, double lon1, double lat2, double lon2)
         {
-            return (int)(Math.Acos(Math.Sin(lat1 * Math.PI / 180.0) * Math.Sin(lat2 * Math.PI / 180.0) + Math.Cos(lat1 * Math.PI / 180.0) * Math.Cos(lat2 * Math.PI / 180.0) * Math.Cos(lon2 * Math.PI / 180.0 - lon1 * Math.PI / 180.0)) * 6371000);
+            return (int)(Math.Acos(Math.Min(1.0, Math.Sin(lat1 * Math.PI / 180.0) * Math.Sin(lat2 * Math.PI / 180.0) + Math.Cos(lat1 * Math.PI / 180.0) * Math.Cos(lat2 * Math.PI / 180.0) * Math.Cos(lon2 * Math.PI / 180.0 - lon1 * Math.PI / 180.0))) * 6371000);
         }
 
         public static int? Calculate(double? lat1, double? lon1, double? lat2, double? lon2)
         {
             if (!lat1.HasValue || !lon1.HasValue || !lat2.HasValue || !lon2.HasValue)
                 return null;
-            return (int)(Math.Acos(Math.Sin(lat1.Value * Math.PI / 180.0) * Math.Sin(lat2.Value * Math.PI / 180.0) + Math.Cos(lat1.Value * Math.PI / 180.0) * Math.Cos(lat2.Value * Math.PI / 180.0) * Math.Cos(lon2.Value * Math.PI / 180.0 - lon1.Value * Math.PI / 180.0)) * 6371000);
+            return (int)(Math.Acos(Math.Min(1.0, Math.Sin(lat1.Value * Math.PI / 180.0) * Math.Sin(lat2.Value * Math.PI / 180.0) + Math.Cos(lat1.Value * Math.PI / 180.0) * Math.Cos(lat2.Value * Math.PI / 180.0) * Math.Cos(lon2.Value * Math.PI / 180.0 - lon1.Value * Math.PI / 180.0))) * 6371000);
         }
     }
 
