@@ -241,7 +241,7 @@ namespace RalneRa.Engines
             public virtual void InitializeData(object value)
             {
                 DoInitializeData(value);
-                ParameterValuesArray = ParameterValues.Values.ToArray();
+                ParameterValuesArray = Parameters.Select(p => ParameterValues.ContainsKey(p) ? ParameterValues[p] : null).ToArray();
             }
 
             protected abstract void DoInitializeData(object value);
