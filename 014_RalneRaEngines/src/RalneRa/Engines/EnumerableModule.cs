@@ -312,12 +312,18 @@ namespace RalneRa.Engines
             public void InitExecutionCache()
             {
                 _cachedData.Clear();
+                _cachedFiltered.Clear();
+                _cachedParameters.Clear();
+                _cachedCallParameters.Clear();
                 _cachedResults.Clear();
             }
 
             private Guid nullGuid = Guid.NewGuid();
             private readonly Dictionary<int, object[]> _cachedResults = new Dictionary<int, object[]>();
             private readonly Dictionary<int, object[,]> _cachedData = new Dictionary<int, object[,]>();
+            private readonly Dictionary<int, object[]> _cachedFiltered = new Dictionary<int, object[]>();
+            private readonly Dictionary<int, List<object>> _cachedParameters = new Dictionary<int, List<object>>();
+            private readonly Dictionary<int, List<object>> _cachedCallParameters = new Dictionary<int, List<object>>();
 
             public MethodTabularResult(object script, MethodInfo mi) : base(null)
             {
@@ -374,6 +380,8 @@ namespace RalneRa.Engines
                 if (_cachedData.ContainsKey(currentHash))
                 {
                     _data = _cachedData[currentHash];
+                    _filteredArray = _cachedFiltered[currentHash];
+                    _actalParameters = _cachedParameters[currentHash];
                 }
                 else
                 {
@@ -387,6 +395,7 @@ namespace RalneRa.Engines
                     if (_cachedResults.ContainsKey(partialHash))
                     {
                         _resultsArray = _cachedResults[partialHash];
+                        _actalParameters = _cachedCallParameters[partialHash];
                     }
                     else
                     {
@@ -411,6 +420,7 @@ namespace RalneRa.Engines
 
                         _rawResult = (IEnumerable<object>)_mi.Invoke(_script, _actalParameters.ToArray());
                         _resultsArray = _cachedResults[partialHash] = _rawResult.ToArray();
+                        _cachedCallParameters[partialHash] = _actalParameters;
                     }
 
                     IEnumerable<object> filteredResults = _resultsArray;
@@ -427,6 +437,8 @@ namespace RalneRa.Engines
                     }
 
                     _filteredArray = filteredResults.ToArray();
+                    _cachedFiltered[currentHash] = _filteredArray;
+                    _cachedParameters[currentHash] = _actalParameters;
 
                     _data = _cachedData[currentHash] = new object[_filteredArray.Length, _getters.Count];
                     for (int j = 0; j < _getters.Count; j++)
