@@ -168,7 +168,7 @@ namespace RalneRa.Engines
                 return "1";
             }
 
-            return value.ToString();            
+            return value is System.IFormattable formattable ? formattable.ToString(null, System.Globalization.CultureInfo.InvariantCulture) : value.ToString();
         }
     }
 
