@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Antlr4.Runtime;
 using Antlr4.Runtime.Misc;
@@ -165,9 +166,9 @@ namespace Preprocessor.Antlr
             if (string.IsNullOrEmpty(value))
                 return null;
             if (desiredType == typeof(int))
-                return int.Parse(value);
+                return int.Parse(value, CultureInfo.InvariantCulture);
             if (desiredType == typeof(float))
-                return float.Parse(value);
+                return float.Parse(value, CultureInfo.InvariantCulture);
             if (desiredType == typeof(DateTime))
                 return DateTime.Parse(TrimString(value));
             if (desiredType == typeof(bool))
@@ -180,7 +181,7 @@ namespace Preprocessor.Antlr
                     return TrimString(value);
                 if (value.ToLower() == "true" || value.ToLower() == "false")
                     return bool.Parse(value);
-                return double.Parse(value);
+                return double.Parse(value, CultureInfo.InvariantCulture);
             }
 
             throw new ArgumentException($"Sorry, I don't know how to handle type {desiredType}");
