@@ -47,6 +47,7 @@ public class SerialEngine : IEngineWrapper
             catch (Exception ex)
             {
                 logger.Error(ex, $"Failed to add table {data.Name}");
+                throw;
             }
         });
     }
@@ -91,7 +92,8 @@ public class SerialEngine : IEngineWrapper
         var id = Guid.NewGuid();
         logger.Trace(
             $"Acquiring lock (Thread: {Thread.CurrentThread.Name} [{Thread.CurrentThread.ManagedThreadId}]) - {purpose} - {id}");
-        await semaphore.WaitAsync(MaxWait);
+        if (!await semaphore.WaitAsync(MaxWait))
+            throw new TimeoutException($"Timed out acquiring lock - {purpose} - {id}");
         try
         {
             logger.Trace($"Lock acquired [{Thread.CurrentThread.ManagedThreadId}] - {id}");
@@ -109,7 +111,8 @@ public class SerialEngine : IEngineWrapper
         var id = Guid.NewGuid();
         logger.Trace(
             $"Acquiring lock (Thread: {Thread.CurrentThread.Name} [{Thread.CurrentThread.ManagedThreadId}]) - {purpose} - {id}");
-        await semaphore.WaitAsync(MaxWait);
+        if (!await semaphore.WaitAsync(MaxWait))
+            throw new TimeoutException($"Timed out acquiring lock - {purpose} - {id}");
         try
         {
             logger.Trace($"Lock acquired [{Thread.CurrentThread.ManagedThreadId}] - {id}");
@@ -127,7 +130,8 @@ public class SerialEngine : IEngineWrapper
         var id = Guid.NewGuid();
         logger.Trace(
             $"Acquiring lock (Thread: {Thread.CurrentThread.Name} [{Thread.CurrentThread.ManagedThreadId}]) - {purpose} - {id}");
-        semaphore.Wait(MaxWait);
+        if (!semaphore.Wait(MaxWait))
+            throw new TimeoutException($"Timed out acquiring lock - {purpose} - {id}");
         try
         {
             logger.Trace($"Lock acquired [{Thread.CurrentThread.ManagedThreadId}] - {id}");
@@ -145,7 +149,8 @@ public class SerialEngine : IEngineWrapper
         var id = Guid.NewGuid();
         logger.Trace(
             $"Acquiring lock (Thread: {Thread.CurrentThread.Name} [{Thread.CurrentThread.ManagedThreadId}]) - {purpose} - {id}");
-        semaphore.Wait(MaxWait);
+        if (!semaphore.Wait(MaxWait))
+            throw new TimeoutException($"Timed out acquiring lock - {purpose} - {id}");
         try
         {
             logger.Trace($"Lock acquired [{Thread.CurrentThread.ManagedThreadId}] - {id}");
