@@ -49,7 +49,7 @@ namespace RalneRa.Tests.Excel
 
             var shrunk = sheet.Range["A1:A3"].Resize(1, 1);
             Assert.Equal("$A$1", shrunk.get_Address());
-            Assert.Equal(3.0, sheet.Range["A1"].Value);
+            Assert.Equal(1.0, sheet.Range["A1"].Value);
             Assert.Equal("below", sheet.Range["A5"].Value);
         }
     }

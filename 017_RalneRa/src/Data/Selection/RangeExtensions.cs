@@ -120,7 +120,7 @@ namespace RalneRa.Tools.Excel
             var rangeEndAddress = (range.Cells[numberOfRowsToInsert, range.Columns.Count] as Excel.Range).get_Address(ReferenceStyle: Excel.XlReferenceStyle.xlA1);
 
             var insertRow = range.Rows[numberOfRowsToInsert] as Excel.Range;
-            sheet.get_Range(range.get_Address(ReferenceStyle: Excel.XlReferenceStyle.xlA1), insertRow.get_Address(ReferenceStyle: Excel.XlReferenceStyle.xlA1)).Insert(Excel.XlInsertShiftDirection.xlShiftDown);
+            sheet.get_Range(rangeStartAddress, insertRow.get_Address(ReferenceStyle: Excel.XlReferenceStyle.xlA1)).Insert(Excel.XlInsertShiftDirection.xlShiftDown);
 
             return sheet.get_Range(rangeStartAddress, rangeEndAddress);
         }
@@ -147,8 +147,8 @@ namespace RalneRa.Tools.Excel
                 }
                 else if(rowCountDiff < 0)
                 {
-                    var deleteStart = range.Cells[1, 1] as Excel.Range;
-                    var deleteEnd = range.Cells[-rowCountDiff, newColCount] as Excel.Range;
+                    var deleteStart = range.Cells[newRowCount + 1, 1] as Excel.Range;
+                    var deleteEnd = range.Cells[range.Rows.Count, newColCount] as Excel.Range;
                     range.Sheet().get_Range(deleteStart.get_Address(ReferenceStyle: Excel.XlReferenceStyle.xlA1), deleteEnd.get_Address(ReferenceStyle: Excel.XlReferenceStyle.xlA1)).Delete(Excel.XlDeleteShiftDirection.xlShiftUp);
                 }
             }
