@@ -80,7 +80,7 @@ public class AddressGroup
 				}
 				else
 				{
-					endRow = address.EndRow!.Value;
+					endRow = Math.Max(endRow!.Value, address.EndRow!.Value);
 				}
 			}
 		}
@@ -160,9 +160,17 @@ public class AddressGroup
 
 		var sb = new StringBuilder();
 
-		Excel.Worksheet sheet = (Excel.Worksheet)((object)workbook.Sheets[Sheet!]
-			?? (object)workbook.ActiveSheet)
-			;
+		Excel.Worksheet sheet;
+		try
+		{
+			sheet = (Excel.Worksheet)((object)workbook.Sheets[Sheet!]
+				?? (object)workbook.ActiveSheet)
+				;
+		}
+		catch (System.Runtime.InteropServices.COMException)
+		{
+			sheet = (Excel.Worksheet)workbook.ActiveSheet;
+		}
 
 		List<string> addressStrings = new List<string>();
 		foreach (var addr in _addressBlocks!)
