@@ -131,9 +131,12 @@ namespace RalneRa.Tools.Excel
                 Marshal.QueryInterface(unk, ref givenInterface, out IntPtr ptr);
                 if (ptr != IntPtr.Zero)
                 {
+                    Marshal.Release(ptr);
+                    Marshal.Release(unk);
                     return pair.Value;
                 }
             }
+            Marshal.Release(unk);
 
             if (declaredType == typeof(object))
             {
