@@ -180,7 +180,7 @@ namespace RalneRa.IDE.Library.Tools
 			counterpart?.OnFileWrittenExternally(filePath);
 		}
 
-		public IDataStore Sub(string childFolderPath) => new SynchronizableRelativeDataStore(inner, childFolderPath);
+		public IDataStore Sub(string childFolderPath) => new SynchronizableRelativeDataStore(this, childFolderPath);
 
 		
 		public void OnFileWrittenExternally(string path)
