@@ -208,7 +208,7 @@ namespace RalneRa.UI.Dialogs
 
         public bool CanUpdate()
         {
-            return DownloadFilePath == null && deploymentClient.CurrentVersion < new Version(Versions.First().Version);
+            return DownloadFilePath == null && deploymentClient.CurrentVersion < new Version(Versions.First().Version.Trim('[', ']'));
         }
     }
 }

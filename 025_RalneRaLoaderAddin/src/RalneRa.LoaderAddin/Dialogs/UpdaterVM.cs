@@ -147,7 +147,7 @@ namespace RalneRa.LoaderAddin.Dialogs
 
       public bool CanUpdate()
       {
-         return DownloadFilePath == null && currentVersion < new Version(Versions.First().Version);
+         return DownloadFilePath == null && currentVersion < new Version(Versions.First().Version.Trim('[', ']'));
       }
    }
 
