@@ -73,6 +73,8 @@ namespace RalneRa.UI.Panes.ObjectExplorer.Nodes
 								}
 							});
 						});
+						Nodes.Where((n) => !(n is WorkbookTablesNode || n is WorkbookVariablesNode)).ToList().ForEach((n) => Nodes.Remove(n));
+						PopulateDatabaseNodes(Nodes);
 					}
 				}
 			}
@@ -88,12 +90,17 @@ namespace RalneRa.UI.Panes.ObjectExplorer.Nodes
 			{
 				nodes.Add(new WorkbookTablesNode(script, eventAggregator, dialogService, excelAccessor) { IsExpanded = true, Order = 1 });
 				nodes.Add(new WorkbookVariablesNode(script, eventAggregator, dialogService, excelAccessor) { Order = 2 });
-				nodes.Add(new FolderNode("Tables", script.Catalog.GetTables().Select(t => new TableNode(script, t, eventAggregator))) { Order = 3});
-				nodes.Add(new FolderNode("Views", script.Catalog.GetViews().Select(v => new ViewNode(script, v, eventAggregator))) { Order = 4 });
-				nodes.Add(new FolderNode("Scalar functions", Categorize(script.Catalog.GetScalarFunctions(), f => new FunctionNode(f))) { Order = 5 });
-				nodes.Add(new FolderNode("Tabular functions", Categorize(script.Catalog.GetTableValuedFunctions(), f => new FunctionTabularNode(f))) { Order = 6 });
-				nodes.Add(new FolderNode("Stored procedures", script.Catalog.GetStoredProcedures().Select(sp => new StoredProcedureNode(sp))) { Order = 7 });
+				PopulateDatabaseNodes(nodes);
 			}
+		}
+
+		private void PopulateDatabaseNodes(ObservableCollection<NodeVM> nodes)
+		{
+			nodes.Add(new FolderNode("Tables", script.Catalog.GetTables().Select(t => new TableNode(script, t, eventAggregator))) { Order = 3});
+			nodes.Add(new FolderNode("Views", script.Catalog.GetViews().Select(v => new ViewNode(script, v, eventAggregator))) { Order = 4 });
+			nodes.Add(new FolderNode("Scalar functions", Categorize(script.Catalog.GetScalarFunctions(), f => new FunctionNode(f))) { Order = 5 });
+			nodes.Add(new FolderNode("Tabular functions", Categorize(script.Catalog.GetTableValuedFunctions(), f => new FunctionTabularNode(f))) { Order = 6 });
+			nodes.Add(new FolderNode("Stored procedures", script.Catalog.GetStoredProcedures().Select(sp => new StoredProcedureNode(sp))) { Order = 7 });
 		}
 
 		private List<NodeVM> Categorize<T>(IEnumerable<T> objects, Func<T, NodeVM> nodeCreatorFunc) where T : DbObjectInfo
