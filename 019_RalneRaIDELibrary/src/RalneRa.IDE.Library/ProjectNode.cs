@@ -32,7 +32,7 @@ public abstract class ProjectNode : CodeFolderNode
     ContextCommands.Add(new BuildCommand(this, dialogService));
     ContextCommands.Add(new PublishCommand(this, windowService));
     ContextCommands.Add(new ManagePackagesCommand(this, windowService));
-    ContextCommands.Add(new RestorePackagesCommand(this));
+    ContextCommands.Add(new RestorePackagesCommand(this, dialogService));
     AddCommand.SubmenuCommands.Insert(1, new AddApplicationFileCommand(this, project, dialogService));
     
     var separator = AddCommand.SubmenuCommands.OfType<SeparatorMenuItem>().First();
@@ -246,11 +246,13 @@ public abstract class ProjectNode : CodeFolderNode
   private class RestorePackagesCommand : ContextCommand
   {
     private readonly ProjectNode node;
+    private readonly IDialogService dialogService;
 
-    public RestorePackagesCommand(ProjectNode node)
+    public RestorePackagesCommand(ProjectNode node, IDialogService dialogService)
     {
       this.node = node;
       this.node.project.StateChanged += Module_StateChanged;
+      this.dialogService = dialogService;
     }
 
     private void Module_StateChanged(object sender, EventArgs e)
@@ -263,7 +265,14 @@ public abstract class ProjectNode : CodeFolderNode
 
     public override async void Execute(object parameter)
     {
-      await node.project.RestorePackagesAsync();
+      try
+      {
+        await node.project.RestorePackagesAsync();
+      }
+      catch (Exception ex)
+      {
+        dialogService.ShowError(ex, "Failed to restore packages!");
+      }
     }
 
     public override bool CanExecute(object parameter)
