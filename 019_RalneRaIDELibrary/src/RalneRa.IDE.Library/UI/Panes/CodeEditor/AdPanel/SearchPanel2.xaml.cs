@@ -515,6 +515,8 @@ namespace RalneRa.UI.Panes.CodeEditor
 
 		public void FindPrev()
 		{
+			if (_segmentNeedUpdating) UpdateSegments();
+
 			if (_segments.Count > 0)
 			{
 				var result = _segments
@@ -534,6 +536,9 @@ namespace RalneRa.UI.Panes.CodeEditor
 
 		public void ReplaceNext()
 		{
+			if (string.IsNullOrEmpty(Search))
+				return;
+
 			var search = GetSegmentToSearch();
 			var searchText = search.Get(_editor.Text);
 
@@ -558,6 +563,9 @@ namespace RalneRa.UI.Panes.CodeEditor
 
 		public void ReplaceAll()
 		{
+			if (string.IsNullOrEmpty(Search))
+				return;
+
 			var search = GetSegmentToSearch();
 			var searchText = search.Get(_editor.Text);
 
