@@ -138,6 +138,10 @@ namespace RalneRa.UI.Panes.CodeEditor
 		internal void Update(InsightInfo insightInfo)
 		{
 			InsightInfo = insightInfo;
+			if (_index >= OverloadsCount)
+			{
+				_index = 0;
+			}
 			// Choose a more suitable overload when the parameter index is greater than the param
 			// count of the selected overload
 			if (SelectedParameter == null)
