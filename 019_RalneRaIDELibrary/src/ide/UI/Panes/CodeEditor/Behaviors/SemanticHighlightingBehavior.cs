@@ -26,6 +26,8 @@ namespace RalneRa.UI.Panes.CodeEditor.Behaviors
     {
         CodeEditor codeEditor;
         Subject<object> caretPositionDebounced = new Subject<object>();
+        IDisposable caretPositionSubscription;
+        Subscription openCodeFixersSubscription;
         MarkerMargin markerMargin;
         
         private readonly AnalysisService analysisService;
@@ -49,7 +51,7 @@ namespace RalneRa.UI.Panes.CodeEditor.Behaviors
             analysisService.AnalysisStabilized += AnalysisService_AnalysisStabilized;
             codeEditor.avalonEditor.TextArea.Caret.PositionChanged += Caret_PositionChanged;
 
-            caretPositionDebounced.Throttle(TimeSpan.FromMilliseconds(50)).ObserveOn(codeEditor.Dispatcher).Subscribe(async _ =>
+            caretPositionSubscription = caretPositionDebounced.Throttle(TimeSpan.FromMilliseconds(50)).ObserveOn(codeEditor.Dispatcher).Subscribe(async _ =>
             {
                 await UpdatePosition(codeEditor);
             });
@@ -65,7 +67,7 @@ namespace RalneRa.UI.Panes.CodeEditor.Behaviors
 
             codeEditor.avalonEditor.TextArea.LeftMargins.Insert(insertIndex, markerMargin);
 
-            eventAggregator.Subscribe(OpenCodeFixersRequested, async _ =>
+            openCodeFixersSubscription = eventAggregator.Subscribe(OpenCodeFixersRequested, async _ =>
             {
                 if (Keyboard.FocusedElement == codeEditor.avalonEditor.TextArea)
                 {
@@ -190,7 +192,12 @@ namespace RalneRa.UI.Panes.CodeEditor.Behaviors
 
         public void Uninstall(CodeEditor codeEditor)
         {
-
+            analysisService.AnalysisStabilized -= AnalysisService_AnalysisStabilized;
+            codeEditor.avalonEditor.TextArea.Caret.PositionChanged -= Caret_PositionChanged;
+            caretPositionSubscription?.Dispose();
+            caretPositionSubscription = null;
+            openCodeFixersSubscription?.Cancel();
+            codeEditor.avalonEditor.TextArea.LeftMargins.Remove(markerMargin);
         }
     }
 }
