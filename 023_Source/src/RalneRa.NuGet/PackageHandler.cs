@@ -160,7 +160,7 @@ namespace RalneRa.NuGet
                 SupportedFrameworks = new[] { Framework.GetShortFolderName() }
             };
 
-            var allRepos = GetRepositories(GetSettings());
+            var allRepos = GetRepositories(GetSettings(), feedType);
 
             if (sourceNames?.Any() == true)
             {
