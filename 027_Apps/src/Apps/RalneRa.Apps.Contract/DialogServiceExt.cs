@@ -131,7 +131,14 @@ namespace RalneRa.Apps.Contract
             void OnRequestClose(object source, CloseDialogRequestEventArgs args)
             {
                 vm.RequestClose -= OnRequestClose;
-                dialog.DialogResult = args.DialogResult;
+                try
+                {
+                    dialog.DialogResult = args.DialogResult;
+                }
+                catch (InvalidOperationException)
+                {
+                    // window was shown modelessly; it has no dialog result
+                }
                 dialog.Close();
             }
 
