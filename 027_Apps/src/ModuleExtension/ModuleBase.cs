@@ -236,7 +236,10 @@ namespace RalneRa.Apps
 		private async static Task<object> WrapTask(Task t)
 		{
 			await t;
-			return ProcessReturnValueRaw(((dynamic)t).Result);
+			var resultProperty = t.GetType().GetProperty("Result");
+			if (resultProperty == null || resultProperty.PropertyType.FullName == "System.Threading.Tasks.VoidTaskResult")
+				return ProcessReturnValueRaw(null);
+			return ProcessReturnValueRaw(resultProperty.GetValue(t));
 		}
 
 		private static IValueStream WrapValueStream(IValueStream str)
