@@ -48,7 +48,11 @@ namespace RalneRa.Apps
 		public static Image ReadAsImage(string name, Assembly assembly)
 		{
 			using (var str = ReadAsStream(name, assembly))
-			return Image.FromStream(str);
+			{
+				var mem = new MemoryStream();
+				str.CopyTo(mem);
+				return Image.FromStream(mem);
+			}
 		}
 
 		public static BitmapImage ReadAsBitmapWPF(string name, Assembly assembly)
