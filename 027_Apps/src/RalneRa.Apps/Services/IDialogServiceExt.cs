@@ -108,7 +108,14 @@ namespace RalneRa.Apps.Services
             void Vm_RequestClose(object source, CloseDialogRequestEventArgs args)
             {
                 vm.RequestClose -= Vm_RequestClose;
-                dialog.DialogResult = args.DialogResult;
+                try
+                {
+                    dialog.DialogResult = args.DialogResult;
+                }
+                catch (InvalidOperationException)
+                {
+                    // Window was not shown as a dialog; DialogResult cannot be set.
+                }
                 dialog.Close();
             }
             configureWindow?.Invoke(dialog);
