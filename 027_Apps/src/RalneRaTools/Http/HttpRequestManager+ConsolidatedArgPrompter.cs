@@ -20,7 +20,8 @@ namespace RalneRa.Apps.Http
 
             public async Task<K> PromptForArgAsync()
             {
-                this.count++;
+                TaskCompletionSource<K> source = null;
+                Interlocked.Increment(ref this.count);
                 try
                 {
                     await this.semaphore.WaitAsync();
@@ -28,25 +29,26 @@ namespace RalneRa.Apps.Http
 
                     if (promptTaskSource == null)
                     {
-                        promptTaskSource = new TaskCompletionSource<K>();
+                        source = promptTaskSource = new TaskCompletionSource<K>();
                         action = async () =>
                         {
                             try
                             {
                                 var apiKey = await this.inner.PromptForArgAsync();
-                                this.promptTaskSource.SetResult(apiKey);
+                                source.SetResult(apiKey);
                                 return apiKey;
                             }
                             catch (Exception e)
                             {
-                                this.promptTaskSource.SetException(e);
+                                source.SetException(e);
                                 throw;
                             }
                         };
                     }
                     else
                     {
-                        action = () => this.promptTaskSource.Task;
+                        source = promptTaskSource;
+                        action = () => source.Task;
                     }
 
                     this.semaphore.Release();
@@ -56,7 +58,7 @@ namespace RalneRa.Apps.Http
                 {
                     if(Interlocked.Decrement(ref this.count) == 0)
                     {
-                        this.promptTaskSource = null;
+                        Interlocked.CompareExchange(ref this.promptTaskSource, null, source);
                     }
                 }
             }
