@@ -67,7 +67,7 @@ namespace RalneRa.Apps.Http
                 }
                 catch (Exception ex)
                 {
-                    logger.Error($"Http request failed. Error: {ex}, original request: {request}");
+                    logger.Error($"Http request failed. Error: {ex}, original request: {request.Method} {request.RequestUri}");
                     throw;
                 }
 
