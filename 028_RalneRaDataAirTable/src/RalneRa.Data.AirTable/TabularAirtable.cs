@@ -64,7 +64,8 @@ namespace RalneRa.Data.AirTable
 
             protected override void WritePayloadValue(AirtableRecord payload, object value)
             {
-                payload.Fields[col.Id] = value;
+                var s = value?.ToString();
+                payload.Fields[col.Id] = string.IsNullOrWhiteSpace(s) ? null : (object)new { email = s.Trim() };
             }
 
             class CollaboratorInfo
@@ -102,7 +103,8 @@ namespace RalneRa.Data.AirTable
             protected override void WritePayloadValue(AirtableRecord payload, object value)
             {
                 var s = (value?.ToString()) ?? "";
-                var collaborators = s.Split(new [] { ";" }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).ToList();
+                var collaborators = s.Split(new [] { ";" }, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim())
+                    .Where(x => x.Length > 0).Select(x => (object)new { email = x }).ToList();
 
                 payload.Fields[col.Id] = collaborators;
             }
@@ -258,6 +260,7 @@ namespace RalneRa.Data.AirTable
                 var s = value?.ToString();
                 if (string.IsNullOrEmpty(s))
                 {
+                    payload.Fields[col.Id] = new string[0];
                     return;
                 }
                 var options = s.Split(new[] {";"}, StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).ToArray();
