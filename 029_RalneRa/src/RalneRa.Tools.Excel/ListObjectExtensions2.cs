@@ -16,7 +16,7 @@ namespace RalneRa.Data
         }
         public static void UpdateData(this ListObject listObject, ITabular data)
         {
-            listObject.AutoFilter.ShowAllData();
+            listObject.AutoFilter?.ShowAllData();
             try
             {
                 listObject.Application.ScreenUpdating = false;
