@@ -146,7 +146,7 @@ namespace RalneRa.ProjectSystem.Symbols
 		private ITabularInfo GetObjectByName(IEnumerable<ITabularInfo> objects, string name, string schemaName)
 		{
 			return
-				objects.SingleOrDefault(
+				objects.FirstOrDefault(
 					o => string.Equals(o.Schema, schemaName, StringComparison.OrdinalIgnoreCase)
 					     && string.Equals(o.Name, name, StringComparison.OrdinalIgnoreCase))
 				?? objects.FirstOrDefault(o => o.CheckName(name, schemaName, defaultSchema));
