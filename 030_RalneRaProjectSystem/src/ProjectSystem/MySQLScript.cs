@@ -79,7 +79,7 @@ namespace RalneRa.ProjectSystem
         protected override async Task<IEnumerable<CatalogItemBase>> LoadCatalogAsync(CancellationToken cancellationToken)
         {
             string tablesViewsQuery = @"SELECT t.table_name, table_rows, t.table_type, c.column_name, c.data_type FROM INFORMATION_SCHEMA.TABLES t inner join information_schema.columns c on c.table_schema=t.table_schema and t.table_name=c.table_name WHERE t.TABLE_SCHEMA = DATABASE();";
-            var functionsProceduresQuery = "select rt.specific_name, rt.routine_type, rt.data_type as RETURN_TYPE, parameter_name, par.data_type from INFORMATION_SCHEMA.ROUTINES rt inner join INFORMATION_SCHEMA.PARAMETERS par on rt.specific_name = par.specific_name order by par.specific_name, par.ordinal_position;";
+            var functionsProceduresQuery = "select rt.specific_name, rt.routine_type, rt.data_type as RETURN_TYPE, parameter_name, par.data_type from INFORMATION_SCHEMA.ROUTINES rt left join INFORMATION_SCHEMA.PARAMETERS par on rt.routine_schema = par.specific_schema and rt.specific_name = par.specific_name where rt.routine_schema = DATABASE() order by rt.specific_name, par.ordinal_position;";
             
             
 
@@ -122,12 +122,12 @@ namespace RalneRa.ProjectSystem
                 ObjType = dr.Get("ROUTINE_TYPE").ToString(),
                 ReturnType = dr.Get("RETURN_TYPE").ToString(),
                 Parameter = dr.Get("PARAMETER_NAME")?.ToString(),
-                DataType = dr.Get("DATA_TYPE").ToString()
+                DataType = dr.Get("DATA_TYPE")?.ToString()
             }).ToArray();
             var storedProcedures = sqlCatalog.Where(i=>i.ObjType.ToUpper() == "PROCEDURE").GroupBy(i => new {i.Name}).Select(ig => new StoredProcedureInfo(
                 "",
                 ig.Key.Name,
-                ig.Select(i => new ParameterInfo(i.Parameter, i.DataType)).ToArray()));
+                ig.Where(i => i.Parameter != null).Select(i => new ParameterInfo(i.Parameter, i.DataType)).ToArray()));
 
             var scalarFunctions = sqlCatalog.Where(i => i.ObjType.ToUpper() == "FUNCTION").GroupBy(i => new { i.Name })
                 .Select(ig => new FunctionScalar(
