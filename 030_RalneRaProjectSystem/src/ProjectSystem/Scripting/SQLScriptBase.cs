@@ -107,7 +107,7 @@ namespace RalneRa.ProjectSystem
             var result = CreateNewInstance();
             result.ConnectionStringName = this.ConnectionStringName;
             result.Engine = this.Engine;
-            this.GetEngineAs<SharedEngine>().IncrementRefCount();
+            this.GetEngineAs<SharedEngine>()?.IncrementRefCount();
 
             return result;
         }
