@@ -141,7 +141,7 @@ namespace RalneRa.ProjectSystem
         {
             return tablesData.Select(r => (name:r.Get<string>("name"), 
                     schema:r.Get<string>("schema_name")))
-                .Select(ig => new ViewInfo(ig.schema, ig.name, columnsDict[new QualifiedTableName(ig.schema, ig.name)].ToArray()))
+                .Select(ig => new ViewInfo(ig.schema, ig.name, columnsDict.TryGetValue(new QualifiedTableName(ig.schema, ig.name), out var cols) ? cols.ToArray() : Array.Empty<ColumnInfo>()))
                 .ToArray();
         }
 
@@ -153,7 +153,7 @@ namespace RalneRa.ProjectSystem
                     rows: r.Get<long>("rows"),
                     kind: r.Get<string>("kind")))
                 .Where(x => string.Equals(x.kind,"TABLE",StringComparison.OrdinalIgnoreCase))
-                .Select(ig => new TableInfo(ig.schema, ig.name, ig.rows, columnsDict[new QualifiedTableName(ig.schema, ig.name)].ToArray()))
+                .Select(ig => new TableInfo(ig.schema, ig.name, ig.rows, columnsDict.TryGetValue(new QualifiedTableName(ig.schema, ig.name), out var cols) ? cols.ToArray() : Array.Empty<ColumnInfo>()))
                 .ToArray();
         }
 
