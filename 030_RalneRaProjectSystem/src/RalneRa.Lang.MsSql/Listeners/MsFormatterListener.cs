@@ -82,7 +82,8 @@ namespace RalneRa.Lang.MsSql.Listeners
 
         public override void ExitUpdate_statement([NotNull] tsqlParser.Update_statementContext context)
         {
-            NewlineBefore(context.ddl_object().Start);
+            if (context.ddl_object() != null)
+                NewlineBefore(context.ddl_object().Start);
             NewlineBefore(context.K_SET().Symbol);
             if (context.ddl_object() != null)
             {
