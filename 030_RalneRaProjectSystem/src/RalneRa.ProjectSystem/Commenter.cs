@@ -14,7 +14,7 @@ public abstract class Commenter
     {
         var documentLines = text.Split(new[]
             {
-                Environment.NewLine
+                "\r\n", "\n"
             }, StringSplitOptions.None)
             .ToList();
 
