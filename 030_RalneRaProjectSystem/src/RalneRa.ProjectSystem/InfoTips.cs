@@ -386,7 +386,7 @@ namespace RalneRa.Lang.SQLite.ParseListeners
                         {
                             _analysis.AddMissingColumnQualifiable(_analysis.CaretPosition, true, null);
                         }
-                        else if (parser.RuleContext is SQLiteParser.Any_nameContext)
+                        else if (parser.RuleContext is SQLiteParser.Any_nameContext && parser.RuleContext.Parent is SQLiteParser.Column_nameContext)
                         {
                             if (parser.RuleContext.Parent is SQLiteParser.Column_nameContext)
                                 _analysis.AddMissingColumn(_analysis.CaretPosition);
