@@ -102,7 +102,7 @@ where
             var table = columns.Select(dr => new { owner = dr.Get("owner").ToString(), name = dr.Get("table_name").ToString(), column = dr.Get("column_name").ToString(), columnType = dr.Get("data_type").ToString(), cnt = Convert.ToInt64(dr.Get("num_rows") ?? 0) }).ToArray();
             var views = viewColumns.Select(dr => new { owner = dr.Get("owner").ToString(), name = dr.Get("view_name").ToString(), column = dr.Get("column_name").ToString(), columnType = dr.Get("data_type").ToString() }).ToArray();
 
-            var funcs = funcCols.Select(dr => new { Id = dr.Get("subprogram_id").ToString(), owner = dr.Get("owner").ToString(), procName = dr.Get("object_name").ToString(), argName = dr.Get("argument_name")?.ToString(), argPos = dr.Get<int>("position"), argInOut = dr.Get("in_out")?.ToString(), argDataType = dr.Get("data_type").ToString() });
+            var funcs = funcCols.Select(dr => new { Id = dr.Get("subprogram_id").ToString(), owner = dr.Get("owner")?.ToString(), procName = dr.Get("object_name").ToString(), argName = dr.Get("argument_name")?.ToString(), argPos = dr.Get<int>("position"), argInOut = dr.Get("in_out")?.ToString(), argDataType = dr.Get("data_type")?.ToString() });
             var funcsArr = funcs.ToArray();
 
             return GetContextItems(TempTablePrefix, ProcessTempTableName)
