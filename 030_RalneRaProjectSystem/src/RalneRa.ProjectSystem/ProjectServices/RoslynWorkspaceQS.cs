@@ -190,6 +190,7 @@ namespace RalneRa.ProjectSystem.ProjectServices
         private Project RemoveDocumentForItem(RoslynCodeFile it)
         {
             var existing = itemDocumentIds[it];
+            itemDocumentIds.Remove(it);
             return this.RoslynProject.RemoveDocument(existing);
         }
         private Project UpdateDocumentPathFromItem(RoslynCodeFile it)
@@ -258,7 +259,11 @@ namespace RalneRa.ProjectSystem.ProjectServices
                         itemDocumentIds[codeFile] = document.Id;
                     }
                 }
-                notExisting.ForEach(qsProject.RemoveCodeItem);
+                notExisting.ForEach(it =>
+                {
+                    qsProject.RemoveCodeItem(it);
+                    itemDocumentIds.Remove(it);
+                });
             }
             finally
             {
