@@ -35,7 +35,7 @@ namespace RalneRa.ProjectSystem.Symbols
 
         public override IEnumerable<ICompletionOption> GetAutocompleteAlternatives(IdentifierService identifierService)
         {
-            return VisibleSources.SelectMany(s => s.Tabular.Columns.Select(c => new Alternative(c.IsHidden ? SymbolType.Hidden : SymbolType.Column,
+            return VisibleSources.Where(s => s.Tabular != null).SelectMany(s => s.Tabular.Columns.Select(c => new Alternative(c.IsHidden ? SymbolType.Hidden : SymbolType.Column,
                 StartIndex,
                 c.Name, Text, () => identifierService.QuoteIdentifier(c.Name),
                 0, c.Description))).Cast<ICompletionOption>().AsReadonly();
