@@ -84,7 +84,8 @@ namespace RalneRa.ProjectSystem.Symbols
             return _includedColumns.Select((c, i) => new { Col = c, Idx = i })
                     .GroupBy(c => c.Col.Name)
                     .SelectMany(g => g.Select(ci => new { Name = PrepareIdentifier(item: ci.Col, qualify: g.Count() > 1, identifierService: identifierService), ci.Idx, Type = ci.Col.TypeName })).OrderBy(ci => ci.Idx)
-                    .ToDictionary(ci => ci.Name, ci => ci.Type);
+                    .GroupBy(ci => ci.Name)
+                    .ToDictionary(g => g.Key, g => g.First().Type);
         }
 
         string PrepareIdentifier(ColumnInfo item, bool qualify, IdentifierService identifierService)
