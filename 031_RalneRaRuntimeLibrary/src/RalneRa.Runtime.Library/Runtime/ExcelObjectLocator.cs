@@ -108,7 +108,7 @@ namespace RalneRa.Runtime.Library
                 target is ExcelWorksheet sh ? new TargetIdentifier(TargetKindSheet, sh.Name) :
                 target is ExcelWorkbook wb ? new TargetIdentifier(TargetKindWorkbook, wb.FullName) :
                 target is ExcelApplication ? new TargetIdentifier(TargetKindApplication, null) :
-                target is ExcelShape shape ? new TargetIdentifier(TargetKindShape, shape.Name) :
+                target is ExcelShape shape ? new TargetIdentifier(TargetKindShape, $"{((dynamic)shape.Parent).Name}!{shape.Name}") :
                 target is ExcelCommandButton btn ? new TargetIdentifier(TargetKindButton, $"{((dynamic)btn).Parent.Name}!{((dynamic)btn).Name}") :
                 target;
         }
