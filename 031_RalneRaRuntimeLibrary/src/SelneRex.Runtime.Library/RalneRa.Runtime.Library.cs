@@ -345,8 +345,13 @@ namespace RalneRa.Runtime.Library
                 var iid = kvp.Key;
                 Marshal.QueryInterface(iUnknown, ref iid, out var x);
                 if (x != IntPtr.Zero)
+                {
+                    Marshal.Release(x);
+                    Marshal.Release(iUnknown);
                     return kvp.Value;
+                }
             }
+            Marshal.Release(iUnknown);
 
             if (declaredType == typeof(object))
                 throw new NotSupportedException("Cannot find COM type for this object!");
@@ -418,6 +423,7 @@ namespace RalneRa.Runtime.Library
                     if (isEvent.IsEventMethod)
                     {
                         var handlerDelegate = (Delegate)mc.Args.Single();
+                        lock (subscriptions)
                         if (isEvent.IsSubscription)
                         {
                             var target = (TargetIdentifier)excelObjectLocator.Wrap(instance);
@@ -442,6 +448,8 @@ namespace RalneRa.Runtime.Library
                                     {
                                         var notifier = kvp.Key;
                                         notifier.Occurred -= NotifierOccurred;
+                                        notifiers.Where(n => n.Value == notifier).ToArray().
+                                            ForEach(n => notifiers.Remove(n.Key));
 
                                         subscriptions.Remove(notifier);
                                     }
@@ -450,7 +458,7 @@ namespace RalneRa.Runtime.Library
                     }
                     else
                     {
-                        retVal = method.Invoke(instance, mc.Args.Select(arg =>
+                        var args = mc.Args.Select(arg =>
                         {
                             if (arg == null)
                                 return arg;
@@ -460,7 +468,8 @@ namespace RalneRa.Runtime.Library
                             if (tproxyToOriginalMap.TryGetValue(arg, out var original))
                                 arg = original;
                             return arg;
-                        }).ToArray());
+                        }).ToArray();
+                        retVal = method.Invoke(instance, args);
                         retVal = Wrap(retVal, excelEventsDispatcher, 
                             excelObjectLocator, method.ReturnType, syncRunner);
 
@@ -468,10 +477,11 @@ namespace RalneRa.Runtime.Library
                         foreach (var p in method.GetParameters())
                         {
                             if (p.ParameterType.IsByRef)
-                                mc.Args[i] = Wrap(mc.Args[i], excelEventsDispatcher,
+                                args[i] = Wrap(args[i], excelEventsDispatcher,
                                     excelObjectLocator, p.ParameterType, syncRunner);
                             i++;
                         }
+                        mc.Args = args;
                     }
                 }
                 return new System.Runtime.Remoting.Messaging.ReturnMessage(retVal, 
@@ -503,7 +513,14 @@ namespace RalneRa.Runtime.Library
         private void NotifierOccurred(object sender, EventOccurredEventArgs e)
         {
             var notifier = (IEventSource)sender;
-            foreach (var handlerDelegate in subscriptions[notifier])
+            Delegate[] handlers;
+            lock (subscriptions)
+            {
+                if (!subscriptions.TryGetValue(notifier, out var delegates))
+                    return;
+                handlers = delegates.ToArray();
+            }
+            foreach (var handlerDelegate in handlers)
                 handlerDelegate.DynamicInvoke(e.Parameters);
         }
 
