@@ -125,17 +125,23 @@ namespace RalneRa.Common.UI
 
         public string PromptUserForInput(string titleText, string initialText = "")
         {
-            var textBox = new TextBox { Text = initialText };
-            return ShowPrompt(titleText, textBox) ? textBox.Text : null;
+            return syncRunner.Eval(() =>
+            {
+                var textBox = new TextBox { Text = initialText };
+                return ShowPrompt(titleText, textBox) ? textBox.Text : null;
+            });
         }
 
         public Credentials PromptForCredentials(string message, string initialUsername)
         {
-            var username = new TextBox { Text = initialUsername };
-            var password = new PasswordBox();
-            return ShowPrompt(message, new Label { Content = "Username:" }, username, new Label { Content = "Password:" }, password)
-                ? new Credentials { Username = username.Text, Password = password.Password }
-                : null;
+            return syncRunner.Eval(() =>
+            {
+                var username = new TextBox { Text = initialUsername };
+                var password = new PasswordBox();
+                return ShowPrompt(message, new Label { Content = "Username:" }, username, new Label { Content = "Password:" }, password)
+                    ? new Credentials { Username = username.Text, Password = password.Password }
+                    : null;
+            });
         }
 
         public IProgressObserver OpenProgressDialog(ProgressDialogMode mode)
