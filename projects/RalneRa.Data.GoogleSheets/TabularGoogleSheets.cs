@@ -75,7 +75,7 @@ namespace RalneRa.Data.GoogleSheets
                 for (var c = 0; c < columnCount; c++)
                 {
                     var cell = values[r].ElementAtOrDefault(c);
-                    data[r - 1, c] = cell == null || (string)cell == "" ? null : Columns[c].DataType == BaseDataType.Text ? (string)cell : ((JValue)cell).Value;
+                    data[r - 1, c] = cell == null || (string)cell == "" ? null : Columns[c].DataType == BaseDataType.Text ? (string)cell : cell.Type == JTokenType.Integer ? (object)(double)cell : ((JValue)cell).Value;
                 }
             return Enumerable.Range(0, data.GetLength(0)).Select(i => new Array2DRowStorage(data, i)).ToArray();
         }
