@@ -135,7 +135,7 @@ public class TabularMonday : TabularBase<Item>
                 return new ValueColumn(this, column, typeof(string), v => (string)v["phone"], v => new JObject
                 {
                     ["phone"] = text(v),
-                    ["countryShortName"] = PhoneNumberUtil.GetInstance().GetRegionCodeForNumber(PhoneNumberUtil.GetInstance().Parse(text(v), null))
+                    ["countryShortName"] = PhoneNumberUtil.GetInstance().GetRegionCodeForNumber(PhoneNumberUtil.GetInstance().Parse(text(v), RegionInfo.CurrentRegion.TwoLetterISORegionName))
                 });
             case MondayColumnTypes.Rating:
                 return new ValueColumn(this, column, typeof(long), v => (long)v["rating"], v => new JObject { ["rating"] = Convert.ToInt64(v) });
