@@ -53,6 +53,7 @@ namespace ICSharpCode.AvalonEdit.Rendering
         }
 
         public double VerticalOffset => verticalOffset;
+        public double HorizontalOffset => 0;
 
         public Vector ScrollOffset => new Vector(0, verticalOffset);
 

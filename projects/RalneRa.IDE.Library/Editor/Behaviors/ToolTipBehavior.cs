@@ -39,7 +39,7 @@ namespace RalneRa.UI.Panes.CodeEditor.Behaviors
         {
             var editor = codeEditor.avalonEditor;
             var analysis = analysisService.Analysis;
-            var position = editor.TextArea.TextView.GetPosition(new Point(point.X, point.Y + editor.TextArea.TextView.VerticalOffset));
+            var position = editor.TextArea.TextView.GetPosition(new Point(point.X + editor.TextArea.TextView.HorizontalOffset, point.Y + editor.TextArea.TextView.VerticalOffset));
             if (analysis == null || position == null || analysis.Input != editor.Text || !editor.IsMouseOver)
                 return;
             var offset = editor.Document.GetOffset(position.Value.Line, position.Value.Column);
