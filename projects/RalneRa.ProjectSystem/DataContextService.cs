@@ -48,7 +48,9 @@ namespace RalneRa.ProjectSystem.ProjectServices
 
         public Task<IDataContext> GetDataContextAsync(CancellationToken cancellationToken)
         {
-            return contextTask ??= CreateDataContextAsync(contextTypes ?? project.Configuration.DataContextTypes.ToArray(), cancellationToken);
+            if (contextTask == null || contextTask.IsFaulted || contextTask.IsCanceled)
+                contextTask = CreateDataContextAsync(contextTypes ?? project.Configuration.DataContextTypes.ToArray(), cancellationToken);
+            return contextTask;
         }
 
         private async Task<IDataContext> CreateDataContextAsync(string[] types, CancellationToken cancellationToken)
