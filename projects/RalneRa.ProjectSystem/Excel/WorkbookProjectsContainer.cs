@@ -119,6 +119,8 @@ namespace RalneRa.ProjectSystem.Excel
         public ProjectWithScripting CreateProject(string name, Language language)
         {
             var workbook = excelAccessor.Eval(a => a.ActiveWorkbook) ?? throw new InvalidOperationException("Open a workbook to create a workbook project in it.");
+            if (projects.Keys.Any(p => p.WorkbookAccessor.Workbook == workbook))
+                throw new InvalidOperationException("The active workbook already holds a project.");
             var project = Add(workbook, new WorkbookDataStore(new SimpleWorkbookAccessor(workbook, syncRunner)), name);
             project.Initialize(true, language);
             project.CreateApplicationFile();
