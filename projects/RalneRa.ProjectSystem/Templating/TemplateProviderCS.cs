@@ -108,7 +108,7 @@ namespace {classNamespace}
             {
                 var type = CodeGenHelper.GetTypeName(c.DataType.BclType);
                 return $@"
-        public {type} {c.Name.EscapeName()} {{ get => ({type})this[""{c.Name}""]; set => this[""{c.Name}""] = value; }}";
+        public {type} {c.Name.EscapeName()} {{ get => ({type})this[@""{c.Name.Replace("\"", "\"\"")}""]; set => this[@""{c.Name.Replace("\"", "\"\"")}""] = value; }}";
             });
             return $@"
     public class {name}Table : TableAccessor<ITabular, {name}Row>
