@@ -281,9 +281,12 @@ namespace RalneRa.Runtime.AppRunner
 
                 if (ifacePtr != IntPtr.Zero)
                 {
+                    Marshal.Release(ifacePtr);
+                    Marshal.Release(modopUnknown);
                     return pair.Value;
                 }
             }
+            Marshal.Release(modopUnknown);
 
             if (declaredType == typeof(object))
                 throw new NotSupportedException("Cannot find COM type for this object!");
@@ -334,6 +337,7 @@ namespace RalneRa.Runtime.AppRunner
                     {
                         var handlerDelegate = (Delegate)methodCall.Args.Single();
 
+                        lock (subscriptions)
                         if (addRemoveSubscriptionCheck.IsSubscription)
                         {
                             var target = (TargetIdentifier)excelObjectLocator.Wrap(instance);
@@ -363,6 +367,7 @@ namespace RalneRa.Runtime.AppRunner
                                 {
                                     var n = notifier.Key;
                                     n.Occurred -= NotifierOccurred;
+                                    notifiers.Where(x => x.Value == n).ToList().ForEach(x => notifiers.Remove(x.Key));
                                     subscriptions.Remove(n);
                                 }
                             }
@@ -371,13 +376,14 @@ namespace RalneRa.Runtime.AppRunner
                     else
                     {
                         // This is a regular method or property
-                        ret = mi.Invoke(instance, methodCall.Args.Select(arg => 
+                        var args = methodCall.Args.Select(arg => 
                             arg == null
                             || !tproxyToOriginalMap.TryGetValue(arg, out var orig) 
                                 ? arg
                                 : orig
                             ).ToArray(
-                        ));
+                        );
+                        ret = mi.Invoke(instance, args);
 
                         ret = Wrap(ret, excelEventsDispatcher, excelObjectLocator, mi.ReturnType, syncRunner);
 
@@ -386,11 +392,12 @@ namespace RalneRa.Runtime.AppRunner
                         {
                             if (param.ParameterType.IsByRef)
                             {
-                                methodCall.Args[k] = Wrap(methodCall.Args[k], excelEventsDispatcher, excelObjectLocator, param.ParameterType, syncRunner);
+                                args[k] = Wrap(args[k], excelEventsDispatcher, excelObjectLocator, param.ParameterType, syncRunner);
                             }
 
                             k++;
                         }
+                        methodCall.Args = args;
                     }
                 }
 
@@ -443,7 +450,14 @@ namespace RalneRa.Runtime.AppRunner
         {
             var notifier = (IEventSource) sender;
 
-            foreach (var listener in subscriptions[notifier])
+            Delegate[] listeners;
+            lock (subscriptions)
+            {
+                if (!subscriptions.TryGetValue(notifier, out var delegates))
+                    return;
+                listeners = delegates.ToArray();
+            }
+            foreach (var listener in listeners)
             {
                 listener.DynamicInvoke(e.Parameters);
             }
