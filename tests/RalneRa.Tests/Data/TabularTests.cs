@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using RalneRa.Data;
 using Xunit;
 using Op = RalneRa.Data.FilterCriterion.Operator;
@@ -31,6 +32,10 @@ namespace RalneRa.Tests.Data
             Assert.Equal(BaseDataType.Number, mapped.Columns["Months"].DataType);
             Assert.Equal(new[] { "Ann", "Cid" }, mapped.Rows.Select(r => r.Get("FullName")));
             Assert.Equal(480.0, mapped.Rows[1].Get("Months"));
+
+            mapped.Original.Rows[0].Set("City", "Bergen");
+            mapped.Original.Rows[0].Set("Name", "Anna");
+            Assert.Equal(new[] { "FullName" }, mapped.Diff.UpdatedRows.Single().Changes.Select(c => c.ColumnName));
         }
 
         [Fact]
@@ -89,6 +94,7 @@ namespace RalneRa.Tests.Data
             var added = t.AddRow();
             added.Set("Name", "Eve");
             ann.Set("Age", 31.0);
+            bob.Set("Age", 21.0);
             t.Delete(bob);
 
             Assert.True(t.Diff.HasChanges());
@@ -102,6 +108,20 @@ namespace RalneRa.Tests.Data
             t.SaveChanges();
 
             Assert.False(t.Diff.HasChanges());
+        }
+
+        [Fact]
+        public async Task Reset_LoadsTheSourceAgain()
+        {
+            var source = new List<IDictionary<string, object>> { new Dictionary<string, object> { ["Name"] = "Ann" } };
+            var t = TabularBuilder.Instance.FromIEnumerable(source, "People");
+            await t.EnsureLoadedAsync(TabularLoadScope.Full, null);
+
+            source.Add(new Dictionary<string, object> { ["Name"] = "Bob" });
+            t.Reset();
+            await t.EnsureLoadedAsync(TabularLoadScope.Full, null);
+
+            Assert.Equal(new[] { "Ann", "Bob" }, t.Rows.Select(r => r.Get("Name")));
         }
     }
 }
