@@ -388,8 +388,7 @@ namespace RalneRa.Lang.SQLite.ParseListeners
                         }
                         else if (parser.RuleContext is SQLiteParser.Any_nameContext && parser.RuleContext.Parent is SQLiteParser.Column_nameContext)
                         {
-                            if (parser.RuleContext.Parent is SQLiteParser.Column_nameContext)
-                                _analysis.AddMissingColumn(_analysis.CaretPosition);
+                            _analysis.AddMissingColumn(_analysis.CaretPosition);
                         }
                         else if (parser.RuleContext is SQLiteParser.Insert_destContext ||
                                  parser.RuleContext is SQLiteParser.Qualified_table_nameContext ||
