@@ -66,7 +66,16 @@ namespace RalneRa.Engines
             if (Tables.ContainsKey(data.Name))
                 await RemoveTableAsync(data.Name, cancellationToken);
             Tables[data.Name] = data;
-            await DoAddTableAsync(data, IncludeHiddenColumns, cancellationToken);
+            try
+            {
+                await DoAddTableAsync(data, IncludeHiddenColumns, cancellationToken);
+            }
+            catch
+            {
+                Tables.Remove(data.Name);
+                try { await DoRemoveTableAsync(data.Name, CancellationToken.None); } catch { }
+                throw;
+            }
         }
 
         public async Task RemoveTableAsync(string name, CancellationToken cancellationToken)

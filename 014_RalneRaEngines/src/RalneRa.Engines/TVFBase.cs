@@ -54,7 +54,7 @@ namespace RalneRa.Engines
         public override SQLiteErrorCode Column(SQLiteVirtualTableCursor cursor, SQLiteContext context, int index)
         {
             ResultCursor resultCursor = cursor as ResultCursor;
-            TabularResult table = resultCursor.Table as TabularResult;
+            TabularResult table = resultCursor.Result as TabularResult;
 
             Object returnval;
             if (index < table.Columns.Count)
@@ -131,6 +131,7 @@ namespace RalneRa.Engines
                 Object returnval = GetData(table);
 
                 table.InitializeData(returnval);
+                resultCursor.Result = table.Snapshot();
 
                 resultCursor.Count = table.ItemCount;
                 resultCursor.CurrentIndex = 0;
@@ -247,6 +248,11 @@ namespace RalneRa.Engines
             protected abstract void DoInitializeData(object value);
 
             public object[] ParameterValuesArray { get; private set; }
+
+            /// <summary>
+            /// The data loaded by the last Filter, kept by its cursor: another cursor on the same table loads its own
+            /// </summary>
+            public TabularResult Snapshot() => (TabularResult)MemberwiseClone();
         }
     }
 }

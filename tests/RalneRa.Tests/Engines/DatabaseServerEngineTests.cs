@@ -47,6 +47,22 @@ namespace RalneRa.Tests.Engines
         }
 
         [Fact]
+        public async Task Postgres_ATableThatFailsToBeAdded_IsNotListed_AndItsNameCanBeAddedAgain()
+        {
+            using (var engine = await new PostgresEngineBuilder(new ConnectionStringsDictionary(), new CredentialsResolutionStrategy(null, null)).WithConnectionString(PostgresConnectionString).BuildAsync())
+            {
+                // a column without a name: the table is never created
+                await Assert.ThrowsAnyAsync<Exception>(() => engine.AddTableAsync(TabularBuilder.Instance.From(new Dictionary<string, object> { [""] = 1.0 }, "Sales"), default));
+                // a NUL character in a text: the table is created, its row refused
+                await Assert.ThrowsAnyAsync<Exception>(() => engine.AddTableAsync(TabularBuilder.Instance.From(new Dictionary<string, object> { ["Region"] = "a\0b" }, "Sales"), default));
+                Assert.Empty(engine.Tables);
+
+                await engine.AddTableAsync(sales, default);
+                Assert.Equal(3, Convert.ToInt32(Values(await engine.ExecuteAsync("select count(*) from \"Sales\"", default)).Single().Single()));
+            }
+        }
+
+        [Fact]
         public async Task MariaDb_QueriesAnAddedTabular()
         {
             var connectionStrings = new ConnectionStringsDictionary();

@@ -121,6 +121,24 @@ namespace RalneRa.Tests.Engines
         }
 
         [Fact]
+        public async Task TableValuedFunctions_UsedTwiceInAQuery_EachCursorReadsItsOwnRows()
+        {
+            using (var engine = await ConnectAsync())
+            {
+                await engine.BindFunctionAsync(new Functions(), typeof(Functions).GetMethod(nameof(Functions.Numbered)), default);
+
+                var unpivoted = await engine.ExecuteAsync("select a.name, b.name from unpivot('a', 1, 'b', 2) a, unpivot('c', 3) b", default);
+                var numbered = await engine.ExecuteAsync("select a.Name, b.Name from Numbered('a', 1) a, Numbered('b', 2) b", default);
+                // 0 and -1 have the same hash code
+                var correlated = await engine.ExecuteAsync("select n.Name from (select 0 as p union all select -1) v, Numbered(v.p, 1) n", default);
+
+                Assert.Equal(new[] { new object[] { "a", "c" }, new object[] { "b", "c" } }, Values(unpivoted));
+                Assert.Equal(new[] { new object[] { "a1", "b1" }, new object[] { "a1", "b2" } }, Values(numbered));
+                Assert.Equal(new[] { new object[] { "01" }, new object[] { "-11" } }, Values(correlated));
+            }
+        }
+
+        [Fact]
         public async Task Script_RunsWithContextTablesAndVariables_WritingEachOutput()
         {
             var context = new AdHocDataContext();

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Text;
+using Newtonsoft.Json;
 using RalneRa.Data;
 using RalneRa.Tools;
 
@@ -68,7 +69,7 @@ namespace RalneRa.Engines
         public override SQLiteErrorCode Column(SQLiteVirtualTableCursor cursor, SQLiteContext context, int index)
         {
             var rc = cursor as ResultCursor;
-            var table = rc.Table as MethodTabularResult;
+            var table = rc.Result as MethodTabularResult;
             object val;
 
             if (index < table.Columns.Count)
@@ -165,6 +166,7 @@ namespace RalneRa.Engines
             try
             {
                 rt.InitializeData(parameters);
+                results.Result = rt.Snapshot();
                 
                 results.Count = rt.ItemCount;
                 results.CurrentIndex = 0;
@@ -318,12 +320,11 @@ namespace RalneRa.Engines
                 _cachedResults.Clear();
             }
 
-            private Guid nullGuid = Guid.NewGuid();
-            private readonly Dictionary<int, object[]> _cachedResults = new Dictionary<int, object[]>();
-            private readonly Dictionary<int, object[,]> _cachedData = new Dictionary<int, object[,]>();
-            private readonly Dictionary<int, object[]> _cachedFiltered = new Dictionary<int, object[]>();
-            private readonly Dictionary<int, List<object>> _cachedParameters = new Dictionary<int, List<object>>();
-            private readonly Dictionary<int, List<object>> _cachedCallParameters = new Dictionary<int, List<object>>();
+            private readonly Dictionary<string, object[]> _cachedResults = new Dictionary<string, object[]>();
+            private readonly Dictionary<string, object[,]> _cachedData = new Dictionary<string, object[,]>();
+            private readonly Dictionary<string, object[]> _cachedFiltered = new Dictionary<string, object[]>();
+            private readonly Dictionary<string, List<object>> _cachedParameters = new Dictionary<string, List<object>>();
+            private readonly Dictionary<string, List<object>> _cachedCallParameters = new Dictionary<string, List<object>>();
 
             public MethodTabularResult(object script, MethodInfo mi) : base(null)
             {
@@ -368,14 +369,11 @@ namespace RalneRa.Engines
 
             public List<string> Columns { get; }
 
+            public MethodTabularResult Snapshot() => (MethodTabularResult)MemberwiseClone();
+
             public virtual void InitializeData(Dictionary<int, object> parameters)
             {
-                int currentHash = 17;
-                foreach (var kvp in parameters)
-                {
-                    currentHash = currentHash * 23 + kvp.Key.GetHashCode();
-                    currentHash = currentHash * 23 + (kvp.Value ?? nullGuid).GetHashCode();
-                }
+                var currentHash = JsonConvert.SerializeObject(parameters);
 
                 if (_cachedData.ContainsKey(currentHash))
                 {
@@ -385,12 +383,7 @@ namespace RalneRa.Engines
                 }
                 else
                 {
-                    int partialHash = 17;
-                    foreach (var kvp in parameters.Where(kvp => kvp.Key >= _getters.Count()))
-                    {
-                        partialHash = partialHash * 23 + kvp.Key.GetHashCode();
-                        partialHash = partialHash * 23 + (kvp.Value ?? nullGuid).GetHashCode();
-                    }
+                    var partialHash = JsonConvert.SerializeObject(parameters.Where(kvp => kvp.Key >= _getters.Count()));
 
                     if (_cachedResults.ContainsKey(partialHash))
                     {
@@ -504,6 +497,7 @@ namespace RalneRa.Engines
     {
         public int Count { get; set; }
         public int CurrentIndex { get; set; }
+        public SQLiteVirtualTable Result { get; set; }
 
         public ResultCursor(SQLiteVirtualTable table) : base(table)
         {
