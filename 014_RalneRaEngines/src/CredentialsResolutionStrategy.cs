@@ -30,14 +30,16 @@ namespace RalneRa.Engines
 
             if (template.IsTemplated)
             {
+                Exception error = null;
                 if (vault.TryGetCredentials(template.CredentialsName, out var credentials))
                 {
                     try
                     {
                         return AttemptConnect(credentials);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        error = ex;
                     }
                 }
                 else
@@ -46,7 +48,7 @@ namespace RalneRa.Engines
                 while (true)
                 {
                     credentials = dialogService.PromptForCredentials(
-                        $"Please enter your credentials for: {template.CredentialsName}", credentials.Username);
+                        $"Please enter your credentials for: {template.CredentialsName}" + (error == null ? "" : $" ({error.Message})"), credentials.Username);
 
                     try
                     {
@@ -54,8 +56,9 @@ namespace RalneRa.Engines
                         vault.SetCredentials(credentials, template.CredentialsName);
                         return engine;
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        error = ex;
                     }
                 }
             }
@@ -76,14 +79,16 @@ namespace RalneRa.Engines
 
             if (template.IsTemplated)
             {
+                Exception error = null;
                 if (vault.TryGetCredentials(template.CredentialsName, out var credentials))
                 {
                     try
                     {
                         return await AttemptConnect(credentials);
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        error = ex;
                     }
                 }
                 else
@@ -92,7 +97,7 @@ namespace RalneRa.Engines
                 while (true)
                 {
                     credentials = dialogService.PromptForCredentials(
-                        $"Please enter your credentials for: {template.CredentialsName}", credentials.Username);
+                        $"Please enter your credentials for: {template.CredentialsName}" + (error == null ? "" : $" ({error.Message})"), credentials.Username);
 
                     try
                     {
@@ -100,8 +105,9 @@ namespace RalneRa.Engines
                         vault.SetCredentials(credentials, template.CredentialsName);
                         return engine;
                     }
-                    catch
+                    catch (Exception ex)
                     {
+                        error = ex;
                     }
                 }
             }

@@ -35,6 +35,7 @@ namespace RalneRa.Tests.Engines
             }
             Assert.Equal(2, dialogs.Prompts.Count);
             Assert.Contains("pg-prompt", dialogs.Prompts[0]);
+            Assert.Contains("password authentication failed", dialogs.Prompts[1]);
             Assert.True(vault.TryGetCredentials("pg-prompt", out var stored));
             Assert.Equal(real.Password, stored.Password);
         }

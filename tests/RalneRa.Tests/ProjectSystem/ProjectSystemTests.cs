@@ -190,7 +190,12 @@ namespace Calc
             project.AddLibDll(Path.Combine(bin, "RalneRa.Tests.SampleApp.dll"));
             Assert.Throws<InvalidOperationException>(() => project.AddLibDll("readme.txt", new byte[1]));
             Assert.False(project.ItemExists(Path.Combine("lib", "readme.txt")));
+            var references = new ReferencesCollection(project, null, null);
+            var namesWhenChanged = new List<string>();
+            references.ReferencesChanged += (s, e) => namesWhenChanged.AddRange(references.GetReferences(false, true, false, false, false, false).Select(r => r.Name));
+            Assert.Empty(references.GetReferences(false, true, false, false, false, false));
             project.ConfigFile.UpdateConfiguration(c => c.References.Add(Path.Combine(bin, "Humanizer.dll")));
+            Assert.Contains(namesWhenChanged, n => n.StartsWith("Humanizer"));
             var json = Path.Combine(bin, "Newtonsoft.Json.dll");
             project.AddPackageAsync(new Dependency(new PackageMetadata("Json", "13.0.3"),
                 new[] { new PackageContentsInfo(new PackageId("Json", "13.0.3"), "feed", new[] { new PackageFileInfo(json, "Newtonsoft.Json.dll") }) })).Wait();

@@ -60,8 +60,8 @@ namespace RalneRa.ProjectSystem.ProjectServices
 
         private void ProjectBase_ConfigurationChanged(object sender, EventArgs e)
         {
-            ReferencesChanged?.Invoke(this, EventArgs.Empty);
             configReferencesLazy = new Lazy<ConfigReferences>(GetConfigFileReferences);
+            ReferencesChanged?.Invoke(this, EventArgs.Empty);
         }
 
         private readonly ProjectBase projectBase;
