@@ -72,7 +72,11 @@ namespace Jot
                 if (info == null || !info.CanWrite)
                     continue;
                 if (data.TryGetValue(property.Key, out var value))
-                    info.SetValue(target, Convert(value, info.PropertyType));
+                {
+                    var operation = new PropertyOperationData(property.Key, value);
+                    configuration.ApplyingPropertyAction?.Invoke(target, operation);
+                    info.SetValue(target, Convert(operation.Value, info.PropertyType));
+                }
                 else if (property.Value != TrackingConfiguration.NoDefault)
                     info.SetValue(target, property.Value);
             }
@@ -98,9 +102,9 @@ namespace Jot
                 var info = TrackingConfiguration.FindProperty(target.GetType(), name);
                 if (info == null)
                     continue;
-                var value = info.GetValue(target);
-                configuration.PersistingPropertyAction?.Invoke(target, new PropertyOperationData(name, value));
-                values[name] = value;
+                var operation = new PropertyOperationData(name, info.GetValue(target));
+                configuration.PersistingPropertyAction?.Invoke(target, operation);
+                values[name] = operation.Value;
             }
             Store.SetData(configuration.GetStoreId(target), values);
         }

@@ -53,7 +53,7 @@ namespace RalneRa.Runtime.Library
             }
         }
 
-        public void Dispose()
+        public virtual void Dispose()
         {
             try
             {

@@ -20,6 +20,8 @@ namespace RalneRa
     using RalneRa.Logging;
     using RalneRa.Apps.Contract;
     using System.IO;
+    using System.Security.Cryptography;
+    using System.Text;
     using Tools.Excel;
     using Licensing;
     using System.Security.Principal;
@@ -129,6 +131,22 @@ namespace RalneRa
                     c.Username,
                     c.UseDefaultCredentials,
                     c.Port
+                })
+                .WhenPersistingProperty((c, d) =>
+                {
+                    if (d.Property == nameof(c.Password) && d.Value is string password)
+                        d.Value = Convert.ToBase64String(ProtectedData.Protect(Encoding.Unicode.GetBytes(password), null, DataProtectionScope.CurrentUser));
+                })
+                .WhenApplyingProperty((c, d) =>
+                {
+                    try
+                    {
+                        if (d.Property == nameof(c.Password) && d.Value is string password)
+                            d.Value = Encoding.Unicode.GetString(ProtectedData.Unprotect(Convert.FromBase64String(password), null, DataProtectionScope.CurrentUser));
+                    }
+                    catch
+                    {
+                    }
                 })
                 .Track(TorbenexHttpClient.ProxySettings);
 

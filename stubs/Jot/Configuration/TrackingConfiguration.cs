@@ -18,6 +18,7 @@ namespace Jot.Configuration
         internal bool IncludeType = true;
         internal Func<object, bool> CanPersistFunc;
         internal Action<object, PropertyOperationData> PersistingPropertyAction;
+        internal Action<object, PropertyOperationData> ApplyingPropertyAction;
 
         internal Tracker Tracker { get; }
         private Type TargetType { get; }
@@ -40,6 +41,7 @@ namespace Jot.Configuration
             IncludeType = source.IncludeType;
             CanPersistFunc = source.CanPersistFunc;
             PersistingPropertyAction = source.PersistingPropertyAction;
+            ApplyingPropertyAction = source.ApplyingPropertyAction;
         }
 
         private void AddTrackableProperties()

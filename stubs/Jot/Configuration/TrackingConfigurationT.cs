@@ -67,6 +67,12 @@ namespace Jot.Configuration
             return this;
         }
 
+        public TrackingConfiguration<T> WhenApplyingProperty(Action<T, PropertyOperationData> action)
+        {
+            inner.ApplyingPropertyAction = (o, d) => action((T)o, d);
+            return this;
+        }
+
         public void Track(T target)
         {
             inner.Tracker.Track(target);

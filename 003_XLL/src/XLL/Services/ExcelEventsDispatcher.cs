@@ -73,6 +73,21 @@ namespace RalneRa.XLL.Services
                 base.Attach();
             }
 
+            public override void Dispose()
+            {
+                try
+                {
+                    syncRunner.Run(() =>
+                    {
+                        ((WorkbookEvents_Event)workbook).Deactivate -= Workbook_Deactivate;
+                        ((AppEvents_Event)workbook.Application).WorkbookActivate -= Application_WorkbookActivate;
+                    }, true);
+                }
+                catch
+                {
+                }
+                base.Dispose();
+            }
         }
     }
 }

@@ -2,6 +2,8 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Windows;
 using System.Windows.Forms;
 using Jot;
@@ -107,6 +109,22 @@ namespace RalneRa
       container.Resolve<Tracker>()
         .Configure<TorbenexHttpClientSettings>()
         .Properties(c => new { c.UseProxy, c.Host, c.Password, c.Username, c.UseDefaultCredentials, c.Port })
+        .WhenPersistingProperty((c, d) =>
+        {
+          if (d.Property == nameof(c.Password) && d.Value is string password)
+            d.Value = Convert.ToBase64String(ProtectedData.Protect(Encoding.Unicode.GetBytes(password), null, DataProtectionScope.CurrentUser));
+        })
+        .WhenApplyingProperty((c, d) =>
+        {
+          try
+          {
+            if (d.Property == nameof(c.Password) && d.Value is string password)
+              d.Value = Encoding.Unicode.GetString(ProtectedData.Unprotect(Convert.FromBase64String(password), null, DataProtectionScope.CurrentUser));
+          }
+          catch
+          {
+          }
+        })
         .Track(TorbenexHttpClient.ProxySettings);
 
 

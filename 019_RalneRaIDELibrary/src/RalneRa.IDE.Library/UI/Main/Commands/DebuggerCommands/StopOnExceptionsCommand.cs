@@ -12,7 +12,7 @@ namespace RalneRa.UI.Main.Commands.DebuggerCommands
     {
         private readonly DebuggerVM debugger;
 
-        public override KeyGesture KeyGesture => new KeyGesture(Key.F11, ModifierKeys.Shift);
+        public override KeyGesture KeyGesture => new KeyGesture(Key.E, ModifierKeys.Control | ModifierKeys.Alt);
         public override string Text => debugger?.StopOnExceptions == StopOnExceptions.AllExceptions ? "Break on all except." : debugger?.StopOnExceptions == StopOnExceptions.UnhandledExceptions ? "Break on unh. except." : "Don't break on except.";
 
         public override string ScreenTip => debugger?.StopOnExceptions == StopOnExceptions.AllExceptions ? "Break on all exceptions" : debugger?.StopOnExceptions == StopOnExceptions.UnhandledExceptions ? "Break on unhandled exceptions only" : "Don't break on exceptions";

@@ -14,6 +14,7 @@ namespace RalneRa.UI.Dialogs.Connect
 {
     public class CustomEditorSelectTablesVM : ChangeNotifierBase
     {
+        static readonly NLog.ILogger logger = NLog.LogManager.GetLogger("CustomEditorSelectTablesVM");
         readonly InteractiveScript script;
 
         public CustomEditorSelectTablesVM(InteractiveScript script)
@@ -36,8 +37,9 @@ namespace RalneRa.UI.Dialogs.Connect
                 this._nodes = new[] { this.rootNode = new ContextNode(tableNames) };
                 this.OnPropertyChanged("Nodes");
             }
-            catch
+            catch (Exception ex)
             {
+                logger.Error(ex, "Failed to list the tables of the data context");
             }
         }
 
